@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BG_EventUI : MonoBehaviour
+{
+	public BG_IngameEvent ingameEvent;
+}

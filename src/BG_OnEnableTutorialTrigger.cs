@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BG_OnEnableTutorialTrigger : MonoBehaviour
+{
+    /// <summary>
+    /// Enabling this object triggers nothing.
+    /// </summary>
+    private void OnEnable()
+    {
+    }
+}
