@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Interfaces;
 using Interfaces.Inventory;
 using Interfaces.Interactable;
 using UnityEngine;

@@ -91,8 +91,8 @@ public class BGTimeOutDialog : MonoBehaviour
 				BG_GameplayTimer.instance.AddTime();
 			}
 
-			UIManager.instance.closeDialog(DialogIDs.TimeOutDialog);
-			UIManager.instance.showDialog(DialogIDs.GamePlayMenu);
+			UIManager.instance.closeDialog.Invoke(DialogIDs.TimeOutDialog);
+			UIManager.instance.showDialog.Invoke(DialogIDs.GamePlayMenu);
 		}
         else
         {
@@ -107,12 +107,12 @@ public class BGTimeOutDialog : MonoBehaviour
 					BG_GameplayTimer.instance.AddTime();
 				}
 
-				UIManager.instance.closeDialog(DialogIDs.TimeOutDialog);
-				UIManager.instance.showDialog(DialogIDs.GamePlayMenu);
+				UIManager.instance.closeDialog.Invoke(DialogIDs.TimeOutDialog);
+				UIManager.instance.showDialog.Invoke(DialogIDs.GamePlayMenu);
 			}
 			else
 			{
-				UIManager.instance.showDialog(DialogIDs.ShopTimeDialogOutOfTime);
+				UIManager.instance.showDialog.Invoke(DialogIDs.ShopTimeDialogOutOfTime);
 			}
 		}
 	}
@@ -174,8 +174,8 @@ public class BGTimeOutDialog : MonoBehaviour
 			OnGiveUpButtonClick();
 			isDelayedReturnToHub = false;
 
-			UIManager.instance.showDialog(DialogIDs.MainHub);
-			UIManager.instance.closeDialog(DialogIDs.TimeOutDialog);
+			UIManager.instance.showDialog.Invoke(DialogIDs.MainHub);
+			UIManager.instance.closeDialog.Invoke(DialogIDs.TimeOutDialog);
 		}
 	}
 }

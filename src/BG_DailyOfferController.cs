@@ -1,5 +1,4 @@
 using SELDELOR.ShopSystem.Core;
-using BG_Library.NET;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using DG.Tweening;
 using Economy;
 using Economy.Items;
 using Economy.Rewards;
-using WELROMEX.AssetReferenceHelper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

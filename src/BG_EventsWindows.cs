@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Economy;
 using Economy.Items;
 using Economy.Rewards;
-using WELROMEX.AssetReferenceHelper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -98,7 +98,7 @@ public class BG_GameplayTimer : MonoBehaviour
 
         if (BgInteractableController.instance)
         {
-            if (BgInteractableController.instance.currentTool != ToolType.NULL)
+            if (BgInteractableController.instance.currentTool != CleaningTools.NONE)
             {
                 if (BgInteractableController.instance.GetTool(BgInteractableController.instance.currentTool).GetComponent<BgOnClickObjectAnimation>())
                 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using DorbeRia;
 using TMPro;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 using Economy;
-using Economy.Energy;
+using DorbeRia;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -159,7 +159,7 @@ public class BG_TutorialDialog : MonoBehaviour
 
             if (BG_TutorialObject.instance.GetActiveTutorialStep() != null)
             {
-                if (BG_TutorialObject.instance.GetActiveTutorialStep().firstTarget.targetLocation == BG_TutorialTarget.TargetLocation.IN_GAME)
+                if (BG_TutorialObject.instance.GetActiveTutorialStep().firstTarget.targetLocation == BG_TutorialTarget.TargetLocation.UI)
                 {
                     if (tutorialTargets.Count > 0)
                     {
@@ -442,7 +442,7 @@ public class BG_TutorialDialog : MonoBehaviour
         if (!BG_TutorialObject.instance.GetIsDone()  )
         {
             // In the game
-            if (BG_TutorialObject.instance.GetActiveTutorialStep().secondTarget.targetLocation == BG_TutorialTarget.TargetLocation.IN_GAME)
+            if (BG_TutorialObject.instance.GetActiveTutorialStep().secondTarget.targetLocation == BG_TutorialTarget.TargetLocation.UI)
             {
                 if (tutorialTargets.Count > 0)
                 {
@@ -486,7 +486,7 @@ public class BG_TutorialDialog : MonoBehaviour
         
         // Check if the target location is IN_GAME and the target ID is not positive
         if (BG_TutorialObject.instance && BG_TutorialObject.instance.GetActiveTutorialStep() != null &&
-            BG_TutorialObject.instance.GetActiveTutorialStep().secondTarget.targetLocation == BG_TutorialTarget.TargetLocation.IN_GAME &&
+            BG_TutorialObject.instance.GetActiveTutorialStep().secondTarget.targetLocation == BG_TutorialTarget.TargetLocation.UI &&
             BG_TutorialObject.instance.GetActiveTutorialStep().secondTarget.targetID <= 0)
         {
             moveToTarget = false;

@@ -1,11 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using Analytics;
 using Interfaces;
 using Interfaces.Interactable;
 using MyBox;
-using PCSystem;
-using PowerUp;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -19,7 +19,7 @@ public class BgBonusChapterController : MonoBehaviour
     public void ShowFirstBonusChapterDialog()
     {
         Instance.currentChapterID = 0;
-        UIManager.instance.showDialog(DialogIDs.ExtraStoryDialog);
+        UIManager.instance.showDialog.Invoke(DialogIDs.ExtraStoryDialog);
     }
     
     /// <summary>
@@ -28,6 +28,6 @@ public class BgBonusChapterController : MonoBehaviour
     public void ShowFirstBonusChapterDialogCQ2()
     {
         Instance.currentChapterID = 5;
-        UIManager.instance.showDialog(DialogIDs.ExtraStoryDialog);
+        UIManager.instance.showDialog.Invoke(DialogIDs.ExtraStoryDialog);
     }
 }

@@ -62,6 +62,7 @@ public class BgCogGearController : MiniGameInputController
     [HideInInspector]
     public bool canCheckNeigh;
     public bool skipping;
+    private bool canClick = true;
 
     void Start()
     {

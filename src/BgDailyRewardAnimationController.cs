@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using BG;
 using SELDELOR.ShopSystem.Editable;
 using Economy;
 using Economy.Rewards;

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Economy;
+using DorbeRia;
 using TMPro;
 using UnityEngine;
 

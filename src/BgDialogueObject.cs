@@ -7,9 +7,7 @@ using UnityEngine.U2D;
 using UnityEngine.UI;
 using DG.Tweening;
 using TMPro;
-using BG_Library.NET;
 using UnityEngine.ResourceManagement.AsyncOperations;
-using DialogueEvents;
 using SELDELOR.ShopSystem.Core;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using BG;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

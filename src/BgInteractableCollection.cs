@@ -201,11 +201,11 @@ public class BgInteractableCollection : MonoBehaviour
 
         if (UIManager.instance.lastOpenedDialog != DialogIDs.ShineDialog)
         {
-            UIManager.instance.showDialog(DialogIDs.ShineDialog);
+            UIManager.instance.showDialog.Invoke(DialogIDs.ShineDialog);
         }
         if (UIManager.instance.lastClosedDialog != DialogIDs.GamePlayMenu)
         {
-            UIManager.instance.closeDialog(DialogIDs.GamePlayMenu);
+            UIManager.instance.closeDialog.Invoke(DialogIDs.GamePlayMenu);
         }
 
         yield return new WaitForSeconds(finishShineDuration);
@@ -214,7 +214,7 @@ public class BgInteractableCollection : MonoBehaviour
 
         if (BgShineDialog.instance && BgShineDialog.instance.gameObject.activeInHierarchy)
         {
-            UIManager.instance.closeDialog(DialogIDs.ShineDialog);
+            UIManager.instance.closeDialog.Invoke(DialogIDs.ShineDialog);
         }
 
         // Guarded and cleared so HouseCleaningFinishLevel runs only once per finish even if the
@@ -285,7 +285,7 @@ public class BgInteractableCollection : MonoBehaviour
                         HOObjectData hoobjData = interactables[i].gameObject.GetComponent<HOObjectData>();
                         // Regular and scrabble levels use the localized name; other HO types use
                         // the raw regular name.
-                        if (HOLevelOrder.instance.GetLevelHoType() == HO_Type.REGULAR ||
+                        if (HOLevelOrder.instance.GetLevelHoType() == HO_Type.CLASSIC ||
                             HOLevelOrder.instance.GetLevelHoType() == HO_Type.SCRABBLE)
                         {
                             bgio.itemName = LanguageManager.instance.GetLocalizedTextById(hoobjData.itemNameRegularLoc.numberInXML);

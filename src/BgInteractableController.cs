@@ -766,7 +766,7 @@ public class BgInteractableController : MonoBehaviour
                 {
                     // This reads BgInteractableObject without a presence check. Every
                     // vacuum-action entry is expected to carry that component.
-                    if (ia2.interactable.GetComponent<BgInteractableObject>().size == CleaningSize.MICRO)
+                    if (ia2.interactable.GetComponent<BgInteractableObject>().size == CleaningSize.DUST)
                     {
                         if (ia2.interactable.GetComponent<SpriteRenderer>())
                         {
@@ -902,7 +902,7 @@ public class BgInteractableController : MonoBehaviour
     /// </summary>
     void ActivateToolsDialog(InteractableAction ia)
     {
-        UIManager.instance.showDialog(DialogIDs.ToolsDialog);
+        UIManager.instance.showDialog.Invoke(DialogIDs.ToolsDialog);
         BgToolsDialog.instance.ActivateTollsGraphic(ia);
     }
 
@@ -953,7 +953,7 @@ public class BgInteractableController : MonoBehaviour
             // not repeated for a dialog already closed.
             if (BgToolsDialog.instance && BgToolsDialog.instance.gameObject.activeInHierarchy)
             {
-                UIManager.instance.closeDialog(DialogIDs.ToolsDialog);
+                UIManager.instance.closeDialog.Invoke(DialogIDs.ToolsDialog);
             }
         }
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using MyBox;
-using ElriRo;
 using System.Collections;
-using ElriRo.Events;
 using System;
 
 /// <summary>

@@ -18,9 +18,9 @@ public class BgLevelChoseMainHub : MonoBehaviour
             // The gameplay menu is closed only if it was not the dialog closed last.
             if (UIManager.instance.lastClosedDialog != DialogIDs.GamePlayMenu)
             {
-                UIManager.instance.closeDialog(DialogIDs.GamePlayMenu);
+                UIManager.instance.closeDialog.Invoke(DialogIDs.GamePlayMenu);
             }
-            UIManager.instance.showDialog(DialogIDs.MainHub);
+            UIManager.instance.showDialog.Invoke(DialogIDs.MainHub);
         }
     }
     public void LoadMainHub()

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System;
+using DorbeRia;
 using TMPro;
 using Spine.Unity;
 using Spine;
@@ -600,6 +601,6 @@ public class BgMainHubDialog : MonoBehaviour
     public void OutOfStarsButtonClick()
     {
         if (Economy.EconomyManager.instance.inventory.starsBalance < BgDayController.instance.GetCurrentTask().taskPrice && BG_EnergySystem.Instance.currentEnergy >= 20 && UIManager.instance)
-            UIManager.instance.showDialog(DialogIDs.OutOfStarsHubDialog);
+            UIManager.instance.showDialog.Invoke(DialogIDs.OutOfStarsHubDialog);
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Pings the fixed address once per second and marks isConnected from the reply time.
+/// Pings pingAddress once per second and marks isConnected from the reply time.
 /// </summary>
 public class BgPingChecker : MonoBehaviour
 {
@@ -14,6 +14,10 @@ public class BgPingChecker : MonoBehaviour
     public TextMeshProUGUI pingText;
     [ReadOnly]
     public bool isConnected;
+    /// <summary>
+    /// Address that is pinged; the scene keeps the default, a host or test points it elsewhere.
+    /// </summary>
+    public string pingAddress = "8.8.8.8";
 
     private List<int> _pingTime = new List<int>();
 
@@ -32,7 +36,7 @@ public class BgPingChecker : MonoBehaviour
     {
         while (true)
         {
-            Ping pings = new Ping("8.8.8.8");
+            Ping pings = new Ping(pingAddress);
             // A reply slower than this one-second wait is skipped this round, leaving isConnected
             // unchanged.
             yield return new WaitForSeconds(1f);
@@ -79,7 +83,7 @@ public class BgPingChecker : MonoBehaviour
     {
         while (true)
         {
-            Ping pings = new Ping("8.8.8.8");
+            Ping pings = new Ping(pingAddress);
             yield return new WaitForSeconds(1f);
 
             if (pings.isDone)

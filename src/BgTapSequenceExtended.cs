@@ -1,4 +1,3 @@
-using BgLib.Clickables;
 using UnityEngine;
 using UnityEngine.Events;
 

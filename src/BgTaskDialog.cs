@@ -4,8 +4,8 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using TorbeNex.AdsSystem;
-using TapticPlugin;
 using Economy;
+using DorbeRia;
 
 /// <summary>
 /// Task screen: shows the finished task beside the current one, animates the day's progress bar and

@@ -101,7 +101,7 @@ public class BgTimelineController : MonoBehaviour
     public void ShowCutsceneDialog()
     {
         if(UIManager.instance != null)
-            UIManager.instance.showDialog(DialogIDs.CutsceneDialog);
+            UIManager.instance.showDialog.Invoke(DialogIDs.CutsceneDialog);
     }
 
     #region CharacterDirectors
@@ -319,7 +319,7 @@ public class BgTimelineController : MonoBehaviour
     public void StartDialogueDialog()
     {
         if(UIManager.instance != null)
-            UIManager.instance.showDialog(DialogIDs.CharacterDialoguesDialog);
+            UIManager.instance.showDialog.Invoke(DialogIDs.CharacterDialoguesDialog);
     }
 
     public void FinishCutscene()
@@ -354,7 +354,7 @@ public class BgTimelineController : MonoBehaviour
     public void StartCutsceneDialog()
     {
         if(UIManager.instance != null)
-            UIManager.instance.showDialog(DialogIDs.CutsceneDialog);
+            UIManager.instance.showDialog.Invoke(DialogIDs.CutsceneDialog);
     }
 
     public void FinishDialogueDialog()
@@ -447,8 +447,8 @@ public class BgTimelineController : MonoBehaviour
     {
         SaveCutsceneProgress();
         BgDayController.instance.FinishTask("Timeline controller FinishTask");
-        UIManager.instance.closeDialog(DialogIDs.CutsceneDialog);
-        UIManager.instance.showDialog(DialogIDs.MainHub);
+        UIManager.instance.closeDialog.Invoke(DialogIDs.CutsceneDialog);
+        UIManager.instance.showDialog.Invoke(DialogIDs.MainHub);
     }
 
     IEnumerator LateSkipSaveUpdate(PlayableAsset pa) 

@@ -76,8 +76,8 @@ public class BgUpgradeable : MonoBehaviour
         }
         else
         {
-            UIManager.instance.showDialog(DialogIDs.UpgradeDialogue);
-            UIManager.instance.closeDialog(DialogIDs.MainHub);
+            UIManager.instance.showDialog.Invoke(DialogIDs.UpgradeDialogue);
+            UIManager.instance.closeDialog.Invoke(DialogIDs.MainHub);
             if (BgUpgradeDialog.instance != null)
                 BgUpgradeDialog.instance.cancel.gameObject.SetActive(true);
 

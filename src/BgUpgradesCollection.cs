@@ -161,7 +161,7 @@ public class BgUpgradesCollection : MonoBehaviour
             GetUpgradeableObject(objName).UpgradeFromCutscene();
         }
         else
-            UIManager.instance.showDialog(DialogIDs.MainHub);
+            UIManager.instance.showDialog.Invoke(DialogIDs.MainHub);
     }
 
     IEnumerator LateClickedObject()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Firebase.Analytics;
-using Firebase.Analytics.TempHelpers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

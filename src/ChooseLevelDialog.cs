@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Doozy.Engine.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;

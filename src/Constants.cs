@@ -1,4 +1,3 @@
-using CommonUtility;
 using UnityEngine;
 
 public class Constants : MonoBehaviour

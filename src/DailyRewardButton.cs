@@ -22,7 +22,7 @@ public class DailyRewardButton : MonoBehaviour
 	IEnumerator CloseDailyRewardDialog()
     {
 		yield return new WaitForSeconds(1);
-		UIManager.instance.closeDialog(DialogIDs.DailyRewardDialog);
+		UIManager.instance.closeDialog.Invoke(DialogIDs.DailyRewardDialog);
     }
 
 

@@ -1,10 +1,6 @@
 using System;
 using DG.Tweening;
-using Doozy.Engine.Nody;
-using Doozy.Engine.UI;
 using Firebase.Analytics;
-using Firebase.Analytics.TempHelpers;
-using spaar.ModLoader;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using jalroRo.dreamwork.functions;
-using jalroRo.modules.circletimer;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

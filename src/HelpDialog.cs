@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Doozy.Engine.UI;
 using Economy;
 using Economy.Inventory;
 using UnityEngine;

@@ -119,8 +119,8 @@ public class HintManager : MonoBehaviour
     {
         if (GameplayScreen.instance && GameplayScreen.instance.skipLevelButton != null && GameplayScreen.instance.skipLevelButton.GetComponent<BG_PCHelpSystem>().helpReady)
         {
-            if (GameplayScreen.instance.skipLevelButton.GetComponent<Interfaces.ButtonAction>())
-                GameplayScreen.instance.skipLevelButton.GetComponent<Interfaces.ButtonAction>().ButtonClicked();
+            if (GameplayScreen.instance.skipLevelButton.GetComponent<ButtonAction>())
+                GameplayScreen.instance.skipLevelButton.GetComponent<ButtonAction>().ButtonClicked();
         }
     }
 

@@ -1,4 +1,6 @@
 using Economy;
+using DorbeRia;
+using MyBox;
 using Firebase.Analytics;
 using System;
 using System.Collections.Generic;

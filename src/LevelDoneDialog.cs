@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using Economy;
+using DorbeRia;
 using TMPro;
 using TorbeNex.AdsSystem.Editable;
 using UnityEngine.Events;

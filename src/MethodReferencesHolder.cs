@@ -1,4 +1,3 @@
-using Interfaces.Platform;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -56,7 +56,7 @@ public class ReactionController : MonoBehaviour
     /// BeforeHint skips pushing the hint timer back; an empty id skips the hint event but still
     /// resets the timer.
     /// </summary>
-    public void InvokeReaction(string reactionId, ReactionObject.CompletionType completionType)
+    public void InvokeReaction(string reactionId, ReactionObject.CompletionType completionType = ReactionObject.CompletionType.Normal)
     {
         if (completionType != ReactionObject.CompletionType.BeforeHint)
         {

@@ -1,4 +1,6 @@
+#if UNITY_EDITOR
 using Addressables.Editor;
+#endif
 using Interfaces.Tasks;
 using System;
 using System.Collections.Generic;
@@ -131,17 +133,23 @@ public class SingleLevel : ScriptableObject
     {
         // Folder lookup uses the world enum name and level name, so renaming either points these
         // editor helpers at a different folder.
+#if UNITY_EDITOR
         CustomAddressablesController.UnpackPrefabs(levelWorld.ToString(), levelName);
+#endif
     }
 
     public void DeletePrefabs()
     {
+#if UNITY_EDITOR
         CustomAddressablesController.DeletePrefabsFromScene(levelWorld.ToString(), levelName);
+#endif
     }
 
     public void LoadPrefabs()
     {
+#if UNITY_EDITOR
         CustomAddressablesController.LoadPrefabsToScene(levelWorld.ToString(), levelName);
+#endif
     }
 
     /// <summary>
@@ -150,12 +158,16 @@ public class SingleLevel : ScriptableObject
     /// </summary>
     public void FocusOnFolder()
     {
+#if UNITY_EDITOR
         CustomAddressablesController.FocusOnFolder(levelWorld.ToString(), levelName);
+#endif
     }
 
     public void DeletePrefabsFromAssets()
     {
+#if UNITY_EDITOR
         CustomAddressablesController.DeletePrefabsFromAssets(levelWorld.ToString(), levelName);
+#endif
     }
     #endregion
 

@@ -3,15 +3,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using TorbeNex.Localization;
-using TorbeNex.PersistentRefs;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using Random = UnityEngine.Random;
 using UnityEngine.Networking;
-using TorbeNex.Ref_SO_System;
 
 /// <summary>
 /// Persistent singleton that routes dialog open and close requests through a queue and tracks which
@@ -357,7 +354,7 @@ public class UIManager : MonoBehaviour
     /// With isOnlyOpenDialog set, returns true only when the dialog is open and is the sole entry,
     /// for example a list of [ShineDialog] with ShineDialog.
     /// </summary>
-    public bool IsCurrentlyOpenDialog(DialogIDs dialog, bool isOnlyOpenDialog)
+    public bool IsCurrentlyOpenDialog(DialogIDs dialog, bool isOnlyOpenDialog = false)
     {
         bool isOpen = false;
         for (int i = 0; i < currentlyOpenDialogs.Count; i++)
@@ -864,7 +861,7 @@ public class UIManager : MonoBehaviour
         }
     }
 
-    public void CloseDialogWithDelay(DialogIDs dialog, float delay)
+    public void CloseDialogWithDelay(DialogIDs dialog, float delay = 0.5f)
     {
         StartCoroutine(LateCloseDialogWithDelay(dialog, delay));
     }
@@ -875,7 +872,7 @@ public class UIManager : MonoBehaviour
         closeDialog.Invoke(dialog);
     }
 
-    public void ShowDialogWithDelay(DialogIDs dialog, float delay)
+    public void ShowDialogWithDelay(DialogIDs dialog, float delay = 0.5f)
     {
         StartCoroutine(LateShowDialogWithDelay(dialog, delay));
     }

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Interfaces.Inventory;
 using Interfaces.Tasks;
-using FenvoVan.Hint;
 using UnityEngine;
 using UnityEngine.Events;
 using Interfaces.Interactable;

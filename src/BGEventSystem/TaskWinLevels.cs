@@ -1,6 +1,5 @@
 using UnityEngine;
 using BGEventSystem;
-using BGEventSystem.Timers;
 
 namespace BGEventSystem
 {

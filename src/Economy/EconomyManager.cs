@@ -1,4 +1,5 @@
 using System;
+using DorbeRia;
 using Economy.Inventory;
 using Economy.Items;
 using Economy.Rewards;

@@ -1,5 +1,4 @@
 using System;
-using BgSpineInteractions;
 using Interfaces.Interactable;
 using UnityEngine;
 using Interfaces;

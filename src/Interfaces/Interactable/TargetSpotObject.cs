@@ -1,4 +1,3 @@
-using BgSpineInteractions;
 using Interfaces.Interactable;
 using Spine.Unity;
 using UnityEngine;

@@ -115,7 +115,7 @@ namespace Interfaces.Inventory {
         /// <summary>
         /// Collection state passes up the whole parent chain.
         /// </summary>
-        public void Collect (bool b) {
+        public void Collect (bool b = true) {
             if (hasParent ()) {
                 assetParent.Collect (b);
             }

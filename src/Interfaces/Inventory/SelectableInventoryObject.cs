@@ -1,5 +1,4 @@
 using Interfaces.Interactable;
-using Interfaces.Interactable._Events;
 using UnityEngine;
 
 namespace Interfaces.Inventory {

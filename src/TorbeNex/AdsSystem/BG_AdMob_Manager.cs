@@ -1,5 +1,6 @@
 using TorbeNex.AdsSystem.Core;
 using TorbeNex.AdsSystem.Editable;
+using static TorbeNex.AdsSystem.Core.BG_AdMob_AdUnitId;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -138,7 +139,7 @@ namespace TorbeNex.AdsSystem
 
         public static event CloseAdButtonShow OnCloseAdButtonShow;
         public delegate void CloseAdButtonShow(bool show);
-        internal void ADS_ShowAd(Location location, AdType adType)
+        internal void ADS_ShowAd(Location location, AdType adType = AdType.Banner)
         {
            
             if (adType != AdType.RewardedVideo && BG_AdMob_Helper.AdsAreRemoved)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TorbeNex.AdsSystem.Interfaces;
 using Economy;
 using Economy.Rewards;
-using Managers;
 using UnityEngine;
 
 namespace TorbeNex.AdsSystem.Editable

@@ -1,6 +1,5 @@
 using TorbeNex.AdsSystem.Core;
 using TorbeNex.AdsSystem.Interfaces;
-using DataModels.Configs;
 using Economy;
 using UnityEngine;
 

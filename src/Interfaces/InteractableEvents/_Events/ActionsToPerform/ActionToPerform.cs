@@ -1,5 +1,4 @@
 using System;
-using Interfaces._Events.ReactionEvents;
 using UnityEngine;
 
 namespace Interfaces.InteractableEvents._Events.ActionsToPerform {
