@@ -28,12 +28,8 @@ namespace DG.Tweening
     {
         Unset,
         Linear,
-        InSine,
-        OutSine,
         InOutSine,
-        InQuad,
-        OutQuad,
-        InOutQuad
+        OutQuad
     }
 
     public enum LoopType
@@ -72,14 +68,19 @@ namespace DG.Tweening
 
         internal float FullDuration => duration * Math.Max(loops, 1);
 
-        /// <summary>Puts the tween at time t from its start (over all loops).</summary>
-        internal void Goto(float t)
+        void EnsureStarted()
         {
             if (!started)
             {
                 started = true;
                 Startup();
             }
+        }
+
+        /// <summary>Puts the tween at time t from its start (over all loops).</summary>
+        internal void Goto(float t)
+        {
+            EnsureStarted();
             if (duration <= 0f)
             {
                 Render(Math.Max(loops, 1) - 1, 1f);
@@ -111,12 +112,8 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return p;
-                case Ease.InSine: return 1f - (float)Math.Cos(p * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(p * Math.PI / 2);
                 case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Math.PI * p) - 1f);
-                case Ease.InQuad: return p * p;
-                case Ease.InOutQuad: return p < 0.5f ? 2f * p * p : 1f - 2f * (1f - p) * (1f - p);
-                default: return 1f - (1f - p) * (1f - p);
+                default: return 1f - (1f - p) * (1f - p); // OutQuad, DOTween's default
             }
         }
 
@@ -152,11 +149,7 @@ namespace DG.Tweening
             }
             if (complete)
             {
-                if (!started)
-                {
-                    started = true;
-                    Startup();
-                }
+                EnsureStarted();
                 Render(loops > 0 ? loops - 1 : (duration > 0f ? (int)(elapsed / duration) : 0), 1f);
             }
             Deactivate();
@@ -366,9 +359,10 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>As in DOTween, no effect once the tween has started playing.</summary>
         public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
-            if (t != null && t.active)
+            if (t != null && t.active && !t.started)
             {
                 t.loops = loops < 0 ? -1 : Math.Max(loops, 1);
             }
@@ -377,7 +371,7 @@ namespace DG.Tweening
 
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
-            if (t != null && t.active)
+            if (t != null && t.active && !t.started)
             {
                 t.loopType = loopType;
             }

@@ -21,11 +21,11 @@ namespace UnityEngine
             m_GameObject = Host.s_ConstructingFor;
         }
 
-        internal override string GetNameInternal() => m_GameObject != null ? m_GameObject.name : m_Name;
+        internal override string GetNameInternal() => m_GameObject is null ? m_Name : m_GameObject.m_Name;
 
         internal override void SetNameInternal(string value)
         {
-            if (m_GameObject != null)
+            if (!(m_GameObject is null))
             {
                 m_GameObject.name = value;
             }

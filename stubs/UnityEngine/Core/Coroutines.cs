@@ -190,7 +190,6 @@ namespace UnityStandIn
             internal MethodInfo method;
             internal double fireTime;
             internal float repeatRate;
-            internal int addedFrame;
             internal bool cancelled;
         }
 
@@ -452,8 +451,7 @@ namespace UnityStandIn
                 methodName = methodName,
                 method = m,
                 fireTime = Time.s_Time + Math.Max(0f, time),
-                repeatRate = repeatRate,
-                addedFrame = Time.frameCount
+                repeatRate = repeatRate
             });
         }
 

@@ -59,7 +59,7 @@ namespace UnityEngine
         {
             get
             {
-                for (Transform t = m_Transform; t != null; t = t.m_Parent)
+                for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
                 {
                     if (!t.m_GameObject.m_ActiveSelf)
                     {
@@ -181,11 +181,12 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
 
+        /// <summary>Searches self, then the ancestors; only active GameObjects count.</summary>
         public Component GetComponentInParent(Type type)
         {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
+            for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
             {
-                Component c = t.m_GameObject.GetComponent(type);
+                Component c = t.m_GameObject.activeInHierarchy ? t.m_GameObject.GetComponent(type) : null;
                 if (c != null)
                 {
                     return c;
