@@ -200,8 +200,6 @@ public class BgSequence_Extended : MiniGameInputController
                         if (clickOnCorrectObject)
                         {
                             StartCoroutine(sequenceList[i].onCorrectClickEvent.InvokeDelayed());
-                            // clickCount is always at least 1 at this point, so without repeating,
-                            // any correct click completes the game.
                             WinCheck();
                         }
                         else
@@ -370,7 +368,7 @@ public class BgSequence_Extended : MiniGameInputController
     {
         if (!allowObjectsRepeating)
         {
-            if (clickCount != 0)
+            if (clickCount == sequenceList.Count)
             {
                 InputManager.instance.EnableInputs();
 
