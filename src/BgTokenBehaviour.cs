@@ -18,14 +18,14 @@ public class BgTokenBehaviour : MiniGameInputController
     {
         base.Pressed(position, hitObject);
         bool child = false;
-        // Only tokens listed in the game react; the hit collider may belong to another object
-        // handled by the same input controller.
+        // Every token has its own controller and gets every press: only the pressed token reacts,
+        // and only when it is listed in the game.
         for (int i = 0; i < game.tokes.Length; i++)
         {
             if (game.tokes[i].token == hitObject.transform.gameObject)
                 child = true;
         }
-        if (!child)
+        if (!child || hitObject.transform != transform)
             return;
 
         MoveToken();
