@@ -498,6 +498,8 @@ public class BgTubesPuzzle: MiniGameInputController
         // direction matches.
         while (!isConnected)
         {
+            // Only the slot the walk starts from counts as the origin pipe.
+            firstRun = i == ii && j == jj;
             // First subdivision is is there a tube that points at the other tube, ie a tube that points down and the neighbour up?
             if ((slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.down || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.down || slots[i * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.down) &&
                 (slots[(i + 1) * (int)gridWidthAndHeight.x + j].slotSideA == Sides.up || slots[(i + 1) * (int)gridWidthAndHeight.x + j].slotSideB == Sides.up || slots[(i + 1) * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.up) &&
@@ -587,7 +589,6 @@ public class BgTubesPuzzle: MiniGameInputController
                 // Else break out of the loop
                 isConnected = true;
             }
-            firstRun = false;
         }
         if (checkWin)
         {
