@@ -1,0 +1,253 @@
+// Group 6: level selection and level lifecycle (finish, restart, leave, skip).
+using System.Collections.Generic;
+using Economy;
+using Economy.Inventory;
+using Interfaces.Interactable;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityStandIn;
+using Xunit;
+
+public class LevelLifecycleTests : GameTest
+{
+    private LevelManager levelManager;
+    private LevelOrder order;
+    private AddressablesHolder holder;
+    private UserInventory inventory;
+    private readonly List<DialogIDs> shown = new List<DialogIDs>();
+
+    /// <summary>
+    /// The level order of a new player (hub Room_00_00, Room_01_01 active, Room_02_01 locked), each level with one prefab,
+    /// and what loading, finishing and skipping reach; the order's Start loads the active level.
+    /// </summary>
+    private void BuildLevels()
+    {
+        foreach (string level in new[] { "Room_00_00", "Room_01_01", "Room_02_01" })
+        {
+            Host.RegisterAddressable("Content" + level, new GameObject("Content" + level), level);
+        }
+        Host.BeginScene();
+        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
+        Make<BgDayController>("BgDayController");
+        Make<ReactionController>("ReactionController");
+        Make<FirebaseAnalyticsEvents>("FirebaseAnalyticsEvents");
+        Make<UIManager>("UIManager").enabled = false;
+        Make<HOLevelOrder>("HOLevelOrder");
+        // Asked by the zoom switch whether a minigame runs.
+        Make<MinigameController>("MinigameController").enabled = false;
+        Make<ClearLevelsStreak>("ClearLevelsStreak");
+        Make<BG_LevelStreakController>("BG_LevelStreakController");
+        inventory = ScriptableObject.CreateInstance<UserInventory>();
+        Make<EconomyManager>("EconomyManager").inventory = inventory;
+        // Only its instance is read (by the hint manager); its Start is the task route, not this one.
+        Make<Interfaces.SingleLevelController>("SingleLevelController").enabled = false;
+        Make<HintManager>("HintManager");
+        Camera cam = Make<Camera>("Main Camera");
+        cam.gameObject.tag = "MainCamera";
+        Make<InputManager>("InputManager").staticCamera = cam;
+        Make<CameraMoveController>("CameraMoveController").mainCam = cam;
+        AudioMixer audio = Host.CreateAudioMixer("Mixer", new[] { "Default" }, new[] { "Music", "LevelSounds", "UISounds" });
+        MixerController mixer = Make<MixerController>("MixerController");
+        mixer.standardSnapshot = mixer.musicOffSnapshot = mixer.soundOffSnapshot = mixer.allOffSnapshot = audio.FindSnapshot("Default");
+        Make<SoundManager>("SoundManager").defaultAudioMixer = audio;
+        LoadingPanel loading = Make<LoadingPanel>("LoadingPanel");
+        loading.loadingAnimator = loading.gameObject.AddComponent<Animator>();
+        loading.blackScreen = new GameObject("BlackScreen");
+        holder = Make<AddressablesHolder>("Interactables", Make<InteractionController>("Level").transform);
+        holder.type = AddressablesHolder.AddressableType.Interactables;
+        levelManager = Make<LevelManager>("LevelManager");
+        levelManager.holders = new List<AddressablesHolder> { holder };
+        order = Make<LevelOrder>("LevelOrder");
+        order.levelManager = levelManager;
+        order.gameObject.AddComponent<BgLevelChoseMainHub>();
+        order.defaultLevels.Add(Level("Room_00_00", SingleLevel.Worlds.Room00));
+        order.defaultLevels.Add(Level("Room_01_01", SingleLevel.Worlds.Room01));
+        order.defaultLevels.Add(Level("Room_02_01", SingleLevel.Worlds.Room02));
+        Host.EndScene();
+        UIManager.instance.showDialog.AddListener(shown.Add);
+        Host.Run(0.5f);
+    }
+
+    private static SingleLevel Level(string levelName, SingleLevel.Worlds world)
+    {
+        SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
+        level.name = level.levelName = levelName;
+        level.levelWorld = world;
+        return level;
+    }
+
+    private string Loaded => holder.transform.childCount == 1 ? holder.transform.GetChild(0).name : holder.transform.childCount + " objects";
+
+    private static string State(string world, string level) => PlayerPrefs.GetString("PLevelState" + world + level);
+
+    [Fact]
+    public void FinishingTheActiveLevelOpensLevelDoneCompletesItAndMakesTheNextOneActive()
+    {
+        BuildLevels();
+        Assert.Equal("ContentRoom_01_01(Clone)", Loaded);
+        order.ActiveLevelStarted();
+
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.25f);
+        Assert.Empty(shown);
+        Host.Run(0.1f);
+        Assert.Equal(new[] { DialogIDs.LevelDone }, shown);
+        Assert.Equal("Completed", State("Room01", "Room_01_01"));
+        Assert.Equal("Active", State("Room02", "Room_02_01"));
+
+        // The hub's Play then loads the new active level.
+        order.SpawnActiveLevel();
+        Host.Run(0.5f);
+        Assert.Equal("ContentRoom_02_01(Clone)", Loaded);
+    }
+
+    [Fact]
+    public void RestartingReloadsTheStartedLevelAndFinishingAReplayedLevelDoesNotMoveTheOrderOn()
+    {
+        BuildLevels();
+        order.ActiveLevelStarted();
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.5f);
+
+        // The picker replays the first level; the reset dialog restarts it.
+        order.SpawnLevelByIndex(1);
+        Host.Run(0.5f);
+        GameObject first = holder.transform.GetChild(0).gameObject;
+        Make<BgResetLevelDialog>("ResetLevelDialog").ResetLevel();
+        Host.Run(0.5f);
+        Assert.True(first == null);
+        Assert.Equal("ContentRoom_01_01(Clone)", Loaded);
+
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.5f);
+        Assert.Equal(2, order.GetActiveLevelIndex());
+    }
+
+    [Fact]
+    public void LeavingForTheHubLoadsItAndTheLevelStaysActive()
+    {
+        BuildLevels();
+        order.ActiveLevelStarted();
+
+        order.GetComponent<BgLevelChoseMainHub>().LoadMainHub();
+        Host.Run(0.5f);
+        Assert.Equal("ContentRoom_00_00(Clone)", Loaded);
+        Assert.Equal(global::State.MAIN_HUB, UIManager.instance.UIState);
+        Assert.Equal("Active", State("Room01", "Room_01_01"));
+    }
+
+    [Fact]
+    public void SkippingMarksTheLevelSkippedAndMovesOnButNotWithoutSkipsLeft()
+    {
+        BuildLevels();
+        order.ActiveLevelStarted();
+        inventory.skipsBalance = 0;
+
+        HintManager.instance.SkipButtonClicked();
+        Host.Run(0.5f);
+        Assert.Empty(shown);
+        Assert.Equal("Active", State("Room01", "Room_01_01"));
+
+        inventory.skipsBalance = 1;
+        HintManager.instance.SkipButtonClicked();
+        Host.Run(0.5f);
+        Assert.Equal(new[] { DialogIDs.LevelDone }, shown);
+        Assert.Equal("Skipped", State("Room01", "Room_01_01"));
+        Assert.Equal("Active", State("Room02", "Room_02_01"));
+    }
+
+    [Fact]
+    public void ThePickerSelectsAnUnlockedLevelIgnoresALockedOneAndPlaysTheSelection()
+    {
+        BuildLevels();
+        Host.BeginScene();
+        GameObject template = new GameObject("LevelButton", typeof(RectTransform));
+        template.AddComponent<UnityEngine.UI.Button>();
+        template.AddComponent<UnityEngine.UI.LayoutElement>();
+        ChooseLevelButton button = template.AddComponent<ChooseLevelButton>();
+        button.buttonStates = new List<GameObject>();
+        for (int i = 0; i < 4; i++)
+        {
+            button.buttonStates.Add(new GameObject("State" + i, typeof(RectTransform)));
+            button.buttonStates[i].transform.SetParent(template.transform, false);
+        }
+        button.selectedState = new GameObject("Selected", typeof(RectTransform));
+        button.selectedState.transform.SetParent(template.transform, false);
+        template.SetActive(false);
+        ChooseLevelDialog picker = Make<ChooseLevelDialog>("ChooseLevelDialog");
+        picker.levelButtonTamplate = template;
+        picker.buttonsHolder = new GameObject("Buttons", typeof(RectTransform)).transform;
+        picker.selectedLevel = new GameObject("SelectedLevel", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
+        Host.EndScene();
+        Host.Step();
+        Assert.Equal("Level 2", picker.selectedLevel.text);
+        GameObject Button(int i) => picker.buttonsHolder.GetChild(i).gameObject;
+        GameObject Highlight(int i) => Button(i).GetComponent<ChooseLevelButton>().selectedState;
+        Assert.True(Highlight(1).activeSelf);
+
+        Host.ClickButton(Button(2));
+        Assert.Equal("Level 2", picker.selectedLevel.text);
+        Host.ClickButton(Button(0));
+        Assert.Equal("Level 1", picker.selectedLevel.text);
+        Assert.True(Highlight(0).activeSelf);
+        Assert.False(Highlight(1).activeSelf);
+
+        picker.PlayButtonClicked();
+        Host.Run(0.5f);
+        Assert.Equal(1, PlayerPrefs.GetInt("PfirstPlay"));
+        Assert.Equal("ContentRoom_00_00(Clone)", Loaded);
+    }
+
+    [Fact]
+    public void ALoadedLevelStartsTheStreakWinsCountItUpAndABreakResetsIt()
+    {
+        BuildLevels();
+        Assert.True(BG_LevelStreakController.Instance.levelStarted);
+        List<int> highest = new List<int>();
+        ClearLevelsStreak.SetAchievementHighest record = (goal, value) => highest.Add(goal == GoalType.LEVELS_IN_A_ROW ? value : -1);
+        ClearLevelsStreak.OnSetAchievementHighest += record;
+
+        // The level-done dialog's dispatcher, once per finished level; a give-up ends the streak.
+        ClearLevelsStreakEventDispatch done = Make<ClearLevelsStreakEventDispatch>("LevelDoneDialog");
+        done.StreakContinue();
+        done.StreakContinue();
+        Assert.Equal(2, PlayerPrefs.GetInt("PWinStreak"));
+        done.StreakEnd();
+        ClearLevelsStreak.OnSetAchievementHighest -= record;
+        Assert.Equal(0, PlayerPrefs.GetInt("PWinStreak"));
+        Assert.Equal(new[] { 1, 2 }, highest);
+
+        BG_LevelStreakController.Instance.LevelEnded();
+        Assert.False(BG_LevelStreakController.Instance.levelStarted);
+    }
+
+    [Fact]
+    public void TheLevelDoneDialogNamesTheLevelGivesAStarCountsTheStreakAndOffersContinue()
+    {
+        BuildLevels();
+        order.ActiveLevelStarted();
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.5f);
+        Host.BeginScene();
+        BgMainHubDialog hub = Make<BgMainHubDialog>("MainHubDialog");
+        hub.enabled = false;
+        hub.taskNotificationButton = Make<UnityEngine.UI.Button>("TaskNotification");
+        hub.playButton = Make<UnityEngine.UI.Button>("Play");
+        Make<RandomMusicController>("RandomMusicController").enabled = false;
+        GameObject dialog = new GameObject("LevelDoneDialog", typeof(RectTransform));
+        dialog.SetActive(false);
+        LevelDoneDialog done = dialog.AddComponent<LevelDoneDialog>();
+        dialog.AddComponent<ClearLevelsStreakEventDispatch>();
+        done.levelDoneTextMeshPro = new GameObject("Title", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
+        done.continueButton = Make<UnityEngine.UI.Button>("Continue");
+        done.continueButton.gameObject.SetActive(false);
+        Host.EndScene();
+
+        // The dialog queue shows it.
+        dialog.SetActive(true);
+        Assert.Equal("Level 2 Done!", done.levelDoneTextMeshPro.text);
+        Assert.Equal(1, inventory.starsBalance);
+        Assert.Equal(1, PlayerPrefs.GetInt("PWinStreak"));
+        Assert.True(done.continueButton.gameObject.activeSelf);
+    }
+}
