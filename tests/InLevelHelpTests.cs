@@ -1,8 +1,15 @@
 // Group 7: in-level help (hints, skips, time, misclicks).
 using System.Collections.Generic;
+using Economy;
+using Economy.Inventory;
+using Economy.Items;
+using Interfaces;
+using Interfaces.Interactable;
+using Interfaces.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
@@ -113,5 +120,204 @@ public class InLevelHelpTests : GameTest
         Assert.Equal("00:33", text.text);
         Assert.Equal(Vector3.one, text.transform.localScale);
         Assert.Equal(Color.white, text.color);
+    }
+
+    [Fact]
+    public void AddingTimeOnTheTimeOutDialogGivesMoreSecondsAndReturnsToTheGameplayMenu()
+    {
+        StartLevelTimer(1, 0);
+        SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
+        level.name = "Room_05_01";
+        LevelManager.instance.singleLevel = level;
+        Make<EconomyManager>("EconomyManager").inventory = ScriptableObject.CreateInstance<UserInventory>();
+        GameObject dialog = new GameObject("TimeOutDialog", typeof(RectTransform));
+        dialog.SetActive(false);
+        BGTimeOutDialog timeOut = dialog.AddComponent<BGTimeOutDialog>();
+        timeOut.addMoreTimeButton = new GameObject("AddTime", typeof(RectTransform)).AddComponent<Button>();
+        timeOut.addMoreTimeButton.transform.SetParent(dialog.transform);
+        Host.Run(3.1f);
+        Assert.Equal(new[] { DialogIDs.TimeOutDialog }, shown);
+
+        // The dialog queue swaps the gameplay menu (the timer's screen) for the dialog, and back after the click.
+        timer.gameObject.SetActive(false);
+        dialog.SetActive(true);
+        Host.ClickButton(timeOut.addMoreTimeButton.gameObject);
+        dialog.SetActive(false);
+        timer.gameObject.SetActive(true);
+        Host.Run(1.6f);
+        Assert.Equal("00:29", text.text);
+        Assert.Equal(new[] { DialogIDs.GamePlayMenu, DialogIDs.TimeOutDialog }, closed);
+        Assert.Equal(new[] { DialogIDs.TimeOutDialog, DialogIDs.GamePlayMenu }, shown);
+    }
+
+    [Fact]
+    public void WrongToolClicksCountUpToTheLimitOnlyInTheGameplayMenuAndAnAllowedClickResetsTheCount()
+    {
+        Host.BeginScene();
+        SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
+        Make<LevelManager>("LevelManager").singleLevel = level;
+        Make<BgLevelChoseMainHub>("BgLevelChoseMainHub").mainHubLevel = ScriptableObject.CreateInstance<SingleLevel>();
+        GameObject loading = new GameObject("Loading");
+        loading.SetActive(false);
+        Make<LoadingPanel>("LoadingPanel").loadingObject = loading;
+        Make<UIManager>("UIManager").enabled = false;
+        Make<HOLevelOrder>("HOLevelOrder");
+        Make<InteractableObjectEvents>("InteractableObjectEvents");
+        BgMisclickController misclicks = Make<BgMisclickController>("BgMisclickController");
+        misclicks.misclickLimit = 3;
+        int limitReached = 0;
+        misclicks.onLimitReachEvent.AddListener(() => limitReached++);
+        BgInteractableObject vase = Make<BgInteractableObject>("Vase");
+        vase.allowAction = false;
+        ClickEventObject click = vase.gameObject.AddComponent<ClickEventObject>();
+        Host.EndScene();
+        Host.Step();
+
+        // Outside the gameplay menu nothing counts.
+        click.InteractableClicked();
+        Assert.Equal(0, misclicks.misclickCount);
+        UIManager.instance.currentlyOpenDialogs.Add(DialogIDs.GamePlayMenu);
+        click.InteractableClicked();
+        click.InteractableClicked();
+        Assert.Equal(2, misclicks.misclickCount);
+        vase.allowAction = true;
+        click.InteractableClicked();
+        Assert.Equal(0, misclicks.misclickCount);
+
+        vase.allowAction = false;
+        for (int i = 0; i < 3; i++)
+        {
+            click.InteractableClicked();
+        }
+        Assert.Equal(1, limitReached);
+        Assert.True(misclicks.differentToolDialogOpen);
+        Assert.Equal(0, misclicks.misclickCount);
+    }
+
+    [Fact]
+    public void TheHintButtonIsReadyOnlyAfterItsCooldownThenGivesTheNextHintAndCoolsDownAgain()
+    {
+        TaskCollection tasks = ScriptableObject.CreateInstance<TaskCollection>();
+        tasks.isActive = true;
+        TaskCondition open = new TaskCondition { reactionID = "Open drawer", interactableNames = new List<string> { "Drawer" }, showPointerHint = false };
+        tasks.tasks = new List<SingleTask> { new SingleTask { conditions = new List<TaskCondition> { open } } };
+        SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
+        level.name = "Room_05_01";
+        level.taskCollection = new[] { tasks };
+        List<string> reactions = new List<string>();
+
+        Host.BeginScene();
+        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
+        LevelManager levels = Make<LevelManager>("LevelManager");
+        levels.singleLevel = level;
+        // Its Start would load the level's content, which is not this route.
+        levels.enabled = false;
+        SingleLevelController controller = Make<SingleLevelController>("SingleLevelController");
+        controller.level = level;
+        controller.enabled = false;
+        GameObject loading = new GameObject("Loading");
+        loading.SetActive(false);
+        Make<LoadingPanel>("LoadingPanel").loadingObject = loading;
+        Make<UIManager>("UIManager").enabled = false;
+        Make<HOLevelOrder>("HOLevelOrder");
+        Make<ReactionController>("ReactionController");
+        Make<EconomyManager>("EconomyManager");
+        AudioMixer mixer = Host.CreateAudioMixer("Mixer", new[] { "Standard" }, new[] { "UISounds", "Music" });
+        Make<SoundManager>("SoundManager").defaultAudioMixer = mixer;
+        Make<MixerController>("MixerController").standardSnapshot = mixer.FindSnapshot("Standard");
+        Make<ZoomZoneController>("ZoomZoneController").enabled = false;
+        Camera cam = Make<Camera>("Main Camera");
+        Make<CameraMoveController>("CameraMoveController").mainCam = cam;
+        HintHandController hand = Make<HintHandController>("HintHand");
+        hand.spriteMask = Make<SpriteMask>("Mask").gameObject;
+        hand.hand = Make<SpriteRenderer>("Hand");
+        hand.tap = Make<SpriteRenderer>("Tap");
+        HintManager hints = Make<HintManager>("HintManager");
+        Make<BG_PCHelpEventListener>("HelpEventListener");
+        GameplayScreen screen = Make<GameplayScreen>("GameplayScreen");
+        screen.enabled = false;
+        screen.helpButton = new GameObject("HintButton", typeof(RectTransform));
+        screen.helpButton.AddComponent<Image>();
+        screen.helpButton.AddComponent<Button>().onClick.AddListener(hints.HintButtonClicked);
+        BG_PCHelpSystem cooldown = screen.helpButton.AddComponent<BG_PCHelpSystem>();
+        cooldown.helpType = HelpType.HINT;
+        cooldown.fillImage = new GameObject("Fill", typeof(RectTransform));
+        cooldown.fillImage.AddComponent<Image>();
+        cooldown.fullParticle = Make<Coffee.UIExtensions.UIParticle>("Particle");
+        Host.EndScene();
+        ReactionController.instance.hint.AddListener((id, type) => reactions.Add(id + " " + type));
+        Host.Step();
+
+        // The level load's end starts the help timers (LevelManager.OnStartHelpTimer): an easy profile's hint refills in 15 s.
+        BG_PCHelpEventListener.Instance.StartTimer();
+        Host.Run(14.5f);
+        Assert.False(cooldown.helpReady);
+        Assert.Equal(0.97f, cooldown.fillImage.GetComponent<Image>().fillAmount, 2);
+        hints.HintButtonClicked();
+        Assert.Empty(reactions);
+
+        Host.Run(1f);
+        Assert.True(cooldown.helpReady);
+        Host.ClickButton(screen.helpButton);
+        Assert.Equal(new[] { "Open drawer BeforeHint" }, reactions);
+        Assert.False(cooldown.helpReady);
+        Assert.Equal(0f, cooldown.fillImage.GetComponent<Image>().fillAmount);
+    }
+
+    [Fact]
+    public void TheHelpDialogShowsTheVariantsForTheBalancesTheTutorialStepAndAMinigameThatIsNext()
+    {
+        TaskCollection tasks = ScriptableObject.CreateInstance<TaskCollection>();
+        tasks.isActive = true;
+        TaskCondition solve = new TaskCondition { conditionEvent = ConditionEvent.CompleteMiniGame, interactableNames = new List<string> { "Safe" } };
+        tasks.tasks = new List<SingleTask> { new SingleTask { conditions = new List<TaskCondition> { solve } } };
+        UserInventory inventory = ScriptableObject.CreateInstance<UserInventory>();
+        inventory.hintsBalance = 0;
+
+        Host.BeginScene();
+        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
+        Make<EconomyManager>("EconomyManager").inventory = inventory;
+        Make<MinigameController>("MinigameController");
+        HintManager hints = Make<HintManager>("HintManager");
+        // Its Start reads the loaded level; the level is set as HintManager.Setup sets it.
+        hints.enabled = false;
+        hints.currentLevel = ScriptableObject.CreateInstance<SingleLevel>();
+        hints.currentLevel.taskCollection = new[] { tasks };
+        Make<BgTutorialDialog>("TutorialDialog").tutorialHelpStep = 1;
+        MinigameObject safe = Make<MinigameObject>("Safe");
+        safe.isInScene = true;
+        GameObject go = new GameObject("HelpDialog", typeof(RectTransform));
+        go.SetActive(false);
+        HelpDialog help = go.AddComponent<HelpDialog>();
+        help.inventory = inventory;
+        for (int i = 0; i < 5; i++)
+        {
+            help.helpButtons.Add(new GameObject("Variant" + i, typeof(RectTransform)));
+        }
+        help.hintButtonTutorial = new GameObject("TutorialHint", typeof(RectTransform)).AddComponent<Button>();
+        help.skipButtonTutorial = new GameObject("TutorialSkip", typeof(RectTransform)).AddComponent<Button>();
+        help.closePanel = new GameObject("Close", typeof(RectTransform)).AddComponent<Button>();
+        Host.EndScene();
+        Host.Step();
+        bool[] Shown() => help.helpButtons.ConvertAll(b => b.activeSelf).ToArray();
+
+        // Tutorial step 1 allows only the hint; no hints left shows the "missing" hint, one skip the active skip.
+        go.SetActive(true);
+        Assert.True(help.hintButtonTutorial.interactable);
+        Assert.False(help.skipButtonTutorial.interactable);
+        Assert.False(help.closePanel.gameObject.activeSelf);
+        Assert.Equal(new[] { false, false, true, true, false }, Shown());
+
+        PurchasableItem pack = ScriptableObject.CreateInstance<PurchasableItem>();
+        pack.itemType = PurchasableItem.ItemType.Hints;
+        pack.amount = 2;
+        EconomyManager.instance.ItemPurchased(pack);
+        Assert.Equal(new[] { true, false, false, true, false }, Shown());
+
+        // The zoom zone's reaction makes the next task's minigame current: the hint shows disabled.
+        safe.SetCurrentMG(safe);
+        go.SetActive(false);
+        go.SetActive(true);
+        Assert.Equal(new[] { false, true, false, true, false }, Shown());
     }
 }
