@@ -18,7 +18,7 @@ public class BgProfilesWindow : MonoBehaviour
 
         for (int i = 0; i < profiles.Count; i++)
         {
-            element.profileName.SetText(profiles[i]);
+            element.profileName.SetText(profiles[0]);
 
             if (i > 0)
             {
