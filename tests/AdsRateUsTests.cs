@@ -27,6 +27,7 @@ public class AdsRateUsTests : GameTest
         Make<Economy.EconomyManager>("EconomyManager").inventory = ScriptableObject.CreateInstance<UserInventory>();
         // Its Start pings a host; the test says whether that got through.
         BgPingChecker ping = Make<BgPingChecker>("PingChecker");
+        ping.pingAddress = "127.0.0.1";
         ping.isConnected = true;
         ping.enabled = false;
     }
