@@ -1,21 +1,16 @@
 // Group 23: code locks, dials and number puzzles.
 using System.Collections.Generic;
-using Economy.Inventory;
 using Interfaces.Interactable;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-public class CodeLockTests : GameTest
+public class CodeLockTests : MinigameTest
 {
     private Keypad keypad;
     private readonly List<KeypadSlot> slots = new List<KeypadSlot>();
-    private readonly List<InteractableObject> completed = new List<InteractableObject>();
     private readonly List<string> reactions = new List<string>();
-    private int clicks, finished, wrong;
 
     /// <summary>A keypad whose slots each roll through three digits, in a scene holding what a click needs.</summary>
     private void BuildKeypad(string code, int slotCount)
@@ -85,28 +80,6 @@ public class CodeLockTests : GameTest
         Assert.Equal(1, slots[0].currentIndex);
         Assert.Equal(new[] { keypad }, completed);
     }
-
-    /// <summary>The camera and the input singletons a minigame's press and InputManager.EnableInputs reach.</summary>
-    private static void BuildInput()
-    {
-        Camera cam = Make<Camera>("Main Camera");
-        cam.gameObject.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        Make<InputManager>("InputManager");
-        Make<HOLevelOrder>("HOLevelOrder");
-        new GameObject("Assets");
-        Make<ZoomZoneController>("ZoomZoneController").enabled = false;
-        Make<UIManager>("UIManager").enabled = false;
-    }
-
-    private static BgEventSystem On(UnityAction action)
-    {
-        UnityEvent e = new UnityEvent();
-        e.AddListener(action);
-        return new BgEventSystem { events = new[] { new BgEvent { eventToInvoke = e } } };
-    }
-
-    private static BgEventSystem None() => new BgEventSystem { events = new BgEvent[0] };
 
     /// <summary>A button with a collider at (x, y).</summary>
     private static Transform Button(string name, float x, float y = 0)
@@ -407,19 +380,10 @@ public class CodeLockTests : GameTest
         Assert.False(move.canPlay);
     }
 
-    /// <summary>Press over the first point, hold over the next ones a frame each, release over the last.</summary>
-    private static void Drag(params Vector3[] points)
+    /// <summary>The shared Drag, then half a second for the move to play out.</summary>
+    private static new void Drag(params Vector3[] points)
     {
-        Host.SetPointer(Host.ScreenPointOf(points[0]));
-        Host.PointerDown();
-        Host.Step();
-        for (int i = 1; i < points.Length; i++)
-        {
-            Host.SetPointer(Host.ScreenPointOf(points[i]));
-            Host.Step();
-        }
-        Host.PointerUp();
-        Host.Step();
+        MinigameTest.Drag(points);
         Host.Run(0.5f);
     }
 
@@ -503,16 +467,7 @@ public class CodeLockTests : GameTest
     [Fact]
     public void SwappingTokensUntilEveryRowAndColumnAddsUpFinishesTheOpenMinigame()
     {
-        Host.BeginScene();
-        BuildInput();
-        Make<InteractableObjectEvents>("InteractableObjectEvents");
-        Make<MinigameController>("MinigameController");
-        // Only its minigame buttons are touched by MiniGameClose; its OnEnable (balances, settings) is not this route.
-        GameplayScreen screen = Make<GameplayScreen>("GameplayScreen");
-        screen.enabled = false;
-        screen.helpButton = new GameObject("Help", typeof(RectTransform), typeof(Image), typeof(Button));
-        screen.skipMiniGameMissingButton = new GameObject("SkipMissing");
-        screen.inventoryObject = ScriptableObject.CreateInstance<UserInventory>();
+        BeginMinigameScene();
         BgMathSwap math = Make<BgMathSwap>("MathSwap");
         math.canPlay = true;
         math.sum = 5;

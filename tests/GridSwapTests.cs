@@ -1,90 +1,9 @@
 // Group 26: grid logic and swap puzzles.
 using System.Collections.Generic;
-using Economy.Inventory;
 using Interfaces.Interactable;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
-
-/// <summary>The scene and input helpers shared by the minigame group files (groups 26, 28, 29 and 30).</summary>
-public abstract class MinigameTest : GameTest
-{
-    protected int clicks, finished, wrong;
-    protected readonly List<InteractableObject> completed = new List<InteractableObject>();
-
-    /// <summary>
-    /// The camera, the input singletons a press reaches, and the minigame controller with the gameplay screen that
-    /// SetEndFinish closes; completeMinigame is recorded.
-    /// </summary>
-    protected static void BuildMinigameScene()
-    {
-        Camera cam = Make<Camera>("Main Camera");
-        cam.gameObject.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        Make<InputManager>("InputManager");
-        Make<HOLevelOrder>("HOLevelOrder");
-        new GameObject("Assets");
-        Make<ZoomZoneController>("ZoomZoneController").enabled = false;
-        Make<UIManager>("UIManager").enabled = false;
-        Make<MinigameController>("MinigameController");
-        Make<InteractableObjectEvents>("InteractableObjectEvents");
-        // Only its minigame buttons are touched by MiniGameOpen/Close; its OnEnable (balances, settings) is not this route.
-        GameplayScreen screen = Make<GameplayScreen>("GameplayScreen");
-        screen.enabled = false;
-        screen.helpButton = new GameObject("Help", typeof(RectTransform), typeof(Image), typeof(Button));
-        screen.skipMiniGameMissingButton = new GameObject("SkipMissing");
-        screen.inventoryObject = ScriptableObject.CreateInstance<UserInventory>();
-    }
-
-    protected void EndScene()
-    {
-        Host.EndScene();
-        InteractableObjectEvents.instance.completeMinigame.AddListener(completed.Add);
-        Host.Step();
-    }
-
-    protected static BgEventSystem On(UnityAction action)
-    {
-        UnityEvent e = new UnityEvent();
-        e.AddListener(action);
-        return new BgEventSystem { events = new[] { new BgEvent { eventToInvoke = e } } };
-    }
-
-    protected static Transform Child(Transform parent, string name, Vector3 position, bool collider = false)
-    {
-        Transform t = new GameObject(name).transform;
-        t.SetParent(parent, false);
-        t.localPosition = position;
-        if (collider)
-        {
-            t.gameObject.AddComponent<BoxCollider2D>();
-        }
-        return t;
-    }
-
-    /// <summary>A child with a sprite and its fader, as the glows, lines and meters are.</summary>
-    protected static BgSpriteFader Fader(Transform parent, string name, Vector3 position)
-    {
-        return Child(parent, name, position).gameObject.AddComponent<SpriteRenderer>().gameObject.AddComponent<BgSpriteFader>();
-    }
-
-    /// <summary>Press over the first point, hold over the next ones a frame each, release over the last.</summary>
-    protected static void Drag(params Vector3[] points)
-    {
-        Host.SetPointer(Host.ScreenPointOf(points[0]));
-        Host.PointerDown();
-        Host.Step();
-        for (int i = 1; i < points.Length; i++)
-        {
-            Host.SetPointer(Host.ScreenPointOf(points[i]));
-            Host.Step();
-        }
-        Host.PointerUp();
-        Host.Step();
-    }
-}
 
 public class GridSwapTests : MinigameTest
 {

@@ -4,31 +4,21 @@ using Economy.Inventory;
 using Interfaces.Interactable;
 using Interfaces.Tasks;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-public class MinigameFrameworkTests : GameTest
+public class MinigameFrameworkTests : MinigameTest
 {
     private GameplayScreen screen;
-    private readonly List<InteractableObject> completed = new List<InteractableObject>();
     private readonly List<InteractableObject> skipped = new List<InteractableObject>();
-    private readonly Dictionary<string, int> clicks = new Dictionary<string, int>();
+    private new readonly Dictionary<string, int> clicks = new Dictionary<string, int>();
 
     /// <summary>The camera, the input and minigame singletons, and the gameplay screen a minigame switches the help buttons of.</summary>
     private void BuildScene()
     {
         Host.BeginScene();
-        Camera cam = Make<Camera>("Main Camera");
-        cam.gameObject.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        Make<InputManager>("InputManager");
-        Make<HOLevelOrder>("HOLevelOrder");
-        new GameObject("Assets");
-        // EnableInputs asks these two; their Starts (zoom tree, profile and intro) are not part of a minigame.
-        Make<ZoomZoneController>("ZoomZoneController").enabled = false;
-        Make<UIManager>("UIManager").enabled = false;
+        BuildInput();
         Make<MinigameController>("MinigameController");
         Make<InteractableObjectEvents>("InteractableObjectEvents");
         // Its OnEnable wires the whole gameplay HUD; only the help and skip buttons are this route.
@@ -42,22 +32,14 @@ public class MinigameFrameworkTests : GameTest
         screen.inventoryObject.skipsBalance = 0;
     }
 
-    private void EndScene()
+    /// <summary>As the shared EndScene, recording skipMinigame too.</summary>
+    private new void EndScene()
     {
         Host.EndScene();
         InteractableObjectEvents.instance.completeMinigame.AddListener(completed.Add);
         InteractableObjectEvents.instance.skipMinigame.AddListener(skipped.Add);
         Host.Step();
     }
-
-    private static BgEventSystem On(UnityAction action)
-    {
-        UnityEvent e = new UnityEvent();
-        e.AddListener(action);
-        return new BgEventSystem { events = new[] { new BgEvent { eventToInvoke = e } } };
-    }
-
-    private static BgEventSystem None => new BgEventSystem { events = new BgEvent[0] };
 
     private static MinigameObject Minigame(GameObject go, bool active)
     {
@@ -84,7 +66,7 @@ public class MinigameFrameworkTests : GameTest
             Transform h = new GameObject(name + i).transform;
             h.position = new Vector3(x + 2 * i, 0, 0);
             h.gameObject.AddComponent<BoxCollider2D>();
-            mg.hook[i] = new BgHookMg.Hook { obj = h, lockedBy = new Transform[0], onCorrect = None, onWrong = None };
+            mg.hook[i] = new BgHookMg.Hook { obj = h, lockedBy = new Transform[0], onCorrect = None(), onWrong = None() };
         }
         clicks[name] = 0;
         mg.onClick = On(() => clicks[name]++);

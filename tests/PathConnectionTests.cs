@@ -247,8 +247,6 @@ public class PathConnectionTests : MinigameTest
         Assert.Equal(new InteractableObject[] { magnet.GetComponent<MinigameObject>() }, completed);
     }
 
-    private static BgEventSystem None() => new BgEventSystem { events = new BgEvent[0] };
-
     private int correct, connected;
 
     /// <summary>Cards A1, A2, B1, B2 one unit apart.</summary>

@@ -2,71 +2,14 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Economy.Inventory;
 using Interfaces.Interactable;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-public class RingPuzzleTests : GameTest
+public class RingPuzzleTests : MinigameTest
 {
-    private int finished, wrong, correct;
-    private readonly List<InteractableObject> completed = new List<InteractableObject>();
-
-    /// <summary>
-    /// The camera, the input singletons a press reaches, and the minigame controller with the gameplay screen that
-    /// SetEndFinish closes; completeMinigame is recorded.
-    /// </summary>
-    private static void BuildMinigameScene()
-    {
-        Host.BeginScene();
-        Camera cam = Make<Camera>("Main Camera");
-        cam.gameObject.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        Make<InputManager>("InputManager");
-        Make<HOLevelOrder>("HOLevelOrder");
-        new GameObject("Assets");
-        // EnableInputs asks these two; their Starts (zoom tree, profile and intro) are not part of a minigame.
-        Make<ZoomZoneController>("ZoomZoneController").enabled = false;
-        Make<UIManager>("UIManager").enabled = false;
-        Make<MinigameController>("MinigameController");
-        Make<InteractableObjectEvents>("InteractableObjectEvents");
-        // Only its minigame buttons are touched by MiniGameClose; its OnEnable (balances, settings) is not this route.
-        GameplayScreen screen = Make<GameplayScreen>("GameplayScreen");
-        screen.enabled = false;
-        screen.helpButton = new GameObject("Help", typeof(RectTransform), typeof(Image), typeof(Button));
-        screen.skipMiniGameMissingButton = new GameObject("SkipMissing");
-        screen.inventoryObject = ScriptableObject.CreateInstance<UserInventory>();
-    }
-
-    /// <summary>The puzzle as a minigame object (SetEndFinish completes it), then the scene's Awake/Start.</summary>
-    private T EndScene<T>(T puzzle) where T : Component
-    {
-        puzzle.gameObject.AddComponent<MinigameObject>();
-        Host.EndScene();
-        InteractableObjectEvents.instance.completeMinigame.AddListener(completed.Add);
-        Host.Step();
-        return puzzle;
-    }
-
-    private static BgEventSystem On(UnityAction action)
-    {
-        UnityEvent e = new UnityEvent();
-        e.AddListener(action);
-        return new BgEventSystem { events = new[] { new BgEvent { eventToInvoke = e } } };
-    }
-
-    /// <summary>An object at (x, y) with a unit box collider, under an optional parent.</summary>
-    private static GameObject Button(string name, float x, float y = 0, Transform parent = null)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.transform.position = new Vector3(x, y, 0);
-        go.AddComponent<BoxCollider2D>();
-        return go;
-    }
+    private int correct;
 
     private static Vector3 OnRing(int i, int count, float radius) =>
         Quaternion.Euler(0, 0, 360f * i / count) * new Vector3(0, radius, 0);
@@ -91,7 +34,7 @@ public class RingPuzzleTests : GameTest
     [Fact]
     public void GemSwapTurnsTheRingAroundTheTappedCentreAndAllGemsHomeSolves()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgGemSwap mg = Make<BgGemSwap>("GemSwap");
         GameObject[] slots = new GameObject[7];
         for (int i = 0; i < 7; i++)
@@ -125,7 +68,7 @@ public class RingPuzzleTests : GameTest
     [Fact]
     public void CircleSwitchPlaceCarriesLettersThroughTheHolderAndTheRingSpellingTheWordSolves()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgCircleSwitchPlace mg = Make<BgCircleSwitchPlace>("CircleSwitch");
         mg.moveTime = 0.1f;
         mg.finalWord = "CAT";
@@ -183,7 +126,7 @@ public class RingPuzzleTests : GameTest
     [Fact]
     public void TilesSwapTurnsTheRingsFromTheCentreSwapsTilesBetweenThemAndOneColourARingSolves()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgTilesSwapMinigame mg = Make<BgTilesSwapMinigame>("TilesSwap");
         mg.canPlay = true;
         mg.swapDuration = mg.rotationDuration = 0.1f;
@@ -212,25 +155,10 @@ public class RingPuzzleTests : GameTest
         Completed(mg);
     }
 
-    /// <summary>Press over the first point, hold over the next ones a frame each, release over the last.</summary>
-    private static void Drag(params Vector3[] points)
-    {
-        Host.SetPointer(Host.ScreenPointOf(points[0]));
-        Host.PointerDown();
-        Host.Step();
-        for (int i = 1; i < points.Length; i++)
-        {
-            Host.SetPointer(Host.ScreenPointOf(points[i]));
-            Host.Step();
-        }
-        Host.PointerUp();
-        Host.Step();
-    }
-
     [Fact]
     public void SlotRotationAcceptsAPieceOnTheDropSpotOnlyAtItsSlotsCorrectAngleAndAllPlacedSolves()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgSlotRotationPuzzle mg = Make<BgSlotRotationPuzzle>("SlotRotation");
         mg.canPlay = true;
         mg.rotationDegree = 90;
@@ -273,7 +201,7 @@ public class RingPuzzleTests : GameTest
     [Fact]
     public void BoxRotationTakesOnlyTheFacingSidesItemAndTurningTheBoxBringsTheNextSide()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgBoxRotation mg = Make<BgBoxRotation>("Box");
         mg.canPlay = true;
         mg.slots = new BgBoxRotation.Slots[2];

@@ -1,60 +1,14 @@
 // Group 24: rotation puzzles.
 using System.Collections.Generic;
-using Economy.Inventory;
 using Interfaces.Interactable;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-public class RotationPuzzleTests : GameTest
+public class RotationPuzzleTests : MinigameTest
 {
-    private int finished, wrong, correct;
-    private readonly List<InteractableObject> completed = new List<InteractableObject>();
-
-    /// <summary>
-    /// The camera, the input singletons a press reaches, and the minigame controller with the gameplay screen that
-    /// SetEndFinish closes; completeMinigame is recorded.
-    /// </summary>
-    private static void BuildMinigameScene()
-    {
-        Host.BeginScene();
-        Camera cam = Make<Camera>("Main Camera");
-        cam.gameObject.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        Make<InputManager>("InputManager");
-        Make<HOLevelOrder>("HOLevelOrder");
-        new GameObject("Assets");
-        // EnableInputs asks these two; their Starts (zoom tree, profile and intro) are not part of a minigame.
-        Make<ZoomZoneController>("ZoomZoneController").enabled = false;
-        Make<UIManager>("UIManager").enabled = false;
-        Make<MinigameController>("MinigameController");
-        Make<InteractableObjectEvents>("InteractableObjectEvents");
-        // Only its minigame buttons are touched by MiniGameClose; its OnEnable (balances, settings) is not this route.
-        GameplayScreen screen = Make<GameplayScreen>("GameplayScreen");
-        screen.enabled = false;
-        screen.helpButton = new GameObject("Help", typeof(RectTransform), typeof(Image), typeof(Button));
-        screen.skipMiniGameMissingButton = new GameObject("SkipMissing");
-        screen.inventoryObject = ScriptableObject.CreateInstance<UserInventory>();
-    }
-
-    /// <summary>The puzzle as a minigame object (SetEndFinish completes it), then the scene's Awake/Start.</summary>
-    private T EndScene<T>(T puzzle) where T : Component
-    {
-        puzzle.gameObject.AddComponent<MinigameObject>();
-        Host.EndScene();
-        InteractableObjectEvents.instance.completeMinigame.AddListener(completed.Add);
-        Host.Step();
-        return puzzle;
-    }
-
-    private static BgEventSystem On(UnityAction action)
-    {
-        UnityEvent e = new UnityEvent();
-        e.AddListener(action);
-        return new BgEventSystem { events = new[] { new BgEvent { eventToInvoke = e } } };
-    }
+    private int correct;
 
     /// <summary>A new object with a 2x2 collider at (x, y).</summary>
     private static GameObject Disc(string name, float x, float y = 0)
@@ -88,7 +42,7 @@ public class RotationPuzzleTests : GameTest
     [Fact]
     public void DragRotationTurnsAStepPerDragAndTheWholeSequenceSolvesAWrongStepStartsOver()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgDragRotation mg = Make<BgDragRotation>("DragRotation");
         mg.circle = Disc("Circle", 0);
         mg.tapRotation = 90;
@@ -122,7 +76,7 @@ public class RotationPuzzleTests : GameTest
     [Fact]
     public void DragRotationSequenceCountsTheStagesOnlyInOrder()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgDragRotationSequence mg = Make<BgDragRotationSequence>("Sequence");
         Transform disc = Disc("Disc", 0).transform;
         mg.rotationObjects = new[] { disc };
@@ -149,7 +103,7 @@ public class RotationPuzzleTests : GameTest
     [Fact]
     public void DragRotationWNTurnsTheNeighbourWithTheDraggedObjectAndChecksAllOnRelease()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgDragRotationWN mg = Make<BgDragRotationWN>("WithNeighbours");
         GameObject a = Disc("A", 0), b = Disc("B", 3);
         mg.obj = new[]
@@ -178,7 +132,7 @@ public class RotationPuzzleTests : GameTest
     [Fact]
     public void DragRotationWithLockFollowsOnlyTheAllowedSideAndLocksAtTheAngle()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgDragRotationWithLock mg = Disc("Lock", 0).AddComponent<BgDragRotationWithLock>();
         mg.side = BgDragRotationWithLock.Side.CCW;
         mg.correctAngle = 90;
@@ -199,7 +153,7 @@ public class RotationPuzzleTests : GameTest
     [Fact]
     public void CircleTapRotationWNTurnsTheTappedCircleAndItsNeighbourAndAllExactlyRightSolves()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgCircleTapRotationWN mg = Make<BgCircleTapRotationWN>("Circles");
         mg.isUsingSelfController = true;
         GameObject a = Disc("A", 0), b = Disc("B", 3);
@@ -231,7 +185,7 @@ public class RotationPuzzleTests : GameTest
     [Fact]
     public void SimpleRotateTurnsItsObjectByTheAngleOnEachTapAndFiresItsEvents()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgSimpleRotate mg = Disc("Knob", 0).AddComponent<BgSimpleRotate>();
         mg.objectToRotate = new GameObject("Dial");
         mg.angle = 90;
@@ -257,7 +211,7 @@ public class RotationPuzzleTests : GameTest
     [Fact]
     public void PuzzleLockMergesOnlyWhenTheSymbolAndItsPieceAreTurnedRightElseThePiecesSlideBack()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgPuzzleLock mg = Make<BgPuzzleLock>("PuzzleLock");
         mg.canPlay = true;
         mg.timeToRotateCircle = mg.timeToRotateSelf = mg.timeToMerge = 0.1f;
@@ -325,7 +279,7 @@ public class RotationPuzzleTests : GameTest
     [Fact]
     public void RotateMinigameTurnsAClickedPartOneSegmentOneAtATimeAndAllAtTheirAnglesFinishes()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgRotateMinigame mg = Make<BgRotateMinigame>("RotateMinigame");
         mg.rotationSegments = 4;
         List<Interfaces.Interactable.ClickEventObject> parts = BuildReactionParts(mg, 2);
@@ -351,7 +305,7 @@ public class RotationPuzzleTests : GameTest
     [Fact]
     public void PuzzleRotateTurnsAClickedPartOneSegmentAndAllPartsUprightFinishes()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgPuzzleRotate mg = Make<BgPuzzleRotate>("PuzzleRotate");
         mg.rotationSegments = 4;
         mg.rotationDuration = 0.1f;

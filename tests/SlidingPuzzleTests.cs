@@ -6,31 +6,9 @@ using UnityEngine.Events;
 using UnityStandIn;
 using Xunit;
 
-public class SlidingPuzzleTests : GameTest
+public class SlidingPuzzleTests : MinigameTest
 {
-    private int clicks, finished;
     private BgSokoban sokoban;
-
-    /// <summary>The camera and the input singletons a minigame's press and InputManager.EnableInputs reach.</summary>
-    private static void BuildInput()
-    {
-        Camera cam = Make<Camera>("Main Camera");
-        cam.gameObject.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        Make<InputManager>("InputManager");
-        Make<HOLevelOrder>("HOLevelOrder");
-        new GameObject("Assets");
-        // EnableInputs asks these two; their Starts (zoom tree, profile and intro) are not part of a minigame.
-        Make<ZoomZoneController>("ZoomZoneController").enabled = false;
-        Make<UIManager>("UIManager").enabled = false;
-    }
-
-    private static BgEventSystem On(UnityAction action)
-    {
-        UnityEvent e = new UnityEvent();
-        e.AddListener(action);
-        return new BgEventSystem { events = new[] { new BgEvent { eventToInvoke = e } } };
-    }
 
     /// <summary>A sokoban grid, one string a row: D dolly, B crate, W wall, F finish, . free (cells one unit apart).</summary>
     private void BuildSokoban(params string[] rows)
@@ -193,8 +171,6 @@ public class SlidingPuzzleTests : GameTest
         Assert.Same(swap.tokens[2].slot.transform, second.parent);
     }
 
-    private static BgEventSystem None() => new BgEventSystem { events = new BgEvent[0] };
-
     /// <summary>A collider cell at (x, y), under an optional parent, holding child objects of the given names.</summary>
     private static Transform Cell(string name, float x, float y, Transform parent, params string[] children)
     {
@@ -207,31 +183,6 @@ public class SlidingPuzzleTests : GameTest
             new GameObject(child).AddComponent<SpriteRenderer>().transform.SetParent(t, false);
         }
         return t;
-    }
-
-    /// <summary>Clicks each object in turn, letting each move play out.</summary>
-    private static void Tap(params Transform[] objects)
-    {
-        foreach (Transform t in objects)
-        {
-            Host.ClickObject(t.gameObject);
-            Host.Run(0.5f);
-        }
-    }
-
-    /// <summary>Press over the first point, hold over the next ones a frame each, release over the last.</summary>
-    private static void Drag(params Vector3[] points)
-    {
-        Host.SetPointer(Host.ScreenPointOf(points[0]));
-        Host.PointerDown();
-        Host.Step();
-        for (int i = 1; i < points.Length; i++)
-        {
-            Host.SetPointer(Host.ScreenPointOf(points[i]));
-            Host.Step();
-        }
-        Host.PointerUp();
-        Host.Step();
     }
 
     [Fact]

@@ -8,25 +8,16 @@ using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-public class TapSequenceTests : GameTest
+public class TapSequenceTests : MinigameTest
 {
     private MinigameObject minigame;
-    private readonly List<InteractableObject> completed = new List<InteractableObject>();
     private readonly Dictionary<string, int> counts = new Dictionary<string, int>();
 
     /// <summary>The camera, input and minigame singletons, the gameplay screen's help buttons, and the puzzle on an active minigame object.</summary>
     private T Build<T>() where T : MiniGameInputController
     {
         Host.BeginScene();
-        Camera cam = Make<Camera>("Main Camera");
-        cam.gameObject.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        Make<InputManager>("InputManager");
-        Make<HOLevelOrder>("HOLevelOrder");
-        new GameObject("Assets");
-        // EnableInputs asks these two; their Starts (zoom tree, profile and intro) are not part of a minigame.
-        Make<ZoomZoneController>("ZoomZoneController").enabled = false;
-        Make<UIManager>("UIManager").enabled = false;
+        BuildInput();
         Make<MinigameController>("MinigameController");
         Make<InteractableObjectEvents>("InteractableObjectEvents");
         GameplayScreen screen = Make<GameplayScreen>("GameplayScreen");
@@ -39,13 +30,6 @@ public class TapSequenceTests : GameTest
         minigame = go.AddComponent<MinigameObject>();
         minigame.isInScene = minigame.isActive = minigame.registerOnEnable = true;
         return go.AddComponent<T>();
-    }
-
-    private void EndScene()
-    {
-        Host.EndScene();
-        InteractableObjectEvents.instance.completeMinigame.AddListener(completed.Add);
-        Host.Step();
     }
 
     private int N(string key) => counts.TryGetValue(key, out int n) ? n : 0;
@@ -64,23 +48,6 @@ public class TapSequenceTests : GameTest
     private BgEvent Evt(string key, UnityAction then = null) => new BgEvent { eventToInvoke = Count(key, then) };
 
     private BgEventSystem Ev(string key) => new BgEventSystem { events = new[] { Evt(key) } };
-
-    private static GameObject Box(string name, float x, Transform parent = null)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.transform.position = new Vector3(x, 0, 0);
-        go.AddComponent<BoxCollider2D>();
-        return go;
-    }
-
-    private static void Click(params GameObject[] objects)
-    {
-        foreach (GameObject go in objects)
-        {
-            Host.ClickObject(go);
-        }
-    }
 
     [Fact]
     public void TapSequence_TheArrayOrderFinishesAndAMistakeRewindsToTheLockedTap()
@@ -119,7 +86,7 @@ public class TapSequenceTests : GameTest
     public void TapSequenceSimple_AMissUsesATapAndResetsTheRoundOnceAllAreUsed()
     {
         BgTapSequenceSimple tap = Build<BgTapSequenceSimple>();
-        GameObject a = Box("A", 0), b = Box("B", 2), free = Box("Free", 4), other = Box("Other", 6);
+        GameObject a = Button("A", 0), b = Button("B", 2), free = Button("Free", 4), other = Button("Other", 6);
         tap.sequence = new[]
         {
             new BgTapSequenceSimple.Sequence { sequenceObj = a, onTap = Ev("tapA"), onReset = Ev("resetA") },
@@ -145,7 +112,7 @@ public class TapSequenceTests : GameTest
     public void TapSequenceExtended_AnOrderMistakeIsJudgedAtResetOnThenInputRestsASecond()
     {
         BgTapSequenceExtended tap = Build<BgTapSequenceExtended>();
-        GameObject[] objs = { Box("A", 0), Box("B", 2), Box("C", 4) };
+        GameObject[] objs = { Button("A", 0), Button("B", 2), Button("C", 4) };
         tap.sequence = new BgTapSequenceExtended.SequenceMember[3];
         for (int i = 0; i < 3; i++)
         {
@@ -221,7 +188,7 @@ public class TapSequenceTests : GameTest
     public void SequenceExtended_OnEndAWrongObjectCountsAndTheRoundIsJudgedAtTheEnd()
     {
         BgSequence_Extended seq = Build<BgSequence_Extended>();
-        GameObject a = Box("A", 0), b = Box("B", 2), wrong = Box("Wrong", 4);
+        GameObject a = Button("A", 0), b = Button("B", 2), wrong = Button("Wrong", 4);
         seq.checkIfCorrect = BgSequence_Extended.CheckSequence.OnEND;
         seq.sequenceList = new List<SequenceObject>
         {
@@ -251,7 +218,7 @@ public class TapSequenceTests : GameTest
     public void SequenceExtended_OnClickFinishesOnlyOnceTheWholeSequenceIsClicked()
     {
         BgSequence_Extended seq = Build<BgSequence_Extended>();
-        GameObject a = Box("A", 0), b = Box("B", 2);
+        GameObject a = Button("A", 0), b = Button("B", 2);
         seq.checkIfCorrect = BgSequence_Extended.CheckSequence.OnCLICK;
         seq.sequenceList = new List<SequenceObject>
         {
@@ -281,7 +248,7 @@ public class TapSequenceTests : GameTest
         GameObject[] points = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
-            points[i] = Box("P" + i, 2 * i);
+            points[i] = Button("P" + i, 2 * i);
             points[i].AddComponent<SpriteRenderer>();
             dots.objectToConnect[i] = new BgSequenceConnection.Connection { obj = points[i].transform, fadeToggle = points[i].AddComponent<BgSpriteFader>(), onClick = new BgEvent[0] };
         }
@@ -309,8 +276,8 @@ public class TapSequenceTests : GameTest
     {
         BgClickSequence clicks = Build<BgClickSequence>();
         clicks.clickObjectsParentFolder = new GameObject("Folder").transform;
-        GameObject a = Box("A", 0, clicks.clickObjectsParentFolder), b = Box("B", 2, clicks.clickObjectsParentFolder);
-        GameObject submit = Box("Submit", 4);
+        GameObject a = Button("A", 0, 0, clicks.clickObjectsParentFolder), b = Button("B", 2, 0, clicks.clickObjectsParentFolder);
+        GameObject submit = Button("Submit", 4);
         clicks.submitButton = submit.transform;
         clicks.clickObjects = new[]
         {
@@ -371,7 +338,7 @@ public class TapSequenceTests : GameTest
     public void HookMg_ALockedHookUndoesTheReleasedOnesAndBlocksInputForTheResetTime()
     {
         BgHookMg hooks = Build<BgHookMg>();
-        GameObject[] objs = { Box("H0", 0), Box("H1", 2), Box("H2", 4) };
+        GameObject[] objs = { Button("H0", 0), Button("H1", 2), Button("H2", 4) };
         hooks.hook = new BgHookMg.Hook[3];
         for (int i = 0; i < 3; i++)
         {
@@ -402,10 +369,10 @@ public class TapSequenceTests : GameTest
     public void JoystickCode_TwoDirectionsASlotAndAWrongCodeClearsEverySlot()
     {
         BgJoystickCode joy = Build<BgJoystickCode>();
-        joy.leftButton = Box("Left", 0);
-        joy.rightButton = Box("Right", 2);
-        joy.upButton = Box("Up", 4);
-        joy.downButton = Box("Down", 6);
+        joy.leftButton = Button("Left", 0);
+        joy.rightButton = Button("Right", 2);
+        joy.upButton = Button("Up", 4);
+        joy.downButton = Button("Down", 6);
         joy.codeObjects = new Transform[2];
         for (int s = 0; s < 2; s++)
         {
@@ -450,8 +417,8 @@ public class TapSequenceTests : GameTest
         game.redCircles = new List<GameObject>();
         for (int i = 0; i < 2; i++)
         {
-            game.blueCircles.Add(Box("Blue" + i, i, blues));
-            game.redCircles.Add(Box("Red" + i, i, reds));
+            game.blueCircles.Add(Button("Blue" + i, i, 0, blues));
+            game.redCircles.Add(Button("Red" + i, i, 0, reds));
             new GameObject("PB" + i).transform.SetParent(game.pressedBlues.transform);
             new GameObject("PR" + i).transform.SetParent(game.pressedReds.transform);
         }

@@ -1,68 +1,14 @@
 // Group 22: toggle, state and light puzzles.
 using System.Collections.Generic;
-using Economy.Inventory;
 using Interfaces.Interactable;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-public class ToggleStateTests : GameTest
+public class ToggleStateTests : MinigameTest
 {
-    private int clicks, finished, wrong, correct;
-    private readonly List<InteractableObject> completed = new List<InteractableObject>();
-
-    /// <summary>
-    /// The camera, the input singletons a press reaches, and the minigame controller with the gameplay screen that
-    /// SetEndFinish closes; completeMinigame is recorded.
-    /// </summary>
-    private static void BuildMinigameScene()
-    {
-        Host.BeginScene();
-        Camera cam = Make<Camera>("Main Camera");
-        cam.gameObject.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        Make<InputManager>("InputManager");
-        Make<HOLevelOrder>("HOLevelOrder");
-        new GameObject("Assets");
-        // EnableInputs asks these two; their Starts (zoom tree, profile and intro) are not part of a minigame.
-        Make<ZoomZoneController>("ZoomZoneController").enabled = false;
-        Make<UIManager>("UIManager").enabled = false;
-        Make<MinigameController>("MinigameController");
-        Make<InteractableObjectEvents>("InteractableObjectEvents");
-        // Only its minigame buttons are touched by MiniGameClose; its OnEnable (balances, settings) is not this route.
-        GameplayScreen screen = Make<GameplayScreen>("GameplayScreen");
-        screen.enabled = false;
-        screen.helpButton = new GameObject("Help", typeof(RectTransform), typeof(Image), typeof(Button));
-        screen.skipMiniGameMissingButton = new GameObject("SkipMissing");
-        screen.inventoryObject = ScriptableObject.CreateInstance<UserInventory>();
-    }
-
-    private void EndScene()
-    {
-        Host.EndScene();
-        InteractableObjectEvents.instance.completeMinigame.AddListener(completed.Add);
-        Host.Step();
-    }
-
-    private static BgEventSystem On(UnityAction action)
-    {
-        UnityEvent e = new UnityEvent();
-        e.AddListener(action);
-        return new BgEventSystem { events = new[] { new BgEvent { eventToInvoke = e } } };
-    }
-
-    private static BgEventSystem None() => new BgEventSystem { events = new BgEvent[0] };
-
-    /// <summary>A tappable object with a unit box collider at (x, y).</summary>
-    private static GameObject Button(string name, float x, float y = 0)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.position = new Vector3(x, y, 0);
-        go.AddComponent<BoxCollider2D>();
-        return go;
-    }
+    private int correct;
 
     /// <summary>An object with a sprite (and optionally a fader with the given fade-in time), active or not.</summary>
     private static GameObject Sprite(string name, bool active = true, float fade = -1)
@@ -76,8 +22,6 @@ public class ToggleStateTests : GameTest
         go.SetActive(active);
         return go;
     }
-
-    private static void Click(GameObject go) => Host.ClickObject(go);
 
     private static float Alpha(GameObject go) => go.GetComponent<SpriteRenderer>().color.a;
 
@@ -94,7 +38,7 @@ public class ToggleStateTests : GameTest
     [Fact]
     public void TapMultiStateCyclesEachEntryIgnoresTapsDuringAFadeAndSolvesWhenAllAreAtTheirState()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgTapMultiState mg = Make<BgTapMultiState>("MultiState");
         mg.canPlay = true;
         mg.fadeBetweenStates = true;
@@ -124,7 +68,7 @@ public class ToggleStateTests : GameTest
     [Fact]
     public void TapStateWNTogglesNeighboursLightsTheLampsAndResetRestoresTheStart()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgTapStateWN mg = Make<BgTapStateWN>("LightsOut");
         GameObject[] buttons = { Button("F0", 0), Button("F1", 2), Button("F2", 4) };
         bool[] target = { true, false, true };
@@ -160,7 +104,7 @@ public class ToggleStateTests : GameTest
     [Fact]
     public void ToggleObjectsWaitsForCanPlayResetClearsAndAllCorrectButtonsSolveWithExtrasAllowed()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgToggleObjects mg = Make<BgToggleObjects>("Toggles");
         mg.toggleButtons = new List<ToggleButton>();
         for (int i = 0; i < 3; i++)
@@ -193,7 +137,7 @@ public class ToggleStateTests : GameTest
     [Fact]
     public void LightStatePassesTheBeamOnlyPastLitCorrectMirrorsAndTheLastOneLitSolves()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgLightState mg = Make<BgLightState>("Mirrors");
         mg.light = new BgLightState.Light[2];
         for (int i = 0; i < 2; i++)
@@ -236,7 +180,7 @@ public class ToggleStateTests : GameTest
     [Fact]
     public void LightReflectionTurnsEachReflectorToItsNextTargetAndAllOnTheirTargetsSolves()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgLightReflection mg = Make<BgLightReflection>("Reflection");
         mg.gameObject.AddComponent<MinigameObject>();
         GameObject a = Button("A", 0), b = Button("B", 4);
@@ -268,7 +212,7 @@ public class ToggleStateTests : GameTest
     [Fact]
     public void HoldTapCountsTapsOnTheLampsWrapsPastTheLastAndExactCountsSolve()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgHoldTap mg = Make<BgHoldTap>("HoldTap");
         mg.objToHold = new BgHoldTap.Hold[2];
         for (int i = 0; i < 2; i++)
@@ -299,7 +243,7 @@ public class ToggleStateTests : GameTest
     [Fact]
     public void ConnectNeighborsAddsOnlyNeighboursDrawsLinesAndChecksTheSetAfterTheLastSelection()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgConnectNeighbors mg = Make<BgConnectNeighbors>("Connect");
         mg.line = Sprite("Line", false);
         mg.lineContainer = new GameObject("Lines").transform;
@@ -341,7 +285,7 @@ public class ToggleStateTests : GameTest
     [Fact]
     public void TapPositionRaisesAPieceASegmentATapSlidesItBackFromTheTopAndTheTargetSolves()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgTapPosition mg = Make<BgTapPosition>("TapPosition");
         GameObject piece = Button("Piece", 0), other = Button("Other", 2);
         mg.tapObjects = new List<TapObject>
@@ -369,7 +313,7 @@ public class ToggleStateTests : GameTest
     [Fact]
     public void SwitcherBouncesBetweenTheEndsWaitsForCanPlayAndSolvesAtTheFinalSegment()
     {
-        BuildMinigameScene();
+        BeginMinigameScene();
         BgSwitcher mg = Make<BgSwitcher>("Switcher");
         mg.gameObject.AddComponent<MinigameObject>();
         GameObject piece = Button("Piece", 0);
