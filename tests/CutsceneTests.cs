@@ -20,6 +20,23 @@ public class CutsceneTests : GameTest
     private readonly List<bool> played = new List<bool>();
     private readonly List<DialogIDs> shown = new List<DialogIDs>(), closed = new List<DialogIDs>();
 
+    /// <summary>Opens a scene holding the profile, the economy and one day whose first task is the given one.</summary>
+    private void BeginDayScene(BgTasks first)
+    {
+        task = first;
+        BgDay day = ScriptableObject.CreateInstance<BgDay>();
+        day.dayID = 1;
+        day.tasks = new List<BgTasks> { task, new BgTasks { taskID = 1 } };
+
+        Host.BeginScene();
+        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
+        UserInventory inventory = ScriptableObject.CreateInstance<UserInventory>();
+        Make<EconomyManager>("EconomyManager").inventory = inventory;
+        BgDayController days = Make<BgDayController>("BgDayController");
+        days.days = new List<BgDay> { day };
+        days.userInventory = inventory;
+    }
+
     /// <summary>
     /// Day 1's first task plays a 1.2 s cutscene that hides a door (its animation track ends at alpha 0), keeps a lamp
     /// lit, and signals FinishCutscene at 1 s; a cutscene dialog holds the skip button.
@@ -37,18 +54,7 @@ public class CutsceneTests : GameTest
 
         BgCutscenes cutscene = ScriptableObject.CreateInstance<BgCutscenes>();
         cutscene.cutsceneAsset = asset;
-        task = new BgTasks { taskID = 0, cutscene = cutscene };
-        BgDay day = ScriptableObject.CreateInstance<BgDay>();
-        day.dayID = 1;
-        day.tasks = new List<BgTasks> { task, new BgTasks { taskID = 1 } };
-
-        Host.BeginScene();
-        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
-        UserInventory inventory = ScriptableObject.CreateInstance<UserInventory>();
-        Make<EconomyManager>("EconomyManager").inventory = inventory;
-        BgDayController days = Make<BgDayController>("BgDayController");
-        days.days = new List<BgDay> { day };
-        days.userInventory = inventory;
+        BeginDayScene(new BgTasks { taskID = 0, cutscene = cutscene });
         UIManager ui = Make<UIManager>("UIManager");
         ui.gameplayBlocker = new GameObject("GameplayBlocker");
         // What the UI queue needs to open the cutscene dialog: the inputs it re-enables.
@@ -121,18 +127,7 @@ public class CutsceneTests : GameTest
     public void ABonusChapterTaskTypesItsPagesAndTheLastContinueFinishesTheTaskAndReopensTheHub()
     {
         PlayerPrefs.SetString("PintroShown", "introShown");
-        task = new BgTasks { taskID = 0, isBonusChapterTask = true, bonusChapterID = 5 };
-        BgDay day = ScriptableObject.CreateInstance<BgDay>();
-        day.dayID = 1;
-        day.tasks = new List<BgTasks> { task, new BgTasks { taskID = 1 } };
-
-        Host.BeginScene();
-        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
-        UserInventory inventory = ScriptableObject.CreateInstance<UserInventory>();
-        Make<EconomyManager>("EconomyManager").inventory = inventory;
-        BgDayController days = Make<BgDayController>("BgDayController");
-        days.days = new List<BgDay> { day };
-        days.userInventory = inventory;
+        BeginDayScene(new BgTasks { taskID = 0, isBonusChapterTask = true, bonusChapterID = 5 });
         Make<UIManager>("UIManager").enabled = false;
         Make<Camera>("Main Camera").tag = "MainCamera";
         Make<InputManager>("InputManager");
@@ -205,18 +200,7 @@ public class CutsceneTests : GameTest
         };
         BgCutscenes cutscene = ScriptableObject.CreateInstance<BgCutscenes>();
         cutscene.dialogue = dialogue;
-        task = new BgTasks { taskID = 0, cutscene = cutscene };
-        BgDay day = ScriptableObject.CreateInstance<BgDay>();
-        day.dayID = 1;
-        day.tasks = new List<BgTasks> { task, new BgTasks { taskID = 1 } };
-
-        Host.BeginScene();
-        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
-        UserInventory inventory = ScriptableObject.CreateInstance<UserInventory>();
-        Make<EconomyManager>("EconomyManager").inventory = inventory;
-        BgDayController days = Make<BgDayController>("BgDayController");
-        days.days = new List<BgDay> { day };
-        days.userInventory = inventory;
+        BeginDayScene(new BgTasks { taskID = 0, cutscene = cutscene });
         Make<UIManager>("UIManager").enabled = false;
         timeline = Make<BgTimelineController>("TimelineController");
         timeline.globalPlayableDirector = Make<PlayableDirector>("Director");
