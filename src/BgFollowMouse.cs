@@ -79,6 +79,10 @@ public class BgFollowMouse : MiniGameInputController
 
     void ShowDialog(DialogIDs arg0)
     {
+        if (GetComponent<Collider2D>())
+        {
+            GetComponent<Collider2D>().enabled = false;
+        }
     }
 
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)

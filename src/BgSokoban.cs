@@ -258,7 +258,8 @@ public class BgSokoban : MiniGameInputController
 
 	void LightBox(Transform box, bool state)
 	{
-
+		if (box != null && box.childCount >= 2)
+			box.GetChild(1).GetComponent<SpriteRenderer>().color = state ? Color.white : new Color(1, 1, 1, 0);
 	}
 
 	void OnFieldClick(int index)

@@ -359,6 +359,8 @@ public class BgTimelineController : MonoBehaviour
 
     public void FinishDialogueDialog()
     {
+        if(UIManager.instance != null)
+            UIManager.instance.closeDialog.Invoke(DialogIDs.CharacterDialoguesDialog);
     }
 
     public void LoadIdleAnimation()

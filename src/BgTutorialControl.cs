@@ -150,6 +150,7 @@ public class BgTutorialControl : MonoBehaviour
 
 	public void SetTutorialUiStep(int step)
 	{
+		BgTutorialDialog.instance.SetTutorialUiStep(step);
 	}
 
 	public void SetZoomZoneExitButtonInteractableState(bool state)

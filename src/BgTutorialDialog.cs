@@ -101,6 +101,7 @@ public class BgTutorialDialog : MonoBehaviour
 
 	public void SetTutorialUiStep(int step)
 	{
+		tutorialHelpStep = step;
 	}
 
 	public void ShowSkipButtonHint()

@@ -24,6 +24,7 @@ public class MiniGameFinisher : MonoBehaviour
 
     public void Finish()
     {
-        
+        if (minigame != null)
+            MinigameController.instance.SetEndFinish(minigame);
     }
 }

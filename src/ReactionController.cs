@@ -105,6 +105,8 @@ public class ReactionController : MonoBehaviour
 
     private void ScheduleHint()
     {
+        if (HintManager.instance != null)
+            HintManager.instance.TasksChanged();
     }
 
     [System.Serializable]

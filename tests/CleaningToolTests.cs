@@ -358,6 +358,23 @@ public class CleaningToolTests : GameTest
     }
 
     [Fact]
+    public void AHeldToolsColliderIsOffWhileADialogIsOpen()
+    {
+        LoadLevel(level => Item("Dust", InteractableAction.VACUUM, Vector3.zero, level));
+        Host.ClickButton(toolbar.buttons[1].button.gameObject);
+        Host.SetPointer(Host.ScreenPointOf(new Vector3(-3, 0, 0)));
+        Host.PointerDown();
+        Host.Step();
+        BgToolsDialog.instance.ActivateToolEraser(BgToolsDialog.instance.vacuum);
+        Collider2D collider = vacuumTool.GetComponent<Collider2D>();
+
+        UIManager.instance.showDialog.Invoke(DialogIDs.PauseDialog);
+        Assert.False(collider.enabled);
+        UIManager.instance.closeDialog.Invoke(DialogIDs.PauseDialog);
+        Assert.True(collider.enabled);
+    }
+
+    [Fact]
     public void CleaningTheLastObjectShinesThenFinishesTheLevel()
     {
         BgInteractableObject cup = null;

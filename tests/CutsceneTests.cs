@@ -39,9 +39,10 @@ public class CutsceneTests : GameTest
 
     /// <summary>
     /// Day 1's first task plays a 1.2 s cutscene that hides a door (its animation track ends at alpha 0), keeps a lamp
-    /// lit, and signals FinishCutscene at 1 s; a cutscene dialog holds the skip button.
+    /// lit, and signals FinishCutscene at 1 s (with the dialogue signals, StartDialogueDialog at 0.4 s and
+    /// FinishDialogueDialog at 0.7 s before it); a cutscene dialog holds the skip button.
     /// </summary>
-    private void BuildCutscene()
+    private void BuildCutscene(bool dialogueSignals = false)
     {
         PlayerPrefs.SetString("PintroShown", "introShown");
         TimelineAsset asset = ScriptableObject.CreateInstance<TimelineAsset>();
@@ -49,8 +50,15 @@ public class CutsceneTests : GameTest
         asset.fixedDuration = 1.2;
         asset.CreateTrack<AnimationTrack>("Animation Track");
         asset.CreateTrack<AnimationTrack>("Animation Track (1)");
-        asset.CreateTrack<SignalTrack>("Signal Track").CreateMarker<SignalEmitter>(1.0);
+        SignalTrack signalTrack = asset.CreateTrack<SignalTrack>("Signal Track");
+        signalTrack.CreateMarker<SignalEmitter>(1.0);
         SignalAsset finish = ScriptableObject.CreateInstance<SignalAsset>();
+        SignalAsset openDialogue = ScriptableObject.CreateInstance<SignalAsset>(), closeDialogue = ScriptableObject.CreateInstance<SignalAsset>();
+        if (dialogueSignals)
+        {
+            signalTrack.CreateMarker<SignalEmitter>(0.4);
+            signalTrack.CreateMarker<SignalEmitter>(0.7);
+        }
 
         BgCutscenes cutscene = ScriptableObject.CreateInstance<BgCutscenes>();
         cutscene.cutsceneAsset = asset;
@@ -62,6 +70,9 @@ public class CutsceneTests : GameTest
         Make<InputManager>("InputManager");
         Make<InteractableObjectEvents>("InteractableObjectEvents");
         Make<ZoomZoneController>("ZoomZoneController").contentObj = new GameObject("Level");
+        // What closing a dialog asks: whether the hub is the level.
+        Make<LevelManager>("LevelManager").enabled = false;
+        Make<BgLevelChoseMainHub>("LevelOrder").mainHubLevel = ScriptableObject.CreateInstance<SingleLevel>();
 
         GameObject door = Make<SpriteRenderer>("Door").gameObject;
         door.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
@@ -77,10 +88,15 @@ public class CutsceneTests : GameTest
         record.playableDirector = director;
         record.playableAsset = asset;
         record.trackList = new List<GameObject> { door, lamp, signals };
-        record.signalAssets = new List<SignalAsset> { finish };
-        UnityEvent onFinish = new UnityEvent();
+        record.signalAssets = dialogueSignals ? new List<SignalAsset> { openDialogue, closeDialogue, finish } : new List<SignalAsset> { finish };
+        UnityEvent onFinish = new UnityEvent(), onOpen = new UnityEvent(), onClose = new UnityEvent();
         onFinish.AddListener(timeline.FinishCutscene);
-        signals.AddComponent<SignalReceiver>().AddReaction(finish, onFinish);
+        onOpen.AddListener(timeline.StartDialogueDialog);
+        onClose.AddListener(timeline.FinishDialogueDialog);
+        SignalReceiver receiver = signals.AddComponent<SignalReceiver>();
+        receiver.AddReaction(finish, onFinish);
+        receiver.AddReaction(openDialogue, onOpen);
+        receiver.AddReaction(closeDialogue, onClose);
         progressSave = Make<BG_Cutscene_ProgressSave>("CutsceneProgressSave");
 
         BgCutsceneDialog dialog = Make<BgCutsceneDialog>("CutsceneDialog");
@@ -110,6 +126,20 @@ public class CutsceneTests : GameTest
         Assert.Equal(new[] { "Lamp" }, progressSave.cutsceneAssetsEnable);
         Assert.Equal(new[] { "Door" }, PlayerPrefsX.GetStringArray("Pcutsceneassetslist"));
         Assert.True(PlayerPrefsX.GetBool("P1_" + task.taskDescription + "_0"));
+    }
+
+    [Fact]
+    public void TheCutscenesDialogueSignalsOpenAndThenCloseTheCharacterDialogue()
+    {
+        BuildCutscene(true);
+        UIManager.instance.showDialog.AddListener(shown.Add);
+        UIManager.instance.closeDialog.AddListener(closed.Add);
+
+        Host.Run(0.2f);
+        Assert.Equal(new[] { DialogIDs.CharacterDialoguesDialog }, shown);
+        Assert.Empty(closed);
+        Host.Run(0.3f);
+        Assert.Equal(new[] { DialogIDs.CharacterDialoguesDialog }, closed);
     }
 
     [Fact]

@@ -195,12 +195,13 @@ public class InLevelHelpTests : GameTest
     }
 
     [Fact]
-    public void TheHintButtonIsReadyOnlyAfterItsCooldownThenGivesTheNextHintAndCoolsDownAgain()
+    public void TheHintButtonIsReadyOnlyAfterItsCooldownGivesTheNextHintAndMovesOnByItselfOnceThatStepIsDone()
     {
         TaskCollection tasks = ScriptableObject.CreateInstance<TaskCollection>();
         tasks.isActive = true;
-        TaskCondition open = new TaskCondition { reactionID = "Open drawer", interactableNames = new List<string> { "Drawer" }, showPointerHint = false };
-        tasks.tasks = new List<SingleTask> { new SingleTask { conditions = new List<TaskCondition> { open } } };
+        TaskCondition open = new TaskCondition { conditionEvent = ConditionEvent.Clicked, reactionID = "Open drawer", interactableNames = new List<string> { "Drawer" }, showPointerHint = false };
+        TaskCondition take = new TaskCondition { conditionEvent = ConditionEvent.Clicked, reactionID = "Take key", interactableNames = new List<string> { "Key" }, showPointerHint = false };
+        tasks.tasks = new List<SingleTask> { new SingleTask { conditions = new List<TaskCondition> { open, take } } };
         SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
         level.name = "Room_05_01";
         level.taskCollection = new[] { tasks };
@@ -212,14 +213,12 @@ public class InLevelHelpTests : GameTest
         levels.singleLevel = level;
         // Its Start would load the level's content, which is not this route.
         levels.enabled = false;
-        SingleLevelController controller = Make<SingleLevelController>("SingleLevelController");
-        controller.level = level;
-        controller.enabled = false;
         GameObject loading = new GameObject("Loading");
         loading.SetActive(false);
         Make<LoadingPanel>("LoadingPanel").loadingObject = loading;
         Make<UIManager>("UIManager").enabled = false;
         Make<HOLevelOrder>("HOLevelOrder");
+        Make<InteractableObjectEvents>("InteractableObjectEvents");
         Make<ReactionController>("ReactionController");
         Make<EconomyManager>("EconomyManager");
         AudioMixer mixer = Host.CreateAudioMixer("Mixer", new[] { "Standard" }, new[] { "UISounds", "Music" });
@@ -227,12 +226,19 @@ public class InLevelHelpTests : GameTest
         Make<MixerController>("MixerController").standardSnapshot = mixer.FindSnapshot("Standard");
         Make<ZoomZoneController>("ZoomZoneController").enabled = false;
         Camera cam = Make<Camera>("Main Camera");
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0, 0, -10);
+        Make<InputManager>("InputManager").staticCamera = cam;
         Make<CameraMoveController>("CameraMoveController").mainCam = cam;
+        ClickEventObject drawer = Make<ClickEventObject>("Drawer", Make<InteractionController>("Level").transform);
+        drawer.gameObject.AddComponent<BoxCollider2D>();
+        drawer.GetComponent<InteractableCollection>().interactableName = "Drawer";
         HintHandController hand = Make<HintHandController>("HintHand");
         hand.spriteMask = Make<SpriteMask>("Mask").gameObject;
         hand.hand = Make<SpriteRenderer>("Hand");
         hand.tap = Make<SpriteRenderer>("Tap");
         HintManager hints = Make<HintManager>("HintManager");
+        Make<SingleLevelController>("SingleLevelController").level = level;
         Make<BG_PCHelpEventListener>("HelpEventListener");
         GameplayScreen screen = Make<GameplayScreen>("GameplayScreen");
         screen.enabled = false;
@@ -262,6 +268,13 @@ public class InLevelHelpTests : GameTest
         Assert.Equal(new[] { "Open drawer BeforeHint" }, reactions);
         Assert.False(cooldown.helpReady);
         Assert.Equal(0f, cooldown.fillImage.GetComponent<Image>().fillAmount);
+
+        // Once the hinted step is done, the hint moves on to the group's next step a second after its reactions.
+        Host.ClickObject(drawer.gameObject);
+        Host.Run(0.9f);
+        Assert.Equal(new[] { "Open drawer BeforeHint", "Open drawer Normal" }, reactions);
+        Host.Run(0.2f);
+        Assert.Equal(new[] { "Open drawer BeforeHint", "Open drawer Normal", "Take key BeforeHint" }, reactions);
     }
 
     [Fact]
@@ -283,7 +296,7 @@ public class InLevelHelpTests : GameTest
         hints.enabled = false;
         hints.currentLevel = ScriptableObject.CreateInstance<SingleLevel>();
         hints.currentLevel.taskCollection = new[] { tasks };
-        Make<BgTutorialDialog>("TutorialDialog").tutorialHelpStep = 1;
+        BgTutorialDialog tutorial = Make<BgTutorialDialog>("TutorialDialog");
         MinigameObject safe = Make<MinigameObject>("Safe");
         safe.isInScene = true;
         GameObject go = new GameObject("HelpDialog", typeof(RectTransform));
@@ -301,7 +314,11 @@ public class InLevelHelpTests : GameTest
         Host.Step();
         bool[] Shown() => help.helpButtons.ConvertAll(b => b.activeSelf).ToArray();
 
-        // Tutorial step 1 allows only the hint; no hints left shows the "missing" hint, one skip the active skip.
+        // A finished tutorial step's event (as the Inspector wires it) sets help step 1, which allows only the hint;
+        // no hints left shows the "missing" hint, one skip the active skip.
+        BG_TutorialStep step = new BG_TutorialStep { onFinishEvent = new BgEvent { eventToInvoke = new UnityEngine.Events.UnityEvent() } };
+        step.onFinishEvent.eventToInvoke.AddListener(() => tutorial.SetTutorialUiStep(1));
+        step.onFinishEvent.Invoke();
         go.SetActive(true);
         Assert.True(help.hintButtonTutorial.interactable);
         Assert.False(help.skipButtonTutorial.interactable);

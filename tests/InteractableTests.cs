@@ -82,9 +82,9 @@ public class InteractableTests : GameTest
     }
 
     [Fact]
-    public void ClickingASelectableObjectSelectsAndDeselectsItInTurn()
+    public void ClickingASelectableObjectSelectsAndDeselectsItInTurnCompletingItsConditions()
     {
-        BuildLevelWithBar();
+        BuildLevelWithBar(Condition(ConditionEvent.Selected, "LampOn", "Lamp"), Condition(ConditionEvent.Deselected, "LampOff", "Lamp"));
         Interfaces.Interactable.SelectableObject lamp = Place<Interfaces.Interactable.SelectableObject>("Lamp");
         List<string> events = new List<string>();
         InteractableObjectEvents.instance.interactableSelected.AddListener(o => events.Add("selected " + o.name));
@@ -92,7 +92,9 @@ public class InteractableTests : GameTest
 
         Host.ClickObject(lamp.gameObject);
         Assert.True(lamp.selected);
+        Assert.Equal(new[] { "LampOn" }, reactions);
         Host.ClickObject(lamp.gameObject);
+        Assert.Equal(new[] { "LampOn", "LampOff", "Task" }, reactions);
         Host.ClickObject(lamp.gameObject);
         Assert.Equal(new[] { "selected Lamp", "deselected Lamp", "selected Lamp" }, events);
     }

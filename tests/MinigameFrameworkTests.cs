@@ -157,6 +157,31 @@ public class MinigameFrameworkTests : MinigameTest
     }
 
     [Fact]
+    public void AButtonWiredToTheFinisherCompletesTheNamedMinigameAndItsTaskCondition()
+    {
+        BuildScene();
+        Make<LevelManager>("LevelManager");
+        Make<ReactionController>("ReactionController");
+        TaskCondition solve = new TaskCondition { conditionEvent = ConditionEvent.CompleteMiniGame, interactableNames = new List<string> { "Safe" } };
+        SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
+        level.taskCollection = new[] { ScriptableObject.CreateInstance<TaskCollection>() };
+        level.taskCollection[0].tasks = new List<SingleTask> { new SingleTask { conditions = new List<TaskCondition> { solve } } };
+        Make<HintManager>("HintManager");
+        Make<Interfaces.SingleLevelController>("SingleLevelController").level = level;
+        MinigameObject safe = Minigame(new GameObject("Safe"), true);
+        MiniGameFinisher finisher = Make<MiniGameFinisher>("Finisher");
+        finisher.minigameName = "Safe";
+        Button button = new GameObject("FinishButton", typeof(RectTransform)).AddComponent<Button>();
+        button.onClick.AddListener(finisher.Finish);
+        EndScene();
+
+        Host.ClickButton(button.gameObject);
+        Assert.Equal(new InteractableObject[] { safe }, completed);
+        Assert.False(safe.isActive);
+        Assert.True(solve.completed);
+    }
+
+    [Fact]
     public void SkippingRaisesTheSkipEventAndAnAutoSolvingPuzzleFinishes()
     {
         BuildScene();

@@ -95,6 +95,26 @@ public class SlidingPuzzleTests : MinigameTest
         Assert.Same(Cell(2, 1), crates[2].parent);
     }
 
+    [Fact]
+    public void TheTappedCrateLightsUpAndGoesDarkWhenAnotherCellIsTapped()
+    {
+        BuildSokoban("DB", "..");
+        Transform crate = Cell(0, 1).GetChild(0);
+        // Its two lights: child 0 on a target, child 1 while selected.
+        SpriteRenderer selected = null;
+        for (int i = 0; i < 2; i++)
+        {
+            selected = Child(crate, "Light" + i, Vector3.zero).gameObject.AddComponent<SpriteRenderer>();
+            selected.color = new Color(1, 1, 1, 0);
+        }
+
+        // At the edge it cannot be pushed, so it stays lit after the release.
+        Click(0, 1);
+        Assert.Equal(Color.white, selected.color);
+        Click(1, 0);
+        Assert.Equal(0f, selected.color.a);
+    }
+
     /// <summary>Slots two units apart in a row, each with an arched Bezier path to the next; a null name is an empty slot.</summary>
     private BgTokenSwap BuildTokenSwap(bool canPlay, params string[] tokenNames)
     {

@@ -204,10 +204,14 @@ namespace Interfaces
 
         private void InteractableSelected(InteractableObject arg0)
         {
+            CheckAndExecuteCondition(ConditionEvent.Selected, arg0.GetInteractableName());
+            RefreshTaskCollection();
         }
 
         private void InteractableDeselected(InteractableObject arg0)
         {
+            CheckAndExecuteCondition(ConditionEvent.Deselected, arg0.GetInteractableName());
+            RefreshTaskCollection();
         }
 
         /// <summary>
