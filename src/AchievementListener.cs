@@ -17,6 +17,7 @@ public class AchievementListener : MonoBehaviour
         BgDayController.OnAchievementIncrement += achievementController.IncrementAchievement;
         DialogueReaderHelper.OnAchievementIncrement += achievementController.IncrementAchievementAllSteps;
         ClearLevelsStreak.OnSetAchievementHighest += achievementController.SetAchievementToHighestValue;
+        DayStreak.OnSetAchievementHighest += achievementController.SetAchievementToHighestValue;
         HintManager.OnAchievementIncrement += achievementController.IncrementAchievement;
     }
 
@@ -33,6 +34,7 @@ public class AchievementListener : MonoBehaviour
         BgDayController.OnAchievementIncrement -= achievementController.IncrementAchievement;
         DialogueReaderHelper.OnAchievementIncrement -= achievementController.IncrementAchievementAllSteps;
         ClearLevelsStreak.OnSetAchievementHighest -= achievementController.SetAchievementToHighestValue;
+        DayStreak.OnSetAchievementHighest -= achievementController.SetAchievementToHighestValue;
         HintManager.OnAchievementIncrement -= achievementController.IncrementAchievement;
     }
 }

@@ -66,8 +66,15 @@ public class AchievementUI : MonoBehaviour
         
     }
 
+    /// <summary>
+    /// Claim shows on a completed, unclaimed row and the inactive claim on an unfinished one; a
+    /// collected row shows neither, nor its reward.
+    /// </summary>
     void PreviousRewardsCollectedCheck()
     {
+        claimButton.SetActive(achievementData.step.isCompleted && !achievementData.step.rewardCollected);
+        inactiveClaimButton.SetActive(!achievementData.step.isCompleted);
+        reward.SetActive(!achievementData.step.rewardCollected);
     }
 
     float FillPercent(int currentAmount, int goalAmount)

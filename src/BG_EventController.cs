@@ -466,8 +466,24 @@ public class BG_EventController : MonoBehaviour
 		activeWindow = null;
 	}
 
+	/// <summary>
+	/// Opens what CheckForActiveEvents left pending: the events dialog, the queued offer dialogs and
+	/// the daily offer. The dialogs clear their own flags when shown or closed.
+	/// </summary>
 	public void ShowEventDialogue()
 	{
+		if (eventToShow)
+		{
+			UIManager.instance.showDialog.Invoke(DialogIDs.EventsDialog);
+		}
+		while (dialogToOpen && dialogsToOpen.Count > 0)
+		{
+			UIManager.instance.showDialog.Invoke(dialogsToOpen.Dequeue());
+		}
+		if (dailyOfferDialogToShow)
+		{
+			UIManager.instance.showDialog.Invoke(DialogIDs.DailyOfferDialog);
+		}
 	}
 
 	public void NoMoreEventsToShow()

@@ -27,11 +27,10 @@ public class BgDayCompleteDialog : MonoBehaviour
         {
             SoundManager.instance.PlaySound(SoundItem.day_complete_gift);    
         }
+        StartCoroutine(LateOnEnable());
+        AddReward(BgDayController.instance.rewardList);
     }
 
-    /// <summary>
-    /// Nothing in this class starts this coroutine.
-    /// </summary>
     IEnumerator LateOnEnable()
     {
         yield return new WaitForSeconds(0.3f);

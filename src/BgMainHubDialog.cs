@@ -246,7 +246,7 @@ public class BgMainHubDialog : MonoBehaviour
 
     /// <summary>
     /// Holds isMainHubEnabled false until the tutorial object exists and, if the star tutorial was
-    /// started, until step 6 is done; only then is the UI queue checked.
+    /// started, until step 6 is done; only then are the events and the UI queue checked.
     /// </summary>
     IEnumerator WaitForNextStep()
     {
@@ -285,6 +285,8 @@ public class BgMainHubDialog : MonoBehaviour
         isMainHubEnabled = true;
         Debug.Log("Main Hub is enabled and ready");
 
+        BG_EventController.Instance.CheckForUnlockedEvents();
+        BG_EventController.Instance.ShowEventDialogue();
         UIManager.instance.CheckQueue();
     }
 
@@ -322,6 +324,9 @@ public class BgMainHubDialog : MonoBehaviour
 
     void Start()
     {
+        BG_EventController.OnEnableLevelsInRowEvent += ShowLevelsInRowEventButton;
+        BG_EventController.OnEnableSpecialOfferEvent += ShowSpecialOffer;
+        BG_EventController.OnEnableDailyOfferEvent += ShowDailyOffer;
     }
 
     public void ShowLevelsInRowEventButton(bool show)

@@ -38,6 +38,7 @@ public class BgPlayButtonText : MonoBehaviour
             Debug.Log("Gonna wait for intro controller");
             yield return new WaitUntil(() => BgIntroController.instance != null);
             Debug.Log("Intro controller is not null");
+            BgIntroController.instance.onIntroFinishAction += PlayFirebaseEvent;
             yield return new WaitUntil(() => !BgIntroController.instance.gameObject.activeInHierarchy);
             Debug.Log("Intro Controller is not active in hierarchy");
         }
@@ -75,8 +76,8 @@ public class BgPlayButtonText : MonoBehaviour
     }
 
     /// <summary>
-    /// Unsubscribes PlayFirebaseEvent even though only removal happens here; removing a handler
-    /// that was never added is harmless.
+    /// Removes the PlayFirebaseEvent handler that OnEnableCoroutine adds while waiting for the
+    /// intro; removing a handler that was never added is harmless.
     /// </summary>
     private void OnDisable()
     {

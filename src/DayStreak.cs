@@ -118,11 +118,13 @@ public class DayStreak : MonoBehaviour
         Debug.Log("Unlocking daily rewards");
         PlayerPrefs.SetInt("DayStreakReward", 1);
         DailyRewardController.instance.dailyRewardCollected = false;
-        PlayerPrefs.SetInt("DailyRewardsUnlocked", dailyRewardsUnlocked ? 1 : 0);
+        dailyRewardsUnlocked = true;
+        PlayerPrefsX.SetBool("dailysUnlocked", dailyRewardsUnlocked);
     }
 
     private void OnApplicationQuit()
     {
+        PlayerPrefs.SetString(BG_ProfileData.Instance.profileName + "LastPlayedDateTime", DateTime.Now.ToBinary().ToString());
     }
 
     public delegate void SetAchievementHighest(GoalType goalType, int value);

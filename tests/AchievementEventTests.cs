@@ -178,6 +178,8 @@ public class AchievementEventTests : GameTest, IDisposable
             row.checkmark.SetActive(false);
             row.claimButton = Ui("Claim", row.transform);
             row.claimButton.AddComponent<Button>().onClick.AddListener(row.ClaimReward);
+            row.inactiveClaimButton = Ui("InactiveClaim", row.transform);
+            row.reward = Ui("Reward", row.transform);
             sorting.achievements.Add(row.gameObject);
             rows.Add(row);
         }
@@ -187,6 +189,9 @@ public class AchievementEventTests : GameTest, IDisposable
         Assert.Equal(new[] { 2, 0, 1 }, rows.ConvertAll(r => r.transform.GetSiblingIndex()));
         Assert.Equal("1/3", rows[1].progressBarText.text);
         Assert.True(rows[0].checkmark.activeSelf && !rows[1].checkmark.activeSelf);
+        // Claim only on the completed, unclaimed row; the unfinished ones show the inactive claim.
+        Assert.True(rows[0].claimButton.activeSelf && !rows[0].inactiveClaimButton.activeSelf && rows[0].reward.activeSelf);
+        Assert.True(!rows[1].claimButton.activeSelf && rows[1].inactiveClaimButton.activeSelf && !rows[2].claimButton.activeSelf);
 
         Host.ClickButton(rows[0].claimButton);
         Host.ClickButton(rows[0].claimButton);
@@ -195,6 +200,10 @@ public class AchievementEventTests : GameTest, IDisposable
         Assert.True(done.step.rewardCollected);
         Assert.False(achievements.achievementRewardToCollect);
         Assert.True(JsonUtility.FromJson<AchievementsDataJson>(PlayerPrefs.GetString("AnaLocalAchievements")).achievements[0].step.rewardCollected);
+        // Reopened, the collected row shows neither claim nor its reward.
+        window.SetActive(false);
+        window.SetActive(true);
+        Assert.True(!rows[0].claimButton.activeSelf && !rows[0].inactiveClaimButton.activeSelf && !rows[0].reward.activeSelf);
 
         window.AddComponent<AchievementWindowHelper>().CloseAchievementWindow();
         Host.Run(0.6f);
@@ -329,6 +338,42 @@ public class AchievementEventTests : GameTest, IDisposable
         events.ExtendEventDuration(1);
         Assert.True(streak.remainingDuration > 86000);
         Assert.Contains("\"isFailed\":false", PlayerPrefs.GetString("LocalEvents"));
+    }
+
+    [Fact]
+    public void WithNothingSavedTheReadyHubStartsTheReachedEventSavesItShowsItsIconAndOpensItsIntroWindow()
+    {
+        BG_IngameEvent streak = BeginEventScene();
+        Make<Firebase.FirebaseCustomController>("FirebaseCustomController");
+        BGIconsPanel panel = Make<BGIconsPanel>("IconsPanel");
+        panel.icons.Add(new IconInfo { iconName = IconName.FLAWLESS, iconPrefferedSide = IconSide.LEFT, iconGOLeft = Ui("FlawlessIcon") });
+        panel.icons[0].iconGOLeft.SetActive(false);
+        GameObject dialog = Ui("EventsDialog");
+        dialog.SetActive(false);
+        BG_EventsWindows windows = dialog.AddComponent<BG_EventsWindows>();
+        windows.windows.Add(new EventWindowsData { windowId = EventWindowsList.NoMistakeIntro, windowObject = Ui("Intro", dialog.transform) });
+        // This time the hub itself, shown from the start: it is ready once its content brings the tutorial object.
+        BgMainHubDialog hub = BgMainHubDialog.instance;
+        hub.isMainHubEnabled = false;
+        hub.playButton = Ui("Play", hub.transform).AddComponent<Button>();
+        hub.taskNotificationButton = Ui("TaskNotification", hub.transform).AddComponent<Button>();
+        Ui("Glow", hub.taskNotificationButton.transform);
+        hub.gameObject.SetActive(true);
+        EndMainScene();
+        Assert.True(PlayerPrefs.HasKey("LocalEvents"));
+        Assert.False(streak.isActive);
+
+        Make<BG_TutorialObject>("Tutorial");
+        Host.Step();
+        Assert.True(streak.isActive && streak.started);
+        Assert.Contains("\"isActive\":true,\"started\":true", PlayerPrefs.GetString("LocalEvents"));
+        Assert.True(panel.icons[0].iconGOLeft.activeSelf);
+        Assert.Equal(new[] { DialogIDs.EventsDialog }, shown);
+
+        // The dialog's animation shows it: the intro window, which consumes the request.
+        dialog.SetActive(true);
+        Assert.True(windows.windows[0].windowObject.activeSelf);
+        Assert.False(BG_EventController.Instance.eventToShow);
     }
 
     [Fact]

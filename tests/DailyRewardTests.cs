@@ -106,6 +106,51 @@ public class DailyRewardTests : GameTest, IDisposable
         }
     }
 
+    /// <summary>A launch of MainScene for profile "Ana": the day controller, achievements (one DAYS_IN_A_ROW goal) and their listener, daily rewards and the day streak.</summary>
+    private Achievement LaunchWithDayStreak()
+    {
+        Host.Reset();
+        Host.SetDataFolder(dataFolder);
+        Achievement daysInARow = ScriptableObject.CreateInstance<Achievement>();
+        daysInARow.goalType = GoalType.DAYS_IN_A_ROW;
+        daysInARow.step = new AchievementStep { goalAmount = 7, isActive = true };
+        Host.BeginScene();
+        Make<BG_ProfileData>("ProfileData").profileName = "Ana";
+        Make<BgDayController>("BgDayController");
+        AchievementController achievements = Make<AchievementController>("AchievementController");
+        achievements.achievements = new List<Achievement> { daysInARow };
+        Make<AchievementListener>("AchievementListener").achievementController = achievements;
+        Make<DailyRewardController>("DailyRewardController");
+        Make<DayStreak>("DayStreak");
+        Host.EndScene();
+        Host.Step();
+        return daysInARow;
+    }
+
+    [Fact]
+    public void ARunThatEndsStoresTheProfilesDayAndTheNextDaysRunRaisesTheStreakItsAchievementAndKeepsTheUnlock()
+    {
+        LaunchWithDayStreak();
+        Assert.False(PlayerPrefs.HasKey("AnaDayStreak"));
+        Host.Quit();
+        Assert.Equal(DateTime.Now.Date, DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("AnaLastPlayedDateTime"))).Date);
+
+        // Later the same day the streak starts; the player unlocks the daily rewards.
+        LaunchWithDayStreak();
+        Assert.Equal(1, PlayerPrefs.GetInt("AnaDayStreak"));
+        Assert.Equal(1, PlayerPrefs.GetInt("DayStreakReward"));
+        DayStreak.Instance.UnlockDailyRewards();
+        Host.Quit();
+
+        // As if that run had ended yesterday.
+        PlayerPrefs.SetString("AnaLastPlayedDateTime", DateTime.Now.AddDays(-1).ToBinary().ToString());
+        PlayerPrefs.Save();
+        Achievement daysInARow = LaunchWithDayStreak();
+        Assert.Equal(2, PlayerPrefs.GetInt("AnaDayStreak"));
+        Assert.Equal(2, daysInARow.step.GetCurrentAmount());
+        Assert.True(DayStreak.Instance.dailyRewardsUnlocked);
+    }
+
     [Fact]
     public void CollectingTodaysChestOpensItAdvancesTheStreakAndHandsOverToTheAnimationDialogOnce()
     {

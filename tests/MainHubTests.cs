@@ -49,6 +49,7 @@ public class MainHubTests : GameTest
         days.userInventory = inventory;
         Make<LevelOrder>("LevelOrder").enabled = false;
         Make<BG_TutorialObject>("Tutorial");
+        Make<BG_EventController>("BG_EventController");
         BG_EnergySystem energySystem = Make<BG_EnergySystem>("BG_EnergySystem");
         energySystem.currentEnergy = energy;
         energySystem.maxEnergy = 100;
@@ -92,6 +93,8 @@ public class MainHubTests : GameTest
         intro.dialogAnimator = intro.gameObject.AddComponent<Animator>();
         intro.skipButtonHolder = intro.gameObject.AddComponent<CanvasGroup>();
         intro.finalStep = 3;
+        Make<LevelOrder>("LevelOrder").enabled = false;
+        UI("MainMenu", null).AddComponent<BgPlayButtonText>();
         Host.EndScene();
         int finished = 0;
         intro.onIntroFinishAction += () => finished++;
@@ -110,12 +113,15 @@ public class MainHubTests : GameTest
         Host.Run(3.5f);
         Assert.True(ui.introObject.activeSelf);
         Assert.False(ui.canPlayMusic);
+        Assert.False(PlayerPrefs.HasKey("PfirstTimeHomeScreen"));
 
         Host.Run(0.6f);
         Assert.False(ui.introObject.activeSelf);
         Assert.True(PlayerPrefsX.GetBool("PintroDone"));
         Assert.True(ui.canPlayMusic);
         Assert.Equal(1, finished);
+        // The home screen behind it logs its first impression.
+        Assert.True(PlayerPrefsX.GetBool("PfirstTimeHomeScreen"));
     }
 
     [Fact]

@@ -193,6 +193,32 @@ public class StoryTests : GameTest
     }
 
     [Fact]
+    public void ACompletedDayGrantsAndShowsTheFirstRewardGroupNotYetGivenThenBlocksGameplay()
+    {
+        BuildStory(0, Day(1, Task(0, 0, "Arrive")), Day(2, Task(0, 3, "Paint the fence")));
+        days.rewardList = new List<RewardGroup> { new RewardGroup { isDone = true, coinAmmount = 10 }, new RewardGroup { coinAmmount = 50, hintAmmount = 1, skipAmmount = 2, timeAmmount = 3 } };
+        GameObject dayComplete = UI("DayCompleteDialog", null);
+        dayComplete.SetActive(false);
+        BgDayCompleteDialog dialog = dayComplete.AddComponent<BgDayCompleteDialog>();
+        Wire(dialog);
+        UIManager.instance.gameplayBlocker.SetActive(false);
+        int[] before = { inventory.coinsBalance, inventory.hintsBalance, inventory.skipsBalance, inventory.timeBalance };
+
+        days.FinishTask("cutscene");
+        Assert.Equal(new[] { DialogIDs.DayCompleteDialog }, shown);
+        // Its animation shows the dialog.
+        dayComplete.SetActive(true);
+        Assert.Equal(new[] { before[0] + 50, before[1] + 1, before[2] + 2, before[3] + 3 }, new[] { inventory.coinsBalance, inventory.hintsBalance, inventory.skipsBalance, inventory.timeBalance });
+        Assert.Equal("50", dialog.coinText.text);
+        Assert.Equal("3", dialog.timeText.text);
+        Assert.True(days.rewardList[1].isDone);
+        Assert.Equal(1, PlayerPrefs.GetInt("rewardId"));
+        Assert.False(UIManager.instance.gameplayBlocker.activeSelf);
+        Host.Run(0.35f);
+        Assert.True(UIManager.instance.gameplayBlocker.activeSelf);
+    }
+
+    [Fact]
     public void ContinueAfterTheLastDayOpensTheEndScreenWhichSavesTheEditionFinish()
     {
         PlayerPrefsX.SetBool("PcurrentDay_1", true);

@@ -6,7 +6,7 @@ using UnityEngine.Events;
 namespace Firebase
 {
     /// <summary>
-    /// Startup hook that loads the player's inventory and achievements once the scene starts.
+    /// Startup hook that loads the player's inventory, achievements and events once the scene starts.
     /// </summary>
     public class FirebaseCustomController : MonoBehaviour
     {
@@ -31,6 +31,7 @@ namespace Firebase
         {
             EconomyManager.instance.inventory.LoadInventory();
             AchievementController.Instance.LoadAchievements();
+            BG_EventController.Instance.LoadEvents();
         }
     }
 }
