@@ -10,7 +10,7 @@ using Xunit;
 
 public class SaveLoadTests : GameTest
 {
-    /// <summary>What the inventory load at start needs: the profile, the economy with a fresh inventory asset, achievements and the loader.</summary>
+    /// <summary>What the inventory load at start needs: the profile, the economy with a fresh inventory asset, achievements, events and the loader.</summary>
     private static UserInventory BuildGame(string profile)
     {
         Host.BeginScene();
@@ -18,6 +18,7 @@ public class SaveLoadTests : GameTest
         EconomyManager economy = Make<EconomyManager>("EconomyManager");
         economy.inventory = ScriptableObject.CreateInstance<UserInventory>();
         Make<AchievementController>("AchievementController");
+        Make<BG_EventController>("BG_EventController");
         Make<FirebaseCustomController>("FirebaseCustomController");
         Host.EndScene();
         Host.Step();
@@ -167,7 +168,7 @@ public class SaveLoadTests : GameTest
         hints.step.SetCurrentAmount(5);
         days.achievementController = AchievementController.Instance;
         days.achievementController.achievements = new List<Achievement> { hints };
-        days.eventController = Make<BG_EventController>("EventController");
+        days.eventController = BG_EventController.Instance;
         days.eventController.allEvents = new List<BG_IngameEvent> { Event() };
         days.eventController.allEvents[0].isActive = true;
         days.dayStreakController = Make<DayStreak>("DayStreak");
