@@ -105,8 +105,7 @@ public class ReactionController : MonoBehaviour
 
     private void ScheduleHint()
     {
-        if (HintManager.instance != null)
-            HintManager.instance.TasksChanged();
+        HintManager.instance.TasksChanged();
     }
 
     [System.Serializable]
