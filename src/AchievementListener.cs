@@ -18,6 +18,8 @@ public class AchievementListener : MonoBehaviour
         DialogueReaderHelper.OnAchievementIncrement += achievementController.IncrementAchievementAllSteps;
         ClearLevelsStreak.OnSetAchievementHighest += achievementController.SetAchievementToHighestValue;
         HintManager.OnAchievementIncrement += achievementController.IncrementAchievement;
+        Economy.EconomyManager.OnAchievementIncrement += achievementController.IncrementAchievement;
+        DorbeRia.BG_EnergySystem.OnAchievementIncrement += achievementController.IncrementAchievement;
     }
 
     /// <summary>
@@ -34,5 +36,7 @@ public class AchievementListener : MonoBehaviour
         DialogueReaderHelper.OnAchievementIncrement -= achievementController.IncrementAchievementAllSteps;
         ClearLevelsStreak.OnSetAchievementHighest -= achievementController.SetAchievementToHighestValue;
         HintManager.OnAchievementIncrement -= achievementController.IncrementAchievement;
+        Economy.EconomyManager.OnAchievementIncrement -= achievementController.IncrementAchievement;
+        DorbeRia.BG_EnergySystem.OnAchievementIncrement -= achievementController.IncrementAchievement;
     }
 }

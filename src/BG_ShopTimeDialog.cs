@@ -16,10 +16,12 @@ public class BG_ShopTimeDialog : MonoBehaviour
 
 	public void ClickButton(string animationName)
 	{
+		StartCoroutine(LateClickButton(animationName));
 	}
 
     public void ClickButtonFree(string animationName)
     {
+		StartCoroutine(LateClickButtonFree(animationName));
 	}
 
 	/// <summary>
@@ -45,5 +47,20 @@ public class BG_ShopTimeDialog : MonoBehaviour
 					buyAnimation.Play(animationName);
 			}
 		}
+	}
+
+	/// <summary>
+	/// The free button's click: no product to afford, so the click plays at once and the buy
+	/// animation 0.3 s later.
+	/// </summary>
+	IEnumerator LateClickButtonFree(string animationName)
+	{
+		if (buttonClick != null)
+			buttonClick.Play();
+
+		yield return new WaitForSeconds(0.3f);
+
+		if (buyAnimation != null)
+			buyAnimation.Play(animationName);
 	}
 }

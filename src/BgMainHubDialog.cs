@@ -322,6 +322,10 @@ public class BgMainHubDialog : MonoBehaviour
 
     void Start()
     {
+        BG_EnergySystem.Instance.OnEnergyChange += UpdateEnergyAmmount;
+        BG_EnergySystem.Instance.OnRechargeTimeChange += UpdateEnergyTime;
+        UpdateEnergyAmmount();
+        UpdateEnergyTime();
     }
 
     public void ShowLevelsInRowEventButton(bool show)

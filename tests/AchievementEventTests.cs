@@ -94,6 +94,7 @@ public class AchievementEventTests : GameTest, IDisposable
     {
         Achievement first = Goal(GoalType.USE_SKIP, 1, true, "Skipper"), second = Goal(GoalType.USE_SKIP, 3, false, "Skipper II");
         BeginMainScene(first, second, Goal(GoalType.USE_HINT, 1, true, "Hinter"));
+        inventory.skipsBalance = 2;
         SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
         level.name = "Room_05_01";
         Make<LevelManager>("LevelManager").singleLevel = level;
@@ -119,6 +120,30 @@ public class AchievementEventTests : GameTest, IDisposable
         AchievementsDataJson saved = JsonUtility.FromJson<AchievementsDataJson>(PlayerPrefs.GetString("AnaLocalAchievements"));
         Assert.True(saved.achievements[0].step.isCompleted && saved.achievements[1].step.isActive);
         Assert.Equal(1, saved.achievements[1].step.GetCurrentAmount());
+    }
+
+    [Fact]
+    public void UsingATimeItemAndSpendingEnergyAdvanceTheirAchievements()
+    {
+        Achievement time = Goal(GoalType.USE_TIME, 1, true, "Timer"), energy = Goal(GoalType.SPEND_ENERGY, 50, true, "Spender");
+        BeginMainScene(time, energy);
+        Make<LevelManager>("LevelManager").enabled = false;
+        Make<BG_GameplayTimer>("GameplayTimer");
+        DorbeRia.BG_EnergySystem holder = Make<DorbeRia.BG_EnergySystem>("BG_EnergySystem");
+        holder.maxEnergy = 100;
+        holder.regenerateRate = 300;
+        HintManager hints = Make<HintManager>("HintManager");
+        // Its Start reads the loaded level, which is not this route.
+        hints.enabled = false;
+        EndMainScene();
+        Host.Step();
+
+        // The HUD's time button, then the F key's 20 energy.
+        hints.TimeButtonClicked();
+        Host.KeyDown(KeyCode.F);
+        Host.Step();
+        Assert.True(time.step.isCompleted);
+        Assert.Equal(20, energy.step.GetCurrentAmount());
     }
 
     [Fact]

@@ -106,20 +106,31 @@ public class InLevelHelpTests : GameTest
     }
 
     [Fact]
-    public void AddingTimeUnderTheLimitEndsTheWarning()
+    public void TheTimeButtonUsesATimeItemToAddTimeWhichUnderTheLimitEndsTheWarning()
     {
         StartLevelTimer(6, 5);
+        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
+        UserInventory inventory = ScriptableObject.CreateInstance<UserInventory>();
+        inventory.timeBalance = 1;
+        Make<EconomyManager>("EconomyManager").inventory = inventory;
+        HintManager hints = Make<HintManager>("HintManager");
+        // Its Start reads the loaded level, which is not this route.
+        hints.enabled = false;
         Host.Run(3.5f);
         Assert.True(text.transform.localScale.x > 1f);
 
-        // The debug key adds time as the time-out dialog's button does.
-        Host.KeyDown(KeyCode.T);
-        Host.Step();
-        Host.KeyUp(KeyCode.T);
+        // The HUD's time button.
+        hints.TimeButtonClicked();
         Host.Run(0.6f);
         Assert.Equal("00:33", text.text);
         Assert.Equal(Vector3.one, text.transform.localScale);
         Assert.Equal(Color.white, text.color);
+        Assert.Contains("\"timeBalance\":0", PlayerPrefs.GetString("PLocalUserInventory"));
+
+        // None left: no time is added.
+        hints.TimeButtonClicked();
+        Host.Run(1f);
+        Assert.Equal("00:32", text.text);
     }
 
     [Fact]
@@ -129,7 +140,10 @@ public class InLevelHelpTests : GameTest
         SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
         level.name = "Room_05_01";
         LevelManager.instance.singleLevel = level;
-        Make<EconomyManager>("EconomyManager").inventory = ScriptableObject.CreateInstance<UserInventory>();
+        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
+        UserInventory inventory = ScriptableObject.CreateInstance<UserInventory>();
+        inventory.timeBalance = 0;
+        Make<EconomyManager>("EconomyManager").inventory = inventory;
         GameObject dialog = new GameObject("TimeOutDialog", typeof(RectTransform));
         dialog.SetActive(false);
         BGTimeOutDialog timeOut = dialog.AddComponent<BGTimeOutDialog>();
@@ -141,13 +155,20 @@ public class InLevelHelpTests : GameTest
         // The dialog queue swaps the gameplay menu (the timer's screen) for the dialog, and back after the click.
         timer.gameObject.SetActive(false);
         dialog.SetActive(true);
+        // With no time item left, the time shop opens over the dialog and no time is added.
+        Host.ClickButton(timeOut.addMoreTimeButton.gameObject);
+        Assert.Equal(new[] { DialogIDs.TimeOutDialog, DialogIDs.ShopTimeDialogOutOfTime }, shown);
+        Assert.Equal(0f, timer.currentTime);
+
+        inventory.AddTime(1);
         Host.ClickButton(timeOut.addMoreTimeButton.gameObject);
         dialog.SetActive(false);
         timer.gameObject.SetActive(true);
         Host.Run(1.6f);
         Assert.Equal("00:29", text.text);
         Assert.Equal(new[] { DialogIDs.GamePlayMenu, DialogIDs.TimeOutDialog }, closed);
-        Assert.Equal(new[] { DialogIDs.TimeOutDialog, DialogIDs.GamePlayMenu }, shown);
+        Assert.Equal(new[] { DialogIDs.TimeOutDialog, DialogIDs.ShopTimeDialogOutOfTime, DialogIDs.GamePlayMenu }, shown);
+        Assert.Equal(0, inventory.timeBalance);
     }
 
     [Fact]
@@ -201,9 +222,15 @@ public class InLevelHelpTests : GameTest
         tasks.isActive = true;
         TaskCondition open = new TaskCondition { reactionID = "Open drawer", interactableNames = new List<string> { "Drawer" }, showPointerHint = false };
         tasks.tasks = new List<SingleTask> { new SingleTask { conditions = new List<TaskCondition> { open } } };
+        TaskCollection next = ScriptableObject.CreateInstance<TaskCollection>();
+        next.isActive = true;
+        next.hintGroup = 1;
+        next.tasks = new List<SingleTask> { new SingleTask { conditions = new List<TaskCondition> { new TaskCondition { reactionID = "Open box", interactableNames = new List<string> { "Box" }, showPointerHint = false } } } };
         SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
         level.name = "Room_05_01";
-        level.taskCollection = new[] { tasks };
+        level.taskCollection = new[] { tasks, next };
+        UserInventory inventory = ScriptableObject.CreateInstance<UserInventory>();
+        inventory.hintsBalance = 1;
         List<string> reactions = new List<string>();
 
         Host.BeginScene();
@@ -221,7 +248,7 @@ public class InLevelHelpTests : GameTest
         Make<UIManager>("UIManager").enabled = false;
         Make<HOLevelOrder>("HOLevelOrder");
         Make<ReactionController>("ReactionController");
-        Make<EconomyManager>("EconomyManager");
+        Make<EconomyManager>("EconomyManager").inventory = inventory;
         AudioMixer mixer = Host.CreateAudioMixer("Mixer", new[] { "Standard" }, new[] { "UISounds", "Music" });
         Make<SoundManager>("SoundManager").defaultAudioMixer = mixer;
         Make<MixerController>("MixerController").standardSnapshot = mixer.FindSnapshot("Standard");
@@ -262,6 +289,14 @@ public class InLevelHelpTests : GameTest
         Assert.Equal(new[] { "Open drawer BeforeHint" }, reactions);
         Assert.False(cooldown.helpReady);
         Assert.Equal(0f, cooldown.fillImage.GetComponent<Image>().fillAmount);
+        Assert.Contains("\"hintsBalance\":0", PlayerPrefs.GetString("PLocalUserInventory"));
+
+        // The next hint group's hint, with no hints left, still shows and leaves the balance at 0.
+        open.completed = true;
+        Host.Run(15.5f);
+        Host.ClickButton(screen.helpButton);
+        Assert.Equal("Open box BeforeHint", reactions[1]);
+        Assert.Equal(0, inventory.hintsBalance);
     }
 
     [Fact]

@@ -154,6 +154,7 @@ public class LevelLifecycleTests : GameTest
         Assert.Equal(new[] { DialogIDs.LevelDone }, shown);
         Assert.Equal("Skipped", State("Room01", "Room_01_01"));
         Assert.Equal("Active", State("Room02", "Room_02_01"));
+        Assert.Contains("\"skipsBalance\":0", PlayerPrefs.GetString("PLocalUserInventory"));
     }
 
     [Fact]

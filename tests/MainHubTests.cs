@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DorbeRia;
 using Economy;
 using Economy.Inventory;
+using Economy.Rewards;
 using Interfaces.Interactable;
 using TMPro;
 using UnityEngine;
@@ -43,6 +44,7 @@ public class MainHubTests : GameTest
         Make<ZoomZoneController>("ZoomZoneController").contentObj = new GameObject("Level");
         inventory = ScriptableObject.CreateInstance<UserInventory>();
         inventory.starsBalance = stars;
+        inventory.currentEnergy = energy;
         Make<EconomyManager>("EconomyManager").inventory = inventory;
         days = Make<BgDayController>("BgDayController");
         days.days = new List<BgDay> { day };
@@ -50,8 +52,8 @@ public class MainHubTests : GameTest
         Make<LevelOrder>("LevelOrder").enabled = false;
         Make<BG_TutorialObject>("Tutorial");
         BG_EnergySystem energySystem = Make<BG_EnergySystem>("BG_EnergySystem");
-        energySystem.currentEnergy = energy;
         energySystem.maxEnergy = 100;
+        energySystem.regenerateRate = 300;
 
         hub = Make<BgMainHubDialog>("MainHub");
         hub.playButton = UI("PlayButton", hub.transform).AddComponent<Button>();
@@ -63,9 +65,19 @@ public class MainHubTests : GameTest
         hub.energyFillImage = UI("EnergyFill", hub.transform).AddComponent<Image>();
         hub.ammountText = UI("EnergyText", hub.transform).AddComponent<TextMeshProUGUI>();
         hub.energyTimeBar = UI("EnergyTimeBar", hub.transform);
+        hub.energyTimer = UI("EnergyTimer", hub.transform).AddComponent<TextMeshProUGUI>();
         Host.EndScene();
         ui.showDialog.AddListener(shown.Add);
         ui.closeDialog.AddListener(closed.Add);
+        // The second frame reads the saved energy.
+        Host.RunFrames(2);
+    }
+
+    private static void Press(KeyCode key)
+    {
+        Host.KeyDown(key);
+        Host.Step();
+        Host.KeyUp(key);
         Host.Step();
     }
 
@@ -149,8 +161,6 @@ public class MainHubTests : GameTest
         int played = 0;
         hub.onPlayLevel.AddListener(() => played++);
 
-        // The energy system's change (wired in the scene) refreshes the hub.
-        hub.UpdateEnergyAmmount();
         Assert.Equal("10/100", hub.ammountText.text);
         Assert.False(hub.playButton.interactable);
         Assert.True(hub.playButtonNoEnergy.activeSelf);
@@ -158,8 +168,11 @@ public class MainHubTests : GameTest
         Host.Run(0.5f);
         Assert.Equal(0, played + spawned);
 
-        BG_EnergySystem.Instance.currentEnergy = 40;
-        hub.UpdateEnergyAmmount();
+        // F spends 20, refused when short; E adds 20.
+        Press(KeyCode.F);
+        Assert.Equal("10/100", hub.ammountText.text);
+        Press(KeyCode.E);
+        Assert.Equal("30/100", hub.ammountText.text);
         Assert.True(hub.playButton.interactable);
         Assert.False(hub.playButtonNoEnergy.activeSelf);
         Host.ClickButton(hub.playButton.gameObject);
@@ -174,6 +187,28 @@ public class MainHubTests : GameTest
         Assert.True(InputManager.instance.GetController().gameObject.activeSelf);
         // Host.Reset sends no OnDisable: leave no static subscriber behind for later tests.
         check.enabled = false;
+    }
+
+    [Fact]
+    public void EnergyEarnedAwayIsCreditedItRegeneratesOnTheClockUpToTheBarAndBoughtEnergyPassesIt()
+    {
+        // 650 s away at one point each 300 s: two points, and 250 s left of the next.
+        PlayerPrefs.SetString("LastPlayedDateTime", System.DateTime.Now.AddSeconds(-650).ToBinary().ToString());
+        BuildHome(energy: 80);
+        Assert.Equal("82/100", hub.ammountText.text);
+        Assert.Equal("04:10", hub.energyTimer.text);
+
+        Host.Run(250f, 0.25f);
+        Assert.Equal("83/100", hub.ammountText.text);
+        Assert.Equal("05:00", hub.energyTimer.text);
+
+        Press(KeyCode.E);
+        Assert.Equal("100/100", hub.ammountText.text);
+        RewardableItem reward = ScriptableObject.CreateInstance<RewardableItem>();
+        reward.rewards = new List<RewardableItem.OneReward> { new RewardableItem.OneReward { itemType = RewardableItem.OneReward.ItemType.Energy, amount = 30 } };
+        EconomyManager.instance.RewardItem(reward);
+        Assert.Equal("130/100", hub.ammountText.text);
+        Assert.Contains("\"currentEnergy\":130", PlayerPrefs.GetString("PLocalUserInventory"));
     }
 
     [Fact]

@@ -162,7 +162,9 @@ public class MinigameFrameworkTests : MinigameTest
         BuildScene();
         Make<LevelManager>("LevelManager");
         Make<ReactionController>("ReactionController");
-        Make<Economy.EconomyManager>("EconomyManager");
+        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
+        UserInventory inventory = ScriptableObject.CreateInstance<UserInventory>();
+        Make<Economy.EconomyManager>("EconomyManager").inventory = inventory;
         // Its Start reads the level, which is not this route.
         Make<HintManager>("HintManager").enabled = false;
         GameObject go = new GameObject("DragMg");
@@ -178,6 +180,7 @@ public class MinigameFrameworkTests : MinigameTest
         Assert.Equal(new InteractableObject[] { mgo }, skipped);
         Assert.Contains("MiniGame Skipped", reactions);
         Assert.Equal(new InteractableObject[] { mgo }, completed);
+        Assert.Equal(0, inventory.skipsBalance);
     }
 
     [Fact]

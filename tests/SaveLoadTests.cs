@@ -19,21 +19,26 @@ public class SaveLoadTests : GameTest
         economy.inventory = ScriptableObject.CreateInstance<UserInventory>();
         Make<AchievementController>("AchievementController");
         Make<FirebaseCustomController>("FirebaseCustomController");
+        DorbeRia.BG_EnergySystem energy = Make<DorbeRia.BG_EnergySystem>("BG_EnergySystem");
+        energy.maxEnergy = 100;
+        energy.regenerateRate = 300;
         Host.EndScene();
-        Host.Step();
+        Host.RunFrames(2);
         return economy.inventory;
     }
 
     [Fact]
-    public void SavedCoinsAreReadBackForTheProfileAfterARestart()
+    public void SavedCoinsAndEnergyAreReadBackForTheProfileAfterARestart()
     {
         BuildGame("Ana").AddCoins(120);
+        DorbeRia.BG_EnergySystem.Instance.UseEnergy(30);
         Assert.Contains("\"coinsBalance\":120", PlayerPrefs.GetString("AnaLocalUserInventory"));
 
         Host.Quit();
         Host.Reset();
         Host.SetDataFolder(dataFolder);
         Assert.Equal(120, BuildGame("Ana").coinsBalance);
+        Assert.Equal(70, DorbeRia.BG_EnergySystem.Instance.currentEnergy);
     }
 
     [Fact]

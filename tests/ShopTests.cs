@@ -80,11 +80,14 @@ public class ShopTests : GameTest
         Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
         inventory = ScriptableObject.CreateInstance<UserInventory>();
         inventory.coinsBalance = coins;
+        inventory.currentEnergy = 3;
         Make<EconomyManager>("EconomyManager").inventory = inventory;
         EnergySystem energy = Make<EnergySystem>("EnergySystem");
         energy.maxEnergyNew = 5;
         energy.regenerateRateNew = 60;
-        Make<DorbeRia.BG_EnergySystem>("BG_EnergySystem");
+        DorbeRia.BG_EnergySystem bgEnergy = Make<DorbeRia.BG_EnergySystem>("BG_EnergySystem");
+        bgEnergy.maxEnergy = 5;
+        bgEnergy.regenerateRate = 60;
         Make<UIManager>("UIManager").enabled = false;
         Make<LevelManager>("LevelManager").singleLevel = ScriptableObject.CreateInstance<SingleLevel>();
         Make<BgLevelChoseMainHub>("BgLevelChoseMainHub");
@@ -105,7 +108,8 @@ public class ShopTests : GameTest
         manager.skipNotification = true;
         Host.EndScene();
         manager.OnPurchase += ok => purchased = ok;
-        Host.Step();
+        // The second frame reads the saved energy.
+        Host.RunFrames(2);
         return manager;
     }
 
@@ -129,7 +133,40 @@ public class ShopTests : GameTest
         Assert.Equal(new[] { 5, 2, 6 }, new[] { inventory.hintsBalance, inventory.skipsBalance, inventory.timeBalance });
         Assert.Equal(9, EnergySystem.Instance.currentEnergyNew);
         Assert.Equal(9, PlayerPrefs.GetInt("CurrentEnergyAmmount"));
+        // Bought energy may pass the bar (5).
+        Assert.Equal(7, DorbeRia.BG_EnergySystem.Instance.currentEnergy);
         Assert.Contains("\"coinsBalance\":50", PlayerPrefs.GetString("PLocalUserInventory"));
+        Assert.Contains("\"currentEnergy\":7", PlayerPrefs.GetString("PLocalUserInventory"));
+    }
+
+    [Fact]
+    public void ATimeBundleButtonPlaysItsBuyAnimationOnlyWhenThePlayerCanAffordIt()
+    {
+        BuildCoinShop(100);
+        // The time shop's button: its Inspector click runs before the purchase that its button manager adds at Start.
+        GameObject go = new GameObject("TimeBundle", typeof(RectTransform));
+        BG_ShopTimeDialog shop = go.AddComponent<BG_ShopTimeDialog>();
+        shop.buttonClick = Make<ParticleSystem>("Click", go.transform);
+        shop.buyAnimation = go.AddComponent<Animator>();
+        go.AddComponent<Button>().onClick.AddListener(() => shop.ClickButton("Buy"));
+        IAPButtonManager manager = go.AddComponent<IAPButtonManager>();
+        manager.buyType = IAPButtonManager.BuyType.Coins;
+        manager.productId = "bundle";
+        manager.skipNotification = true;
+        Host.Step();
+        bool Bought() => shop.buyAnimation.GetCurrentAnimatorStateInfo(0).IsName("Buy");
+
+        Host.ClickButton(go);
+        Host.Run(0.4f);
+        Assert.False(shop.buttonClick.isPlaying || Bought());
+
+        inventory.AddCoins(100);
+        Host.ClickButton(go);
+        Assert.True(shop.buttonClick.isPlaying);
+        Host.Run(0.2f);
+        Assert.False(Bought());
+        Host.Run(0.2f);
+        Assert.True(Bought());
     }
 
     [Fact]

@@ -50,11 +50,21 @@ namespace DorbeRia
             Instance = this;
         }
 
+        /// <summary>
+        /// A frame on, when every Start (the inventory's load among them) has run, reads the saved
+        /// energy from the profile's inventory, then credits the time away and starts the regeneration.
+        /// </summary>
         IEnumerator Start()
         {
+            yield return new WaitUntil(() => Economy.EconomyManager.instance != null);
+            yield return null;
+            currentEnergy = Economy.EconomyManager.instance.inventory.GetEnergy();
             inventoryLoaded = true;
 
-            yield return null;
+            // On a first run the clock starts now, so no time away is credited.
+            if (!PlayerPrefs.HasKey("LastPlayedDateTime"))
+                SaveLastPlayedTime();
+            StartCoroutine(EnergyOverTimeCoroutine());
         }
 
         private void Update()
@@ -86,31 +96,76 @@ namespace DorbeRia
 
         public void AddEnergy(int val)
         {
+            ChangeEnergyAmmount(val);
         }
         public void BuyEnergy(int val)
         {
+            ChangeEnergyAmmount(val, true);
         }
 
         public void UseEnergy(int val)
         {
+            if (currentEnergy >= val)
+            {
+                ChangeEnergyAmmount(-val);
+                OnAchievementIncrement?.Invoke(GoalType.SPEND_ENERGY, val);
+            }
         }
 
+        /// <summary>
+        /// Never below 0 and, unless canGoOwer, never past maxEnergy, though a bar already past it is
+        /// not lowered. Once the inventory is read, the new amount is saved there.
+        /// </summary>
         private void ChangeEnergyAmmount(int val, bool canGoOwer = false)
         {
+            currentEnergy = Mathf.Clamp(currentEnergy + val, 0, canGoOwer ? int.MaxValue : Mathf.Max(maxEnergy, currentEnergy));
+            if (inventoryLoaded)
+                Economy.EconomyManager.instance.inventory.SetEnergy(currentEnergy);
+            OnEnergyChange?.Invoke();
         }
 
         public void SetEnergyAmount(int val)
         {
+            ChangeEnergyAmmount(val - currentEnergy, true);
         }
 
+        /// <summary>
+        /// One energy for each whole regenerateRate seconds since lastPlayed (none for a clock set
+        /// back); the rest of a period counts on in AddEnergyCo.
+        /// </summary>
         IEnumerator AddEnergyGeneratedOverTime(DateTime lastPlayed)
         {
+            secondsPast = (int)(DateTime.Now - lastPlayed).TotalSeconds;
+            AddEnergy(Mathf.Max(0, secondsPast / (int)regenerateRate));
+            remainingTimeToCollectEnergy = (int)regenerateRate - secondsPast % (int)regenerateRate;
+            OnRechargeTimeChange?.Invoke();
+            addEnergyCo = AddEnergyCo();
+            StartCoroutine(addEnergyCo);
             yield return null;
         }
 
+        /// <summary>
+        /// Below max, counts the time to the next energy down each second; at 0 it gives 1 energy and
+        /// a new period starts. A countdown zeroed at a full bar starts a whole period.
+        /// </summary>
         IEnumerator AddEnergyCo()
         {
-            yield return null;
+            while (true)
+            {
+                yield return new WaitForSeconds(1);
+                if (currentEnergy < maxEnergy)
+                {
+                    if (remainingTimeToCollectEnergy <= 0)
+                        remainingTimeToCollectEnergy = (int)regenerateRate;
+                    remainingTimeToCollectEnergy--;
+                    if (remainingTimeToCollectEnergy <= 0)
+                    {
+                        AddEnergy(1);
+                        remainingTimeToCollectEnergy = (int)regenerateRate;
+                    }
+                    OnRechargeTimeChange?.Invoke();
+                }
+            }
         }
 
         public float SecondsTillFull()

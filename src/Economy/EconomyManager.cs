@@ -138,10 +138,19 @@ namespace Economy {
         }
 
         public void SpendSkip() {
+            inventory.TryToSpendSkips(1);
+            refreshInventory.Invoke();
         }
         public void SpendTime() {
+            if (inventory.TryToSpendTime(1)) {
+                BG_GameplayTimer.instance.AddTime();
+                OnAchievementIncrement?.Invoke(GoalType.USE_TIME, 1);
+            }
+            refreshInventory.Invoke();
         }
         public void SpendHint() {
+            inventory.TryToSpendHints(1);
+            refreshInventory.Invoke();
         }
 
         public void SpendStar(int ammount)

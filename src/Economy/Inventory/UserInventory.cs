@@ -139,19 +139,19 @@ namespace Economy.Inventory {
         }
 
         public bool HasCoins(int num) {
-            return true;
+            return coinsBalance >= num;
         }
         public bool HasHints(int num) {
-            return true;
+            return hintsBalance >= num;
         }
         public bool HasSkips(int num) {
-            return true;
+            return skipsBalance >= num;
         }
         public bool HasStarts(int num) {
             return starsBalance >= num;
         }
         public bool HasTime(int num) {
-            return true;
+            return timeBalance >= num;
         }
 
         /// <summary>
@@ -167,10 +167,20 @@ namespace Economy.Inventory {
             return false;
         }
         public bool TryToSpendHints(int num) {
+            if (hintsBalance >= num) {
+                hintsBalance -= num;
+                SaveInventory();
+                return true;
+            }
             return false;
         }
         public bool TryToSpendSkips(int num) {
-            return true;
+            if (skipsBalance >= num) {
+                skipsBalance -= num;
+                SaveInventory();
+                return true;
+            }
+            return false;
         }
         public bool TryToSpendStars(int num) {
             if (starsBalance >= num) {
@@ -181,7 +191,12 @@ namespace Economy.Inventory {
             return false;
         }
         public bool TryToSpendTime(int num) {
-            return true;
+            if (timeBalance >= num) {
+                timeBalance -= num;
+                SaveInventory();
+                return true;
+            }
+            return false;
         }
 
     }
