@@ -169,6 +169,7 @@ public class LevelDoneDialog : MonoBehaviour
         {
             SoundManager.instance.FadeOutSound(RandomMusicController.instance.activeSoundItem, 1f);
             SoundManager.instance.PlaySound(SoundItem.level_win_congrats);
+            StartCoroutine(LaterFadeInSound(1f));
         }
 
         GetComponent<ClearLevelsStreakEventDispatch>().StreakContinue();
@@ -207,6 +208,15 @@ public class LevelDoneDialog : MonoBehaviour
         {
             PlayerPrefsX.SetBool(BG_ProfileData.Instance.profileName + "Bonus_06", true);
         }
+
+        BG_EnergySystem.Instance.OnEnergyChange += SetOutOfEnergyButton;
+        SetOutOfEnergyButton();
+        BG_AdMob_Helper.OnShowRewardWindow += ShowRewardWindow;
+        BG_AdMob_Helper.OnNoAdsDialog += EndNoAdsCoroutine;
+        BG_AdMob_Helper.OnDoubleCoinsButton += HideWatchAdButton;
+
+        // The time bonus: giveCoinsAmmount coins for every everySecondsAmmount seconds left on the level timer.
+        StartCoroutine(IncrementCoins(giveCoinsAmmount * (int)(BG_GameplayTimer.instance.currentTime / everySecondsAmmount)));
     }
     IEnumerator LaterFadeInSound(float delay)
     {
@@ -223,6 +233,8 @@ public class LevelDoneDialog : MonoBehaviour
        
 
         coinsRewardAmount = maxVal + 5;
+        EconomyManager.instance.inventory.AddCoins(coinsRewardAmount);
+        EconomyManager.refreshInventory.Invoke();
 
         totalScoreAnimator.gameObject.SetActive(true);
         completionUIAnimator.gameObject.SetActive(true);
@@ -457,9 +469,14 @@ public class LevelDoneDialog : MonoBehaviour
     }
 
 
+    /// <summary>
+    /// Below 20 energy, the hub's play threshold, the out-of-energy Continue shows and Continue
+    /// cannot be used.
+    /// </summary>
     void SetOutOfEnergyButton()
     {
-
+        Continue_OutOfEnergy.SetActive(BG_EnergySystem.Instance.currentEnergy < 20);
+        continueButton.interactable = BG_EnergySystem.Instance.currentEnergy >= 20;
     }
 
     /// <summary>

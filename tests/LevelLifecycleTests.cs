@@ -223,18 +223,24 @@ public class LevelLifecycleTests : GameTest
     }
 
     [Fact]
-    public void TheLevelDoneDialogNamesTheLevelGivesAStarCountsTheStreakAndOffersContinue()
+    public void TheLevelDoneDialogNamesTheLevelGivesAStarCountsTheStreakPaysItsCoinsAndGatesContinueOnEnergy()
     {
         BuildLevels();
         order.ActiveLevelStarted();
         ReactionController.instance.InvokeReaction("Finish level");
         Host.Run(0.5f);
+        inventory.currentEnergy = 10;
         Host.BeginScene();
         BgMainHubDialog hub = Make<BgMainHubDialog>("MainHubDialog");
         hub.enabled = false;
         hub.taskNotificationButton = Make<UnityEngine.UI.Button>("TaskNotification");
         hub.playButton = Make<UnityEngine.UI.Button>("Play");
         Make<RandomMusicController>("RandomMusicController").enabled = false;
+        DorbeRia.BG_EnergySystem energy = Make<DorbeRia.BG_EnergySystem>("BG_EnergySystem");
+        energy.maxEnergy = 100;
+        energy.regenerateRate = 300;
+        // 25 s left on the level clock.
+        Make<BG_GameplayTimer>("GameplayTimer").currentTime = 25f;
         GameObject dialog = new GameObject("LevelDoneDialog", typeof(RectTransform));
         dialog.SetActive(false);
         LevelDoneDialog done = dialog.AddComponent<LevelDoneDialog>();
@@ -242,6 +248,15 @@ public class LevelLifecycleTests : GameTest
         done.levelDoneTextMeshPro = new GameObject("Title", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
         done.continueButton = Make<UnityEngine.UI.Button>("Continue");
         done.continueButton.gameObject.SetActive(false);
+        done.Continue_OutOfEnergy = new GameObject("Continue_OutOfEnergy");
+        done.giveCoinsAmmount = 2;
+        done.everySecondsAmmount = 10;
+        done.coindAmmountText = new GameObject("Coins", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
+        done.completionReward = new GameObject("CompletionReward", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
+        done.timeBonusReward = new GameObject("TimeBonusReward", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
+        done.completionUIAnimator = Make<Animator>("Completion");
+        done.timeBonusUIAnimator = Make<Animator>("TimeBonus");
+        done.totalScoreAnimator = Make<Animator>("TotalScore");
         Host.EndScene();
 
         // The dialog queue shows it.
@@ -250,5 +265,22 @@ public class LevelLifecycleTests : GameTest
         Assert.Equal(1, inventory.starsBalance);
         Assert.Equal(1, PlayerPrefs.GetInt("PWinStreak"));
         Assert.True(done.continueButton.gameObject.activeSelf);
+
+        // 5 for the level, then 2 for each 10 s left: 4.
+        Host.Run(3f);
+        Assert.Equal("5", done.completionReward.text);
+        Assert.Equal("4", done.timeBonusReward.text);
+        Assert.Equal("9", done.coindAmmountText.text);
+        Host.Run(2f);
+        Assert.Equal(9, inventory.coinsBalance);
+        Assert.Contains("\"coinsBalance\":9", PlayerPrefs.GetString("PLocalUserInventory"));
+
+        // Under 20 energy Continue gives way to its out-of-energy twin until energy is bought (B buys 20).
+        Assert.True(done.Continue_OutOfEnergy.activeSelf);
+        Assert.False(done.continueButton.interactable);
+        Host.KeyDown(KeyCode.B);
+        Host.Step();
+        Assert.False(done.Continue_OutOfEnergy.activeSelf);
+        Assert.True(done.continueButton.interactable);
     }
 }
