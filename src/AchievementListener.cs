@@ -19,6 +19,8 @@ public class AchievementListener : MonoBehaviour
         ClearLevelsStreak.OnSetAchievementHighest += achievementController.SetAchievementToHighestValue;
         DayStreak.OnSetAchievementHighest += achievementController.SetAchievementToHighestValue;
         HintManager.OnAchievementIncrement += achievementController.IncrementAchievement;
+        Economy.EconomyManager.OnAchievementIncrement += achievementController.IncrementAchievement;
+        DorbeRia.BG_EnergySystem.OnAchievementIncrement += achievementController.IncrementAchievement;
     }
 
     /// <summary>
@@ -36,5 +38,7 @@ public class AchievementListener : MonoBehaviour
         ClearLevelsStreak.OnSetAchievementHighest -= achievementController.SetAchievementToHighestValue;
         DayStreak.OnSetAchievementHighest -= achievementController.SetAchievementToHighestValue;
         HintManager.OnAchievementIncrement -= achievementController.IncrementAchievement;
+        Economy.EconomyManager.OnAchievementIncrement -= achievementController.IncrementAchievement;
+        DorbeRia.BG_EnergySystem.OnAchievementIncrement -= achievementController.IncrementAchievement;
     }
 }

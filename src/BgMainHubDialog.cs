@@ -327,6 +327,10 @@ public class BgMainHubDialog : MonoBehaviour
         BG_EventController.OnEnableLevelsInRowEvent += ShowLevelsInRowEventButton;
         BG_EventController.OnEnableSpecialOfferEvent += ShowSpecialOffer;
         BG_EventController.OnEnableDailyOfferEvent += ShowDailyOffer;
+        BG_EnergySystem.Instance.OnEnergyChange += UpdateEnergyAmmount;
+        BG_EnergySystem.Instance.OnRechargeTimeChange += UpdateEnergyTime;
+        UpdateEnergyAmmount();
+        UpdateEnergyTime();
     }
 
     public void ShowLevelsInRowEventButton(bool show)
