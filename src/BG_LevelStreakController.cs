@@ -48,12 +48,14 @@ public class BG_LevelStreakController : MonoBehaviour
     {
         LevelOrder.OnLevelStarted += LevelStarted;
         LevelDoneDialog.OnLevelStreakEvent += ContinueStreak;
+        LevelDoneDialog.OnLevelStreakEvent += LevelEnded;
     }
 
     private void OnDisable()
     {
         LevelOrder.OnLevelStarted -= LevelStarted;
         LevelDoneDialog.OnLevelStreakEvent -= ContinueStreak;
+        LevelDoneDialog.OnLevelStreakEvent -= LevelEnded;
     }
 
     #endregion

@@ -172,6 +172,7 @@ public class LevelDoneDialog : MonoBehaviour
         }
 
         GetComponent<ClearLevelsStreakEventDispatch>().StreakContinue();
+        OnLevelStreakEvent?.Invoke();
 
         Debug.Log("Finished level: " + LevelOrder.instance.GetActiveLevelIndex().ToString());
 

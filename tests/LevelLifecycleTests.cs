@@ -37,6 +37,7 @@ public class LevelLifecycleTests : GameTest
         Make<MinigameController>("MinigameController").enabled = false;
         Make<ClearLevelsStreak>("ClearLevelsStreak");
         Make<BG_LevelStreakController>("BG_LevelStreakController");
+        Make<BG_EventController>("BG_EventController");
         inventory = ScriptableObject.CreateInstance<UserInventory>();
         Make<EconomyManager>("EconomyManager").inventory = inventory;
         // Only its instance is read (by the hint manager); its Start is the task route, not this one.
@@ -216,18 +217,11 @@ public class LevelLifecycleTests : GameTest
         ClearLevelsStreak.OnSetAchievementHighest -= record;
         Assert.Equal(0, PlayerPrefs.GetInt("PWinStreak"));
         Assert.Equal(new[] { 1, 2 }, highest);
-
-        BG_LevelStreakController.Instance.LevelEnded();
-        Assert.False(BG_LevelStreakController.Instance.levelStarted);
     }
 
-    [Fact]
-    public void TheLevelDoneDialogNamesTheLevelGivesAStarCountsTheStreakAndOffersContinue()
+    /// <summary>The hub and, in the dialog queue's keeping (inactive), the level-done dialog with its streak dispatcher.</summary>
+    private static LevelDoneDialog BuildLevelDoneDialog()
     {
-        BuildLevels();
-        order.ActiveLevelStarted();
-        ReactionController.instance.InvokeReaction("Finish level");
-        Host.Run(0.5f);
         Host.BeginScene();
         BgMainHubDialog hub = Make<BgMainHubDialog>("MainHubDialog");
         hub.enabled = false;
@@ -242,12 +236,70 @@ public class LevelLifecycleTests : GameTest
         done.continueButton = Make<UnityEngine.UI.Button>("Continue");
         done.continueButton.gameObject.SetActive(false);
         Host.EndScene();
+        return done;
+    }
+
+    [Fact]
+    public void TheLevelDoneDialogNamesTheLevelGivesAStarCountsTheStreakAndOffersContinue()
+    {
+        BuildLevels();
+        order.ActiveLevelStarted();
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.5f);
+        LevelDoneDialog done = BuildLevelDoneDialog();
 
         // The dialog queue shows it.
-        dialog.SetActive(true);
+        done.gameObject.SetActive(true);
         Assert.Equal("Level 2 Done!", done.levelDoneTextMeshPro.text);
         Assert.Equal(1, inventory.starsBalance);
         Assert.Equal(1, PlayerPrefs.GetInt("PWinStreak"));
         Assert.True(done.continueButton.gameObject.activeSelf);
+    }
+
+    /// <summary>
+    /// The running first-try win event, its first stage 3 wins, loaded as the start loads the events; the energy system
+    /// stamps the quit time that a later load reads.
+    /// </summary>
+    private static void StartFirstTryEvent()
+    {
+        Make<DorbeRia.BG_EnergySystem>("BG_EnergySystem");
+        BG_IngameEvent streak = ScriptableObject.CreateInstance<BG_IngameEvent>();
+        streak.incrementCondition = EventIncrementCondition.LEVEL_WIN_FIRST_TRY;
+        streak.isActive = true;
+        streak.eventStages.Add(ScriptableObject.CreateInstance<BG_IngameEventStage>());
+        streak.eventStages[0].target = 3;
+        BG_EventController.Instance.allEvents.Add(streak);
+        BG_EventController.Instance.LoadEvents();
+    }
+
+    private static BG_IngameEventSerialization SavedEvent() => JsonUtility.FromJson<EventDataHolderWrapper>(PlayerPrefs.GetString("LocalEvents")).events[0].ingameEvent;
+
+    [Fact]
+    public void WonLevelsAdvanceTheFirstTryEventAndOnlyQuittingInTheMiddleOfALevelFailsIt()
+    {
+        BuildLevels();
+        StartFirstTryEvent();
+        GameObject dialog = BuildLevelDoneDialog().gameObject;
+        order.ActiveLevelStarted();
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.5f);
+        dialog.SetActive(true);
+
+        // The picker replays the first level, won again.
+        dialog.SetActive(false);
+        order.SpawnLevelByIndex(1);
+        Host.Run(0.5f);
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.5f);
+        dialog.SetActive(true);
+        Assert.Equal(2, SavedEvent().stages[0].current);
+        Host.Quit();
+        Assert.False(SavedEvent().isFailed);
+
+        // The next run ends while its level is played.
+        BuildLevels();
+        StartFirstTryEvent();
+        Host.Quit();
+        Assert.True(SavedEvent().isFailed);
     }
 }
