@@ -31,13 +31,13 @@ public class BgPlayAd : MonoBehaviour
 
     public void PlayFreeHintVideo()
     {
-        
+        BG_AdMob_Manager.instance.ADS_ShowAd(TorbeNex.AdsSystem.Editable.Location.FreeHint, TorbeNex.AdsSystem.Core.BG_AdMob_AdUnitId.AdType.RewardedVideo);
     }
     
     
     public void PlayFreeTimeVideo()
     {
-        
+        BG_AdMob_Manager.instance.ADS_ShowAd(TorbeNex.AdsSystem.Editable.Location.FreeTime, TorbeNex.AdsSystem.Core.BG_AdMob_AdUnitId.AdType.RewardedVideo);
     }
 
     /// <summary>

@@ -72,6 +72,7 @@ public class BgRewardAdsController : MonoBehaviour
         else
         {
             Instance = this;
+            LoadAdsData();
         }
     }
 

@@ -1,7 +1,8 @@
-// Group 17: ads, rate-us and more games (the ads SDK calls are empty: only the game's own side is tested).
+// Group 17: ads, rate-us and more games (the ads SDK is its stand-in in stubs/Ads: ads load at once and play for Host.AdPlaySeconds).
 using System;
 using System.Collections.Generic;
 using Economy.Inventory;
+using Economy.Rewards;
 using TorbeNex.AdsSystem;
 using TorbeNex.AdsSystem.Core;
 using TorbeNex.AdsSystem.Editable;
@@ -14,7 +15,7 @@ using RewardAd = BgRewardAdsController.RewardAd;
 public class AdsRateUsTests : GameTest
 {
     private BG_AdMob_Manager ads;
-    private GameObject coins, hint;
+    private GameObject coins, hint, time;
     private readonly List<DialogIDs> shown = new List<DialogIDs>();
     private readonly List<DialogIDs> closed = new List<DialogIDs>();
 
@@ -38,26 +39,49 @@ public class AdsRateUsTests : GameTest
         UIManager.instance.closeDialog.AddListener(closed.Add);
     }
 
-    /// <summary>The ads manager, the rewarded-ad cooldowns, and the shop's free-coins video button (free hint beside it).</summary>
-    private void BuildRewardedAds(bool online)
+    /// <summary>The ads manager with a rewarded-video unit and FreeHint (1 hint) and FreeTime (2 time) placements, the rewarded-ad
+    /// cooldowns, and the shop's free-coins, free-hint and free-time video buttons.</summary>
+    private void BuildRewardedAds()
     {
         Host.BeginScene();
-        BuildServices(online);
+        BuildServices(true);
         ads = Make<BG_AdMob_Manager>("AdsManager");
+        BG_AdMob_AdUnitId unit = ScriptableObject.CreateInstance<BG_AdMob_AdUnitId>();
+        unit.adType = BG_AdMob_AdUnitId.AdType.RewardedVideo;
+        Set(ads, "adUnits", new List<BG_AdMob_AdUnitId> { unit });
+        Set(ads, "adPlacements", new List<BG_AdMob_AdPlacement> { Placement(unit, Location.FreeHint, RewardableItem.OneReward.ItemType.Hints, 1), Placement(unit, Location.FreeTime, RewardableItem.OneReward.ItemType.Time, 2) });
         BgRewardAdsController rewards = Make<BgRewardAdsController>("RewardAdsController");
-        coins = new GameObject("FreeCoinsButton", typeof(RectTransform));
-        Button button = coins.AddComponent<Button>();
-        BgPlayAd play = coins.AddComponent<BgPlayAd>();
-        hint = new GameObject("FreeHintButton");
+        coins = VideoButton("FreeCoinsButton", play => play.PlayFreeCoinsVideo);
+        hint = VideoButton("FreeHintButton", play => play.PlayFreeHintVideo);
+        time = VideoButton("FreeTimeButton", play => play.PlayFreeTimeVideo);
         rewards.rewardAds = new List<RewardAd>
         {
             new RewardAd { rewardAdType = RewardAd.RewardAdType.FREE_COINS, buttons = new List<GameObject> { coins } },
-            new RewardAd { rewardAdType = RewardAd.RewardAdType.FREE_HINT, buttons = new List<GameObject> { hint } }
+            new RewardAd { rewardAdType = RewardAd.RewardAdType.FREE_HINT, buttons = new List<GameObject> { hint } },
+            new RewardAd { rewardAdType = RewardAd.RewardAdType.FREE_TIME, buttons = new List<GameObject> { time } }
         };
         Host.EndScene();
-        button.onClick.AddListener(play.PlayFreeCoinsVideo);
         ListenToDialogs();
         Host.Step();
+    }
+
+    private static GameObject VideoButton(string name, Func<BgPlayAd, UnityEngine.Events.UnityAction> onClick)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.AddComponent<Button>().onClick.AddListener(onClick(go.AddComponent<BgPlayAd>()));
+        return go;
+    }
+
+    private static BG_AdMob_AdPlacement Placement(BG_AdMob_AdUnitId unit, Location location, RewardableItem.OneReward.ItemType type, int amount)
+    {
+        BG_AdMob_AdPlacement placement = ScriptableObject.CreateInstance<BG_AdMob_AdPlacement>();
+        placement.uniqueId = location.ToString();
+        placement.location = location;
+        placement.adUnitId = unit;
+        RewardableItem item = ScriptableObject.CreateInstance<RewardableItem>();
+        item.rewards = new List<RewardableItem.OneReward> { new RewardableItem.OneReward { itemType = type, amount = amount } };
+        Set(placement.reward, "rewards", new List<RewardableItem> { item });
+        return placement;
     }
 
     private static BgRewardAdsController.RewardAdsData Saved(RewardAd.RewardAdType type, double hoursAgo)
@@ -68,16 +92,14 @@ public class AdsRateUsTests : GameTest
     [Fact]
     public void AFreeVideoHidesItsButtonsForADayAndASavedCooldownOverADayAgoUnlocksThem()
     {
-        BuildRewardedAds(true);
-        coins.SetActive(false);
         PlayerPrefs.SetString("BgRewardsController", JsonUtility.ToJson(new BgRewardAdsController.RewardsAdsDataList
         {
-            rewardsData = new List<BgRewardAdsController.RewardAdsData> { Saved(RewardAd.RewardAdType.FREE_COINS, 26), Saved(RewardAd.RewardAdType.FREE_HINT, 1) }
+            rewardsData = new List<BgRewardAdsController.RewardAdsData> { Saved(RewardAd.RewardAdType.FREE_COINS, 26), Saved(RewardAd.RewardAdType.FREE_HINT, 1), Saved(RewardAd.RewardAdType.FREE_TIME, 26) }
         }));
-        // Inspector-wired where the shop opens; nothing in code calls it.
-        BgRewardAdsController.Instance.LoadAdsData();
+        BuildRewardedAds();
         Assert.True(coins.activeSelf);
         Assert.False(hint.activeSelf);
+        Assert.True(JsonUtility.FromJson<BgRewardAdsController.RewardsAdsDataList>(PlayerPrefs.GetString("BgRewardsController")).rewardsData[0].isActive);
 
         Host.ClickButton(coins);
         Host.Run(1.5f);
@@ -91,9 +113,42 @@ public class AdsRateUsTests : GameTest
     }
 
     [Fact]
+    public void TheFreeHintAndTimeVideosPayTheirPlacementCountTheShowAndHideTheirButtonsForADayAlsoAfterARestart()
+    {
+        BuildRewardedAds();
+        UserInventory inventory = Economy.EconomyManager.instance.inventory;
+        int hints = inventory.hintsBalance, times = inventory.timeBalance;
+        Host.ClickButton(hint);
+        Host.Run(1.7f);
+        Assert.False(hint.activeSelf);
+        Assert.Equal(hints, inventory.hintsBalance);
+        Host.Run(Host.AdPlaySeconds);
+        Assert.Equal(hints + 1, JsonUtility.FromJson<SavedCounter>(PlayerPrefs.GetString("PLocalUserInventory")).hintsBalance);
+        Assert.Equal(1, PlayerPrefsX.GetLong("FreeHint_impressions"));
+
+        // The unit has loaded its next ad: the free-time video plays as well.
+        Host.ClickButton(time);
+        Host.Run(1.7f + Host.AdPlaySeconds);
+        Assert.False(time.activeSelf);
+        Assert.Equal(times + 2, JsonUtility.FromJson<SavedCounter>(PlayerPrefs.GetString("PLocalUserInventory")).timeBalance);
+        Assert.Equal(1, PlayerPrefsX.GetLong("FreeTime_impressions"));
+
+        // The game starts again an hour later.
+        var saved = JsonUtility.FromJson<BgRewardAdsController.RewardsAdsDataList>(PlayerPrefs.GetString("BgRewardsController"));
+        saved.rewardsData.FindAll(d => !d.isActive).ForEach(d => d.adActivatedDateTime = DateTime.FromBinary(d.adActivatedDateTime).AddHours(-1).ToBinary());
+        PlayerPrefs.SetString("BgRewardsController", JsonUtility.ToJson(saved));
+        Host.Quit();
+        Host.Reset();
+        BuildRewardedAds();
+        Assert.True(coins.activeSelf);
+        Assert.False(hint.activeSelf);
+        Assert.False(time.activeSelf);
+    }
+
+    [Fact]
     public void AManualLimitPlacementIsTriedOnlyOnceItsButtonHasActivatedIt()
     {
-        BuildRewardedAds(true);
+        BuildRewardedAds();
         BG_AdMob_AdPlacement placement = ScriptableObject.CreateInstance<BG_AdMob_AdPlacement>();
         placement.location = Location.ShopItemCoins;
         placement.adUnitId = ScriptableObject.CreateInstance<BG_AdMob_AdUnitId>();
@@ -103,9 +158,13 @@ public class AdsRateUsTests : GameTest
             new BG_AdMob_AdPlacement.AdLimit { limitType = BG_AdMob_AdPlacement.AdLimit.LimitType.MaxNumberManualActivation, numOfImpressions = 1 }
         };
         Set(ads, "adPlacements", new List<BG_AdMob_AdPlacement> { placement });
-        BG_AdMob_ButtonManager offer = new GameObject("OfferButton", typeof(RectTransform)).AddComponent<BG_AdMob_ButtonManager>();
+        GameObject offerButton = new GameObject("OfferButton", typeof(RectTransform));
+        offerButton.SetActive(false);
+        offerButton.AddComponent<Button>().interactable = false;
+        BG_AdMob_ButtonManager offer = offerButton.AddComponent<BG_AdMob_ButtonManager>();
         Set(offer, "location", Location.ShopItemCoins);
         Set(offer, "adType", BG_AdMob_AdUnitId.AdType.RewardedVideo);
+        offerButton.SetActive(true);
         // A placement within its limits tries its ad; none has loaded, so the close-ad button is hidden.
         int tries = 0;
         BG_AdMob_Manager.CloseAdButtonShow tried = show => tries++;
@@ -114,7 +173,12 @@ public class AdsRateUsTests : GameTest
         {
             Host.ClickButton(coins);
             Assert.Equal(0, tries);
+            // The enabled offer button waits for its placement to be ready.
+            Host.Run(0.6f);
+            Assert.False(offerButton.GetComponent<Button>().interactable);
             offer.ActivateManualLimit();
+            Host.Run(0.6f);
+            Assert.True(offerButton.GetComponent<Button>().interactable);
             Host.ClickButton(coins);
             Assert.Equal(1, tries);
         }
@@ -169,14 +233,19 @@ public class AdsRateUsTests : GameTest
     private class SavedCounter
     {
         public int adsCountdown = -1;
+        public int hintsBalance = -1;
+        public int timeBalance = -1;
     }
 
     [Fact]
-    public void WithoutAConnectionARewardedVideoOpensTheNoAdDialogAtOnce()
+    public void WithoutAConnectionTheFreeHintVideoOpensTheNoAdDialogAtOnceAndKeepsItsButton()
     {
-        BuildRewardedAds(false);
-        Host.ClickButton(coins);
+        BuildRewardedAds();
+        BgPingChecker.instance.isConnected = false;
+        Host.ClickButton(hint);
         Assert.Equal(new[] { DialogIDs.NoAdDialog }, shown);
+        Host.Run(1.7f);
+        Assert.True(hint.activeSelf);
     }
 
     [Fact]

@@ -83,6 +83,8 @@ namespace UnityEngine.UI
     {
         public bool interactable { get; set; } = true;
 
+        public Graphic targetGraphic { get; set; }
+
         public virtual bool IsInteractable() => interactable;
 
         public virtual void OnPointerDown(PointerEventData eventData)

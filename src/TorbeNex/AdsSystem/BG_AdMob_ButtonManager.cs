@@ -46,8 +46,26 @@ namespace TorbeNex.AdsSystem
                 return _button;
             }
         }
+        private void OnEnable()
+        {
+            BG_AdMob_Manager.instance.ADS_Subscribe(this);
+        }
+        private void OnDisable()
+        {
+            BG_AdMob_Manager.instance.ADS_Unsubscribe(this);
+        }
         internal void OnAdReady()
         {
+            isAdReady = true;
+            if (automatedInteractibility)
+            {
+                Button.interactable = true;
+            }
+            if (automatedVisibility)
+            {
+                Button.targetGraphic.enabled = true;
+            }
+            onAdReady?.Invoke();
         }
         /// <summary>
         /// Public so a UnityEvent can call it; resets the manual limit on every placement matching

@@ -2,6 +2,7 @@ using TorbeNex.AdsSystem.Core;
 using TorbeNex.AdsSystem.Editable;
 using static TorbeNex.AdsSystem.Core.BG_AdMob_AdUnitId;
 using System;
+using GoogleMobileAds.Api;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -37,6 +38,16 @@ namespace TorbeNex.AdsSystem
         }
         private void InitializeAds()
         {
+            MobileAds.RaiseAdEventsOnUnityMainThread = true;
+            MobileAds.SetRequestConfiguration(new RequestConfiguration { TestDeviceIds = testDeviceIds });
+            MobileAds.Initialize(initStatus =>
+            {
+                foreach (BG_AdMob_AdUnitId adUnit in adUnits)
+                {
+                    adUnit.InitializeAd();
+                }
+                Initialized = true;
+            });
         }
 
         internal void ActivateManualLimit(Location location, BG_AdMob_AdUnitId.AdType adType)

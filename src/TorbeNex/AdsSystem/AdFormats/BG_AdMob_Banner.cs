@@ -1,3 +1,7 @@
+using GoogleMobileAds.Api;
+using TorbeNex.AdsSystem.Core;
+using UnityEngine;
+
 namespace TorbeNex.AdsSystem.AdFormats
 {
     /// <summary>
@@ -5,5 +9,37 @@ namespace TorbeNex.AdsSystem.AdFormats
     /// </summary>
     public class BG_AdMob_Banner : BG_AdMob_DefaultFormat
     {
+        private BannerView bannerView;
+
+        /// <summary>
+        /// The SDK shows a banner once it loads, so it is hidden until a placement shows it.
+        /// </summary>
+        public override void Load(BG_AdMob_AdUnitId adUnit)
+        {
+            base.Load(adUnit);
+#if UNITY_IOS
+            string adUnitId = adUnit.AdUnitIdIos;
+#else
+            string adUnitId = adUnit.AdUnitIdAndroid;
+#endif
+            bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Bottom);
+            bannerView.OnBannerAdLoaded += () => { bannerView.Hide(); AdLoaded(); };
+            bannerView.LoadAd(new AdRequest());
+        }
+
+        public override void Show()
+        {
+            bannerView.Show();
+        }
+
+        public override void Hide()
+        {
+            bannerView.Hide();
+        }
+
+        public override Vector2 BannerSize()
+        {
+            return new Vector2(bannerView.GetWidthInPixels(), bannerView.GetHeightInPixels());
+        }
     }
 }

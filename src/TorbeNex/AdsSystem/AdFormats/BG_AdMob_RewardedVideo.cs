@@ -1,3 +1,4 @@
+using GoogleMobileAds.Api;
 using TorbeNex.AdsSystem.Core;
 using UnityEngine;
 
@@ -8,5 +9,36 @@ namespace TorbeNex.AdsSystem.AdFormats
     /// </summary>
     public class BG_AdMob_RewardedVideo : BG_AdMob_DefaultFormat
     {
+        private RewardedAd rewardedAd;
+
+        /// <summary>
+        /// A rewarded ad plays once, so it loads the next one when closed or failed.
+        /// </summary>
+        public override void Load(BG_AdMob_AdUnitId adUnit)
+        {
+            base.Load(adUnit);
+#if UNITY_IOS
+            string adUnitId = adUnit.AdUnitIdIos;
+#else
+            string adUnitId = adUnit.AdUnitIdAndroid;
+#endif
+            RewardedAd.Load(adUnitId, new AdRequest(), (ad, error) =>
+            {
+                if (ad == null)
+                {
+                    return;
+                }
+                rewardedAd = ad;
+                rewardedAd.OnAdFullScreenContentOpened += AdShown;
+                rewardedAd.OnAdFullScreenContentClosed += () => { AdClosed(); Load(adUnit); };
+                rewardedAd.OnAdFullScreenContentFailed += adError => { AdFailedToShow(); Load(adUnit); };
+                AdLoaded();
+            });
+        }
+
+        public override void Show()
+        {
+            rewardedAd.Show(reward => adUnit.AdRewardedCompleted());
+        }
     }
 }

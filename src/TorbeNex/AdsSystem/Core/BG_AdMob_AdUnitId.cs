@@ -93,14 +93,21 @@ namespace TorbeNex.AdsSystem.Core
 
         public void LoadAd()
         {
+            customAdInstance.Load(this);
         }
 
         public void ShowAd(BG_AdMob_AdPlacement temPlacementSettings)
         {
+            currentPlacementSettings = temPlacementSettings;
+            customAdInstance.Show();
         }
 
         public void HideAd()
         {
+            if (customAdInstance != null)
+            {
+                customAdInstance.Hide();
+            }
         }
 
         public Vector2 BannerSize()
