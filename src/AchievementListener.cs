@@ -18,6 +18,7 @@ public class AchievementListener : MonoBehaviour
         DialogueReaderHelper.OnAchievementIncrement += achievementController.IncrementAchievementAllSteps;
         ClearLevelsStreak.OnSetAchievementHighest += achievementController.SetAchievementToHighestValue;
         HintManager.OnAchievementIncrement += achievementController.IncrementAchievement;
+        BG_GameplayTimer.OnAchievementIncrement += achievementController.IncrementAchievement;
     }
 
     /// <summary>
@@ -34,5 +35,6 @@ public class AchievementListener : MonoBehaviour
         DialogueReaderHelper.OnAchievementIncrement -= achievementController.IncrementAchievementAllSteps;
         ClearLevelsStreak.OnSetAchievementHighest -= achievementController.SetAchievementToHighestValue;
         HintManager.OnAchievementIncrement -= achievementController.IncrementAchievement;
+        BG_GameplayTimer.OnAchievementIncrement -= achievementController.IncrementAchievement;
     }
 }

@@ -6,6 +6,16 @@ using UnityEngine;
 /// </summary>
 public class BGRateUsStarter : MonoBehaviour
 {
+    private void OnEnable()
+    {
+        BgRefillController.OnRateUsButtonToggle += SetHubRateUsButtonState;
+    }
+
+    private void OnDisable()
+    {
+        BgRefillController.OnRateUsButtonToggle -= SetHubRateUsButtonState;
+    }
+
     public void ShowRateUsWindow()
     {
         Debug.Log("Show Rate us if not rated yet");

@@ -152,6 +152,10 @@ public class LoadingPanel : MonoBehaviour
 
 	private IEnumerator LateStartTimer()
 	{
-		yield return null;
+		yield return new WaitForSeconds(internetNotificationTime);
+		if ((bool)slowInternet)
+		{
+			slowInternet.SetActive(value: true);
+		}
 	}
 }

@@ -80,6 +80,7 @@ public class UIManager : MonoBehaviour
         onCloseDialogAction = (UnityAction) Delegate.Combine(onCloseDialogAction, new UnityAction(OnCloseDialogActionCall));
         closeDialog.AddListener(DialogClosed);
         showDialog.AddListener(DialogShown);
+        TorbeNex.AdsSystem.AdFormats.BG_AdMob_DefaultFormat.OnAdFailedToShow += OnAdFailed;
     }
 
     void OnDisable()
@@ -90,6 +91,7 @@ public class UIManager : MonoBehaviour
         onCloseDialogAction = (UnityAction) Delegate.Remove(onCloseDialogAction, new UnityAction(OnCloseDialogActionCall));
         closeDialog.RemoveListener(DialogClosed);
         showDialog.RemoveListener(DialogShown);
+        TorbeNex.AdsSystem.AdFormats.BG_AdMob_DefaultFormat.OnAdFailedToShow -= OnAdFailed;
     }
 
     private void OnShowDialogActionCall()

@@ -122,6 +122,27 @@ public class AchievementEventTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void FinishingALevelInItsLastSecondAdvancesTheLastSecondAchievement()
+    {
+        Achievement lastSecond = Goal(GoalType.BEAT_LEVEL_LAST_SECOND, 1, true, "Just in time");
+        BeginMainScene(lastSecond);
+        Make<LevelManager>("LevelManager");
+        // Only its level index is read; its Start loads levels, which is not this route.
+        Make<LevelOrder>("LevelOrder").enabled = false;
+        BgInteractableCollection collection = Make<BgInteractableCollection>("BgInteractableCollection");
+        BG_GameplayTimer timer = Make<BG_GameplayTimer>("GameplayTimer");
+        timer.timerText = Ui("TimerText").AddComponent<TextMeshProUGUI>();
+        timer.timerStartingValues = new List<int> { 3 };
+        EndMainScene();
+        LevelManager.instance.onLoadFinish.Invoke();
+
+        // 2 s before the countdown starts, then 1.5 s off; the collection's finish, as its last object raises it.
+        Host.Run(3.5f);
+        collection.onLevelFinishAction();
+        Assert.True(lastSecond.step.isCompleted);
+    }
+
+    [Fact]
     public void NotificationsShowOneAtATimeAndTheNextFollowsWhenTheShownOneHides()
     {
         BeginMainScene(Goal(GoalType.PICK, 1, true, "Picker"), Goal(GoalType.PICK, 1, true, "Collector"), Goal(GoalType.PICK, 1, true, "Hoarder"));

@@ -249,6 +249,25 @@ public class AdsRateUsTests : GameTest
     }
 
     [Fact]
+    public void AnAdThatFailsToShowOpensTheNoAdDialog()
+    {
+        BuildRewardedAds();
+        // UIManager's own handler is this route: it is enabled (its Start finds the intro shown and no day) and its queue
+        // opens the dialog.
+        PlayerPrefs.SetString("PintroShown", "introShown");
+        Make<BgDayController>("BgDayController");
+        Make<Camera>("Main Camera").tag = "MainCamera";
+        Make<InputManager>("InputManager");
+        Make<ZoomZoneController>("ZoomZoneController").enabled = false;
+        UIManager.instance.enabled = true;
+        Host.AdsFailToShow = true;
+        Host.ClickButton(hint);
+        Assert.Empty(shown);
+        Host.Step();
+        Assert.Equal(new[] { DialogIDs.NoAdDialog }, shown);
+    }
+
+    [Fact]
     public void TheRateUsButtonOpensTheDialogAfterTwoSecondsUntilRatedAndTheRefillAnimationPlaysOnce()
     {
         Host.BeginScene();

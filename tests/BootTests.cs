@@ -162,7 +162,7 @@ public class BootTests : GameTest
     }
 
     [Fact]
-    public void HidingTheLoadingOnTheHubClearsTheBlackScreenButOpensNoMenuOverTheDailyReward()
+    public void ALongLoadShowsTheSlowInternetNoticeAndHidingItOnTheHubClearsTheBlackScreenButOpensNoMenuOverTheDailyReward()
     {
         SingleLevel hub = ScriptableObject.CreateInstance<SingleLevel>();
         Host.BeginScene();
@@ -176,6 +176,7 @@ public class BootTests : GameTest
         loading.blackScreen = new GameObject("BlackScreen");
         loading.blackScreen.SetActive(false);
         loading.splashScreenBlocker = new GameObject("SplashBlocker");
+        loading.slowInternet = new GameObject("SlowInternet");
         Host.EndScene();
         List<DialogIDs> shown = new List<DialogIDs>();
         ui.showDialog.AddListener(shown.Add);
@@ -185,6 +186,10 @@ public class BootTests : GameTest
         Host.Run(0.6f);
         Assert.True(loading.blackScreen.activeSelf);
         Assert.True(loading.loadingAnimator.GetBool("ShowLoading"));
+        Host.Run(6.3f);
+        Assert.False(loading.slowInternet.activeSelf);
+        Host.Run(0.2f);
+        Assert.True(loading.slowInternet.activeSelf);
 
         ui.lastOpenedDialog = DialogIDs.DailyRewardDialog;
         loading.HideLoading();
@@ -193,6 +198,8 @@ public class BootTests : GameTest
         Assert.False(loading.blackScreen.activeSelf);
         Assert.False(loading.splashScreenBlocker.activeSelf);
         Assert.Empty(shown);
+        loading.ShowLoading();
+        Assert.False(loading.slowInternet.activeSelf);
     }
 
     [Fact]

@@ -77,6 +77,25 @@ public class MainHubTests : GameTest
     }
 
     [Fact]
+    public void TheRateUsRefillShowsTheHubsRateUsButtonAndUsingItHidesIt()
+    {
+        BuildHome();
+        GameObject rateUs = UI("RateUsButton", hub.transform);
+        rateUs.SetActive(false);
+        hub.rateUsButton = rateUs.AddComponent<BgRateUsButton>();
+        BgRefillController refill = Make<BgRefillController>("BgRefillController");
+        Make<BGRateUsStarter>("RateUsStarter");
+        Button use = UI("RateUsRefill", null).AddComponent<Button>();
+        use.onClick.AddListener(refill.RateUsRefillUsed);
+
+        // Its Inspector caller unlocks the refill.
+        refill.ActivateRateUsRefill();
+        Assert.True(rateUs.activeSelf);
+        Host.ClickButton(use.gameObject);
+        Assert.False(rateUs.activeSelf);
+    }
+
+    [Fact]
     public void TheIntroStartsForANewProfileTapsStepThroughItAndTheFinalStepClosesIt()
     {
         Host.BeginScene();
