@@ -21,6 +21,7 @@ public class AchievementListener : MonoBehaviour
         HintManager.OnAchievementIncrement += achievementController.IncrementAchievement;
         Economy.EconomyManager.OnAchievementIncrement += achievementController.IncrementAchievement;
         DorbeRia.BG_EnergySystem.OnAchievementIncrement += achievementController.IncrementAchievement;
+        BG_GameplayTimer.OnAchievementIncrement += achievementController.IncrementAchievement;
     }
 
     /// <summary>
@@ -40,5 +41,6 @@ public class AchievementListener : MonoBehaviour
         HintManager.OnAchievementIncrement -= achievementController.IncrementAchievement;
         Economy.EconomyManager.OnAchievementIncrement -= achievementController.IncrementAchievement;
         DorbeRia.BG_EnergySystem.OnAchievementIncrement -= achievementController.IncrementAchievement;
+        BG_GameplayTimer.OnAchievementIncrement -= achievementController.IncrementAchievement;
     }
 }
