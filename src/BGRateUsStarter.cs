@@ -40,6 +40,7 @@ public class BGRateUsStarter : MonoBehaviour
 
     public void OnRateUsClick()
     {
+        PlayerPrefsX.SetBool("Rated", true);
     }
 
     /// <summary>

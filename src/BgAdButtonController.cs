@@ -17,6 +17,13 @@ public class BgAdButtonController : MonoBehaviour
 
     void OnEnable()
     {
+        LevelManager.OnAdButtonShow += AdButtonShow;
+        LevelManager.OnSetAdPosition += ResizeDummyAd;
+        BgRewardAdsController.OnAdButtonShow += AdButtonShow;
+        BG_ShopHintDialog.OnAdButtonShow += AdButtonShow;
+        BG_ShopTimeBanner.OnAdButtonShow += AdButtonShow;
+        BG_ShopEnergyBanner.OnAdButtonShow += AdButtonShow;
+        BgShopSkipDialog.OnAdButtonShow += AdButtonShow;
     }
 
     void Start()
@@ -28,10 +35,18 @@ public class BgAdButtonController : MonoBehaviour
 
     void OnDisable()
     {
+        LevelManager.OnAdButtonShow -= AdButtonShow;
+        LevelManager.OnSetAdPosition -= ResizeDummyAd;
+        BgRewardAdsController.OnAdButtonShow -= AdButtonShow;
+        BG_ShopHintDialog.OnAdButtonShow -= AdButtonShow;
+        BG_ShopTimeBanner.OnAdButtonShow -= AdButtonShow;
+        BG_ShopEnergyBanner.OnAdButtonShow -= AdButtonShow;
+        BgShopSkipDialog.OnAdButtonShow -= AdButtonShow;
     }
 
     public void AdButtonShow(bool show)
     {
+        button.SetActive(show);
     }
 
     public void ResizeDummyAd(int width, int height)

@@ -31,12 +31,14 @@ public class BgPlayAd : MonoBehaviour
 
     public void PlayFreeHintVideo()
     {
+        adsCoroutine = StartCoroutine(NoAdsCoroutine());
         BG_AdMob_Manager.instance.ADS_ShowAd(TorbeNex.AdsSystem.Editable.Location.FreeHint, TorbeNex.AdsSystem.Core.BG_AdMob_AdUnitId.AdType.RewardedVideo);
     }
     
     
     public void PlayFreeTimeVideo()
     {
+        adsCoroutine = StartCoroutine(NoAdsCoroutine());
         BG_AdMob_Manager.instance.ADS_ShowAd(TorbeNex.AdsSystem.Editable.Location.FreeTime, TorbeNex.AdsSystem.Core.BG_AdMob_AdUnitId.AdType.RewardedVideo);
     }
 
@@ -45,6 +47,7 @@ public class BgPlayAd : MonoBehaviour
     /// </summary>
     public void PlayFreeCoinsVideo()
     {
+        adsCoroutine = StartCoroutine(NoAdsCoroutine());
         BG_AdMob_Manager.instance.ADS_ShowAd(TorbeNex.AdsSystem.Editable.Location.ShopItemCoins, TorbeNex.AdsSystem.Core.BG_AdMob_AdUnitId.AdType.RewardedVideo);
         BgRewardAdsController.Instance.AdWatched(BgRewardAdsController.RewardAd.RewardAdType.FREE_COINS);
     }
@@ -55,8 +58,8 @@ public class BgPlayAd : MonoBehaviour
     }
 
     /// <summary>
-    /// Opens the no-ads dialog after a half-second wait; EndNoAdsCoroutine can stop it only while
-    /// adsCoroutine holds the handle.
+    /// Started with each video request: opens the no-ads dialog after a half-second wait unless
+    /// EndNoAdsCoroutine stops it first.
     /// </summary>
     IEnumerator NoAdsCoroutine()
     {

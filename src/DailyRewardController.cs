@@ -80,7 +80,8 @@ public class DailyRewardController : MonoBehaviour
 
     public void PlayDoubleRewardAd(int id)
     {
-        // Ids outside 1 to 5 show no ad and do nothing.
+        // Ids outside 1 to 5 show no ad, so only the no-ad dialog follows.
+        adsCoroutine = StartCoroutine(NoAdsCoroutine());
         switch (id)
         {
             case 1:

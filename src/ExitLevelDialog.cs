@@ -1,6 +1,9 @@
 using System;
 using DG.Tweening;
 using Firebase.Analytics;
+using TorbeNex.AdsSystem;
+using TorbeNex.AdsSystem.Core;
+using TorbeNex.AdsSystem.Editable;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -47,5 +50,6 @@ public class ExitLevelDialog : MonoBehaviour
 
     public void PlayInterstitialVideo()
     {
+        BG_AdMob_Manager.instance.ADS_ShowAd(Location.LevelComplete, BG_AdMob_AdUnitId.AdType.Interstitial);
     }
 }

@@ -7,6 +7,8 @@ using DG.Tweening;
 using Economy;
 using DorbeRia;
 using TMPro;
+using TorbeNex.AdsSystem;
+using TorbeNex.AdsSystem.Core;
 using TorbeNex.AdsSystem.Editable;
 using UnityEngine.Events;
 
@@ -396,12 +398,13 @@ public class LevelDoneDialog : MonoBehaviour
 
 
     /// <summary>
-    /// Turns the three buttons back on. None of them are null-checked, so all three must be
-    /// assigned.
+    /// Stops listening for the ad close and turns the three buttons back on. None of them are
+    /// null-checked, so all three must be assigned.
     /// </summary>
     public void RemoveInterstitalVideoListeners()
     {
         Debug.Log("Interstital video listeners removed");
+        BG_AdMob_AdPlacement.onAdClosed -= RemoveInterstitalVideoListeners;
         continueButton.interactable = true;
         backButton.interactable = true;
         watchAdButton.interactable = true;
@@ -412,12 +415,19 @@ public class LevelDoneDialog : MonoBehaviour
         StartCoroutine(DoubleCoinsCoroutine());
     }
 
+    /// <summary>
+    /// The next ad that closes turns the locked buttons back on.
+    /// </summary>
     public void PlayInterstitialVideo()
     {
+        BG_AdMob_AdPlacement.onAdClosed += RemoveInterstitalVideoListeners;
+        BG_AdMob_Manager.instance.ADS_ShowAd(Location.LevelComplete, BG_AdMob_AdUnitId.AdType.Interstitial);
     }
 
     public void PlayDoubleCoinsVideo()
     {
+        adsCoroutine = StartCoroutine(NoAdsCoroutine());
+        BG_AdMob_Manager.instance.ADS_ShowAd(Location.DoubleCoins, BG_AdMob_AdUnitId.AdType.RewardedVideo);
     }
      IEnumerator NoAdsCoroutine()
     {

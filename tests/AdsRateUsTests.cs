@@ -101,12 +101,16 @@ public class AdsRateUsTests : GameTest
         Assert.False(hint.activeSelf);
         Assert.True(JsonUtility.FromJson<BgRewardAdsController.RewardsAdsDataList>(PlayerPrefs.GetString("BgRewardsController")).rewardsData[0].isActive);
 
+        // No free-coins placement here: the video does not come, and the no-ad dialog follows half a second later.
         Host.ClickButton(coins);
-        Host.Run(1.5f);
+        Host.Run(0.48f);
+        Assert.Empty(shown);
+        Host.Run(0.04f);
+        Assert.Equal(new[] { DialogIDs.NoAdDialog }, shown);
+        Host.Run(0.98f);
         Assert.True(coins.activeSelf);
         Host.Run(0.2f);
         Assert.False(coins.activeSelf);
-        Assert.Empty(shown);
         var saved = JsonUtility.FromJson<BgRewardAdsController.RewardsAdsDataList>(PlayerPrefs.GetString("BgRewardsController"));
         Assert.True(DateTime.Now - DateTime.FromBinary(saved.rewardsData[0].adActivatedDateTime) < TimeSpan.FromMinutes(1));
         Assert.False(saved.rewardsData[0].isActive);
@@ -268,7 +272,7 @@ public class AdsRateUsTests : GameTest
     }
 
     [Fact]
-    public void TheRateUsButtonOpensTheDialogAfterTwoSecondsUntilRatedAndTheRefillAnimationPlaysOnce()
+    public void TheRateUsButtonOpensTheDialogAfterTwoSecondsUntilRatedWhereRateOpensTheStorePageAndTheRefillAnimationPlaysOnce()
     {
         Host.BeginScene();
         BuildServices(true);
@@ -292,7 +296,14 @@ public class AdsRateUsTests : GameTest
         Host.Run(0.2f);
         Assert.Equal(new[] { DialogIDs.RateUsDialog }, shown);
 
-        PlayerPrefsX.SetBool("Rated", true);
+        // The dialog's Rate button rates the game and opens its store page (this PC build's Steam page).
+        GameDetails.GameDetails details = ScriptableObject.CreateInstance<GameDetails.GameDetails>();
+        details.steamStoreLink = "https://store.example.com/app/1";
+        Button rateButton = Make<Button>("Rate");
+        rateButton.onClick.AddListener(starter.OnRateUsClick);
+        rateButton.onClick.AddListener(details.RateTheGame);
+        Host.ClickButton(rateButton.gameObject);
+        Assert.Equal(new[] { details.steamStoreLink }, Host.OpenedUrls);
         Host.ClickButton(go);
         Host.Run(2.1f);
         Assert.Single(shown);

@@ -313,6 +313,9 @@ public class DailyRewardTests : GameTest, IDisposable
         controller.PlayDoubleRewardAd(6);
         controller.PlayDoubleRewardAd(2);
         Assert.Equal(new[] { DialogIDs.NoAdDialog }, shown);
+        // Neither request brought a video, so each one's no-ad fallback follows half a second later (the dialog queue keeps one open).
+        Host.Run(0.6f);
+        Assert.Equal(3, shown.Count);
 
         // The SDK's close callback reaches the placement that showed the ad (the ad itself is not shown on this build).
         BG_AdMob_AdPlacement placement = ScriptableObject.CreateInstance<BG_AdMob_AdPlacement>();
@@ -328,7 +331,7 @@ public class DailyRewardTests : GameTest, IDisposable
         DailyRewardController.OnDailyRewardCollected -= listener;
         Assert.Equal(new[] { 3 }, collected);
         Assert.Equal(4, PlayerPrefs.GetInt("DayStreakReward"));
-        Assert.Equal(new[] { DialogIDs.NoAdDialog, DialogIDs.DailyRewardAnimationDialog }, shown);
+        Assert.Equal(new[] { DialogIDs.NoAdDialog, DialogIDs.NoAdDialog, DialogIDs.NoAdDialog, DialogIDs.DailyRewardAnimationDialog }, shown);
     }
 
     [Fact]

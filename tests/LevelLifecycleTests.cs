@@ -3,8 +3,13 @@ using System.Collections.Generic;
 using Economy;
 using Economy.Inventory;
 using Interfaces.Interactable;
+using SELDELOR.AddressableSystem;
+using TorbeNex.AdsSystem;
+using TorbeNex.AdsSystem.Core;
+using TorbeNex.AdsSystem.Editable;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
@@ -287,6 +292,143 @@ public class LevelLifecycleTests : GameTest
         Host.Step();
         Assert.False(done.Continue_OutOfEnergy.activeSelf);
         Assert.True(done.continueButton.interactable);
+    }
+
+    /// <summary>
+    /// Online with the downloads done, and the ads manager with the level's ads loaded: the gameplay banner, the level-complete
+    /// interstitial and the double-coins video.
+    /// </summary>
+    private static void BuildLevelAds()
+    {
+        Host.BeginScene();
+        BgPingChecker ping = Make<BgPingChecker>("PingChecker");
+        ping.isConnected = true;
+        ping.enabled = false;
+        AddressablesDownloader downloader = Make<AddressablesDownloader>("AddressablesDownloader");
+        downloader.enabled = false;
+        downloader.charsDownload = downloader.downloadComplete = true;
+        List<BG_AdMob_AdPlacement> placements = new List<BG_AdMob_AdPlacement>();
+        foreach ((Location location, BG_AdMob_AdUnitId.AdType type) in new[] { (Location.Gameplay, BG_AdMob_AdUnitId.AdType.Banner), (Location.LevelComplete, BG_AdMob_AdUnitId.AdType.Interstitial), (Location.DoubleCoins, BG_AdMob_AdUnitId.AdType.RewardedVideo) })
+        {
+            BG_AdMob_AdPlacement placement = ScriptableObject.CreateInstance<BG_AdMob_AdPlacement>();
+            placement.uniqueId = placement.name = location.ToString();
+            placement.location = location;
+            placement.adUnitId = ScriptableObject.CreateInstance<BG_AdMob_AdUnitId>();
+            placement.adUnitId.adType = type;
+            placements.Add(placement);
+        }
+        BG_AdMob_Manager ads = Make<BG_AdMob_Manager>("AdsManager");
+        Set(ads, "adPlacements", placements);
+        Set(ads, "adUnits", placements.ConvertAll(p => p.adUnitId));
+        Host.EndScene();
+    }
+
+    [Fact]
+    public void InALevelTheAdCloseButtonShowsAndSizesWithTheBannerAndHidesWhileTheSkipShopIsOpen()
+    {
+        BuildLevelAds();
+        BuildLevels();
+        // What the level's load finish sets up.
+        ZoomZoneController zoom = Make<ZoomZoneController>("ZoomZoneController");
+        zoom.enabled = false;
+        zoom.gameObject.AddComponent<BoxCollider2D>();
+        zoom.contentObj = holder.gameObject;
+        AssetBar bar = Make<AssetBar>("AssetBar");
+        bar.enabled = false;
+        bar.fadePanel = Make<Image>("FadePanel").gameObject.AddComponent<ImageFade>();
+        HintHandController hand = Make<Animator>("HintHand").gameObject.AddComponent<HintHandController>();
+        hand.assetBarHand = Make<Animator>("AssetBarHand").transform;
+        BgAdButtonController adButton = Make<BgAdButtonController>("AdButtonController");
+        adButton.button = new GameObject("CloseAdButton");
+        adButton.button.SetActive(false);
+        adButton.dummyAd = new GameObject("DummyAd", typeof(RectTransform)).GetComponent<RectTransform>();
+        GameObject skipShop = new GameObject("ShopSkipDialog");
+        skipShop.SetActive(false);
+        BgShopSkipDialog skip = skipShop.AddComponent<BgShopSkipDialog>();
+
+        // A second after the level's load has finished: the 320x50 banner, beside the middle of the screen.
+        Host.Run(2f);
+        Assert.False(adButton.button.activeSelf);
+        Host.Run(0.1f);
+        Assert.True(adButton.button.activeSelf);
+        Assert.Equal(new Vector2(Screen.width / 2 + 320, 50), adButton.dummyAd.sizeDelta);
+
+        // The skip shop hides it, and brings it back on closing only when set to.
+        skipShop.SetActive(true);
+        Assert.False(adButton.button.activeSelf);
+        skipShop.SetActive(false);
+        Assert.False(adButton.button.activeSelf);
+        skip.enableBannerAgain = true;
+        skipShop.SetActive(true);
+        skipShop.SetActive(false);
+        Assert.True(adButton.button.activeSelf);
+    }
+
+    /// <summary>The level-done dialog's back and watch-ad buttons.</summary>
+    private static void AddLevelDoneButtons(LevelDoneDialog done)
+    {
+        done.backButton = Make<Button>("Back", done.transform);
+        done.watchAdButton = Make<Button>("WatchAd", done.transform);
+    }
+
+    [Fact]
+    public void FromLevelSixTheDueInterstitialPlaysAfterTheCountUpItsCloseUnlocksTheButtonsAndTheExitDialogRequestsItToo()
+    {
+        BuildLevelAds();
+        BuildLevels();
+        order.ActiveLevelStarted();
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.5f);
+        LevelDoneDialog done = BuildLevelDoneDialog();
+        AddLevelDoneButtons(done);
+        Set(order, "activeLevelIndex", 6);
+
+        // The count-up takes about 4.5 s; the ad plays 5 s after it, and Back and Watch Ad stay locked till it closes.
+        done.gameObject.SetActive(true);
+        Host.Run(9.4f);
+        Assert.False(done.backButton.interactable || done.watchAdButton.interactable);
+        Assert.Equal(0, PlayerPrefsX.GetLong("LevelComplete_impressions"));
+        Host.Run(0.3f);
+        Assert.Equal(1, PlayerPrefsX.GetLong("LevelComplete_impressions"));
+        Assert.True(done.backButton.interactable && done.watchAdButton.interactable);
+
+        // The exit dialog's Back.
+        done.gameObject.SetActive(false);
+        GameObject exit = new GameObject("ExitLevelDialog");
+        exit.SetActive(false);
+        ExitLevelDialog exitDialog = exit.AddComponent<ExitLevelDialog>();
+        exitDialog.backButton = Make<Button>("Back", exit.transform);
+        exit.SetActive(true);
+        Host.ClickButton(exitDialog.backButton.gameObject);
+        Host.Run(Host.AdPlaySeconds + 0.1f);
+        Assert.Equal(2, PlayerPrefsX.GetLong("LevelComplete_impressions"));
+    }
+
+    [Fact]
+    public void TheDoubleCoinsVideoOpensTheRewardWindowWhoseCloseAddsFourTimesTheLevelCoins()
+    {
+        BuildLevelAds();
+        BuildLevels();
+        order.ActiveLevelStarted();
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.5f);
+        LevelDoneDialog done = BuildLevelDoneDialog();
+        AddLevelDoneButtons(done);
+        done.doubleCoinsButton = done.watchAdButton.gameObject;
+        done.watchAdButton.onClick.AddListener(done.PlayDoubleCoinsVideo);
+        done.rewardWindow = new GameObject("RewardWindow");
+        done.rewardWindow.SetActive(false);
+        done.rewardWindow.AddComponent<WindowCloser>().window = done.rewardWindow;
+        done.gameObject.SetActive(true);
+        Host.Run(5f);
+        Assert.Equal(9, inventory.coinsBalance);
+
+        Host.ClickButton(done.watchAdButton.gameObject);
+        Assert.True(done.rewardWindow.activeSelf);
+        Assert.False(done.doubleCoinsButton.activeSelf);
+        Host.Run(3.1f);
+        Assert.False(done.rewardWindow.activeSelf);
+        Assert.Equal(45, inventory.coinsBalance);
     }
 
     /// <summary>

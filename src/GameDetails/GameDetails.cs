@@ -44,10 +44,12 @@ namespace GameDetails
         
         public void RateTheGame()
         {
+            OpenGamePage();
         }
 
         void OpenGamePage()
         {
+            Application.OpenURL(steamStoreLink);
         }
 
         public void OpenPrivacy()
