@@ -122,11 +122,13 @@ public class AdsRateUsTests : GameTest
         BuildRewardedAds();
         UserInventory inventory = Economy.EconomyManager.instance.inventory;
         int hints = inventory.hintsBalance, times = inventory.timeBalance;
+        // The game is paused under the video, so its no-ad fallback does not come.
         Host.ClickButton(hint);
+        Host.Run(Host.AdPlaySeconds);
+        Assert.Equal(hints, inventory.hintsBalance);
         Host.Run(1.7f);
         Assert.False(hint.activeSelf);
-        Assert.Equal(hints, inventory.hintsBalance);
-        Host.Run(Host.AdPlaySeconds);
+        Assert.Empty(shown);
         Assert.Equal(hints + 1, JsonUtility.FromJson<SavedCounter>(PlayerPrefs.GetString("PLocalUserInventory")).hintsBalance);
         Assert.Equal(1, PlayerPrefsX.GetLong("FreeHint_impressions"));
 

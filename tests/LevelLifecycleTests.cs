@@ -424,6 +424,7 @@ public class LevelLifecycleTests : GameTest
         Assert.Equal(9, inventory.coinsBalance);
 
         Host.ClickButton(done.watchAdButton.gameObject);
+        Host.Run(Host.AdPlaySeconds + 0.04f);
         Assert.True(done.rewardWindow.activeSelf);
         Assert.False(done.doubleCoinsButton.activeSelf);
         Host.Run(3.1f);

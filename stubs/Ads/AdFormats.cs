@@ -1,8 +1,9 @@
 // Stand-in for the ad formats of the Google Mobile Ads SDK (GoogleMobileAds.Api: AdRequest, RewardedAd,
 // InterstitialAd, BannerView, AdSize, AdPosition, errors, reward), written for this project; it plays no real ad.
-// RewardedAd.Load and InterstitialAd.Load answer at once with a loaded ad. Show plays it on the stand-in clock
-// (UnityStandIn.Host.AfterUpdate, unscaled time): OnAdFullScreenContentOpened on the next frame, the reward
-// (rewarded ad) after Host.AdPlaySeconds, OnAdFullScreenContentClosed on the frame after. An ad plays once:
+// RewardedAd.Load and InterstitialAd.Load answer at once with a loaded ad. Show plays it on the stand-in clock:
+// from the next frame the ad covers the application, which is paused (OnApplicationPause, no frames) for
+// Host.AdPlaySeconds of real time, as on a phone; then it resumes and the ad raises OnAdFullScreenContentOpened,
+// the reward (rewarded ad) and OnAdFullScreenContentClosed on the next frame. An ad plays once:
 // showing it again, or showing any ad while a test has set UnityStandIn.Host.AdsFailToShow, raises
 // OnAdFullScreenContentFailed on the next frame instead. A banner shows once loaded, as the SDK's does, until
 // Hide; it reports its size in pixels (its AdSize times the device scale).
@@ -116,7 +117,11 @@ namespace GoogleMobileAds.Api
         public float GetHeightInPixels() => size.Height * MobileAds.Utils.GetDeviceScale();
     }
 
-    /// <summary>The full-screen ads on screen, advanced each frame.</summary>
+    /// <summary>
+    /// The full-screen ads shown: one covers the application, which is paused (OnApplicationPause) while it plays,
+    /// as a phone pauses the game under the SDK's ad screen; once it has played the application resumes and the ad
+    /// reports opened, its reward and closed on the next frame.
+    /// </summary>
     internal static class AdClock
     {
         internal static bool failToShow;
@@ -132,6 +137,7 @@ namespace GoogleMobileAds.Api
         static AdClock()
         {
             Host.AfterUpdate += Tick;
+            Host.WhilePaused += OnScreen;
             Host.Resetting += () =>
             {
                 s_Playing.Clear();
@@ -151,39 +157,41 @@ namespace GoogleMobileAds.Api
         {
             foreach (Playing p in s_Playing.ToArray())
             {
-                Action next;
-                if (p.failed != null)
+                if (p.failed != null || p.left <= 0f)
                 {
-                    next = p.failed;
                     s_Playing.Remove(p);
+                    Call(p.failed);
+                    Call(p.opened);
+                    Call(p.reward);
+                    Call(p.closed);
                 }
-                else if (p.opened != null)
+                else if (!Host.s_Paused)
                 {
-                    next = p.opened;
-                    p.opened = null;
+                    Host.s_Paused = true;
+                    Host.SendApplicationPause(true);
                 }
-                else if ((p.left -= Time.unscaledDeltaTime) > 0f)
-                {
-                    continue;
-                }
-                else if (p.reward != null)
-                {
-                    next = p.reward;
-                    p.reward = null;
-                }
-                else
-                {
-                    next = p.closed;
-                    s_Playing.Remove(p);
-                }
-                try
-                {
-                    next();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
+            }
+        }
+
+        static void OnScreen(float dt)
+        {
+            Playing p = s_Playing.Find(x => x.failed == null && x.left > 0f);
+            if (p != null && (p.left -= dt) <= 0f)
+            {
+                Host.s_Paused = false;
+                Host.SendApplicationPause(false);
+            }
+        }
+
+        static void Call(Action next)
+        {
+            try
+            {
+                next?.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
         }
     }

@@ -45,11 +45,24 @@ namespace UnityStandIn
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
+        /// <summary>
+        /// While the application is paused (another screen, such as a full-screen ad, covers it) a step runs no frame:
+        /// only the real-time clock advances and WhilePaused is raised.
+        /// </summary>
+        internal static bool s_Paused;
+        internal static event Action<float> WhilePaused;
+
         // ================= frame loop =================
 
         /// <summary>Runs one frame of dt seconds (unscaled).</summary>
         public static void Step(float dt = 0.02f)
         {
+            if (s_Paused)
+            {
+                Time.s_Realtime += dt;
+                WhilePaused?.Invoke(dt);
+                return;
+            }
             Time.Advance(dt);
             Raise(FrameStarted);
             RunSceneLoads();
@@ -737,6 +750,7 @@ namespace UnityStandIn
             s_ActiveSceneName = null;
             s_ActiveSceneIndex = -1;
             QuitRequested = false;
+            s_Paused = false;
             Time.ResetClock();
             LogMessages.Clear();
             Raise(Resetting);
