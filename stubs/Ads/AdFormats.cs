@@ -142,8 +142,6 @@ namespace GoogleMobileAds.Api
             {
                 s_Playing.Clear();
                 failToShow = false;
-                MobileAds.requestConfiguration = new RequestConfiguration();
-                MobileAds.RaiseAdEventsOnUnityMainThread = false;
             };
         }
 

@@ -17,12 +17,7 @@ namespace TorbeNex.AdsSystem.AdFormats
         public override void Load(BG_AdMob_AdUnitId adUnit)
         {
             base.Load(adUnit);
-#if UNITY_IOS
-            string adUnitId = adUnit.AdUnitIdIos;
-#else
-            string adUnitId = adUnit.AdUnitIdAndroid;
-#endif
-            bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Bottom);
+            bannerView = new BannerView(AdUnitId, AdSize.Banner, AdPosition.Bottom);
             bannerView.OnBannerAdLoaded += () => { bannerView.Hide(); AdLoaded(); };
             bannerView.LoadAd(new AdRequest());
         }

@@ -11,6 +11,18 @@ namespace TorbeNex.AdsSystem.AdFormats
         public static event Action<BG_AdMob_AdUnitId> OnAdFailedToShow;
 
         /// <summary>
+        /// The unit's id on the platform of this build.
+        /// </summary>
+        protected string AdUnitId
+        {
+#if UNITY_IOS
+            get { return adUnit.AdUnitIdIos; }
+#else
+            get { return adUnit.AdUnitIdAndroid; }
+#endif
+        }
+
+        /// <summary>
         /// Marks the unit not loaded until AdLoaded sets it again.
         /// </summary>
         public virtual void Load(BG_AdMob_AdUnitId adUnit)

@@ -16,12 +16,7 @@ namespace TorbeNex.AdsSystem.AdFormats
         public override void Load(BG_AdMob_AdUnitId adUnit)
         {
             base.Load(adUnit);
-#if UNITY_IOS
-            string adUnitId = adUnit.AdUnitIdIos;
-#else
-            string adUnitId = adUnit.AdUnitIdAndroid;
-#endif
-            InterstitialAd.Load(adUnitId, new AdRequest(), (ad, error) =>
+            InterstitialAd.Load(AdUnitId, new AdRequest(), (ad, error) =>
             {
                 if (ad == null)
                 {

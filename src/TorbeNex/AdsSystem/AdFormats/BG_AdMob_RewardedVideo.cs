@@ -17,12 +17,7 @@ namespace TorbeNex.AdsSystem.AdFormats
         public override void Load(BG_AdMob_AdUnitId adUnit)
         {
             base.Load(adUnit);
-#if UNITY_IOS
-            string adUnitId = adUnit.AdUnitIdIos;
-#else
-            string adUnitId = adUnit.AdUnitIdAndroid;
-#endif
-            RewardedAd.Load(adUnitId, new AdRequest(), (ad, error) =>
+            RewardedAd.Load(AdUnitId, new AdRequest(), (ad, error) =>
             {
                 if (ad == null)
                 {
