@@ -305,7 +305,7 @@ public class AchievementController : MonoBehaviour
         // achievements shifts the loaded progress onto other steps.
         AchievementsDataJson loadedData = JsonUtility.FromJson<AchievementsDataJson>(json);
 
-        for (int a = 0; a < achievements.Count; a++)
+        for (int a = 0; a < achievements.Count && a < loadedData.achievements.Count; a++)
         {
             achievements[a].step.SetCurrentAmount(loadedData.achievements[a].step.GetCurrentAmount());
             achievements[a].step.isActive = loadedData.achievements[a].step.isActive;

@@ -123,6 +123,25 @@ public class AchievementEventTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void AnAchievementAddedByAnUpdateLeavesTheSavedProgressLoadedAndStillSaved()
+    {
+        Achievement hints = Goal(GoalType.USE_HINT, 5, true, "Hinter");
+        BeginMainScene(hints);
+        EndMainScene();
+        achievements.IncrementAchievement(GoalType.USE_HINT, 2);
+        Host.Quit();
+        Host.Reset();
+        Host.SetDataFolder(dataFolder);
+
+        hints = Goal(GoalType.USE_HINT, 5, true, "Hinter");
+        BeginMainScene(hints, Goal(GoalType.USE_SKIP, 1, true, "Skipper"));
+        EndMainScene();
+        Assert.Equal(2, hints.step.GetCurrentAmount());
+        achievements.IncrementAchievement(GoalType.USE_HINT, 1);
+        Assert.Equal(3, JsonUtility.FromJson<AchievementsDataJson>(PlayerPrefs.GetString("AnaLocalAchievements")).achievements[0].step.GetCurrentAmount());
+    }
+
+    [Fact]
     public void UsingATimeItemAndSpendingEnergyAdvanceTheirAchievements()
     {
         Achievement time = Goal(GoalType.USE_TIME, 1, true, "Timer"), energy = Goal(GoalType.SPEND_ENERGY, 50, true, "Spender");
