@@ -80,7 +80,8 @@ public class AchievementNotification : MonoBehaviour
     }
     public void SetUIText(string title, string description, Sprite icon)
     {
-        this.description.SetText(title);
+        this.title.SetText(title);
+        this.description.SetText(description);
         this.icon.sprite = icon;
         this.icon.preserveAspect = true;
     }

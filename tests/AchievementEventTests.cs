@@ -201,17 +201,18 @@ public class AchievementEventTests : GameTest, IDisposable
         // A picked object completes all three at once (BgInteractableObject's PICK increment).
         achievements.IncrementAchievement(GoalType.PICK, 1);
         Assert.Equal(new[] { "ShowDialog" }, triggers);
-        Assert.Equal("Picker", toast.description.text);
+        Assert.Equal("Picker", toast.title.text);
+        Assert.Equal("Picker!", toast.description.text);
 
         Host.Run(3.1f);
         Assert.Equal(new[] { "ShowDialog", "CloseDialog", "ShowDialog" }, triggers);
-        Assert.Equal("Collector", toast.description.text);
+        Assert.Equal("Collector", toast.title.text);
 
         // A click hides it at once; the queued one waits for the next notification.
         toast.OnClickHideNotification();
         Host.Run(3.1f);
         Assert.Equal(new[] { "ShowDialog", "CloseDialog", "ShowDialog", "CloseDialog" }, triggers);
-        Assert.Equal("Collector", toast.description.text);
+        Assert.Equal("Collector", toast.title.text);
     }
 
     [Fact]
