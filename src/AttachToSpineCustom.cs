@@ -15,6 +15,7 @@ public class AttachToSpineCustom : MonoBehaviour
         skeletonAnimation = GetComponent<SkeletonAnimation>();
         // The slot must hold a RegionAttachment when Start runs, or the cast throws.
         original = (RegionAttachment)skeletonAnimation.skeleton.FindSlot(slotName).Attachment;
+        bone = skeletonAnimation.skeleton.FindSlot(slotName).Bone;
     }
     
     void Update()

@@ -141,6 +141,9 @@ namespace Spine
 
         /// <summary>What the slot shows; null hides it.</summary>
         public Attachment Attachment { get; set; }
+
+        /// <summary>The bone the slot hangs on.</summary>
+        public Bone Bone { get; } = new Bone();
     }
 
     public abstract class Attachment
