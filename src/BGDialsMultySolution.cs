@@ -29,8 +29,7 @@ public class BGDialsMultySolution : MiniGameInputController
             else            
                 combination[elementID] = 0;                
         }                
-        // Only increasing runs the check, so a solution reached by turning down is noticed only
-        // after a later increase.
+        // Every turn of a dial, up or down, runs the check.
         WinCheck();        
     }
 
@@ -46,6 +45,7 @@ public class BGDialsMultySolution : MiniGameInputController
                 combination[elementID] = numberOfSteps;
             }
         }        
+        WinCheck();
     }
     public void ResetSelected(int elementID )
     {
@@ -89,7 +89,7 @@ public class BGDialsMultySolution : MiniGameInputController
             if (!sol.isSolved)
                 soled = false;
         }
-        // Runs on every check after all solutions are solved, so later increases fire the finish
+        // Runs on every check after all solutions are solved, so later turns fire the finish
         // again.
         if (soled)
         {        

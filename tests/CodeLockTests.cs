@@ -246,7 +246,7 @@ public class CodeLockTests : MinigameTest
     }
 
     [Fact]
-    public void DialsFinishOnceEverySolutionWasDialledAndOnlyIncreasingChecks()
+    public void DialsFinishOnceEverySolutionWasDialledTurningUpOrDown()
     {
         Host.BeginScene();
         BuildInput();
@@ -258,10 +258,10 @@ public class CodeLockTests : MinigameTest
         Host.EndScene();
         Host.Step();
 
-        // The Inspector buttons: turning down to 0-2 matches 2, but only turning up checks; up wraps 2 to 0.
+        // The Inspector buttons: turning down to 0-2 matches 2; a solution counts once; up wraps 2 to 0.
         dials.DecreseSelected(1);
         Host.Run(0.1f);
-        Assert.Equal(0, clicks);
+        Assert.Equal(1, clicks);
         dials.IncreseSelected(1);
         dials.IncreseSelected(1);
         dials.IncreseSelected(1);
