@@ -541,4 +541,22 @@ public class AchievementEventTests : GameTest, IDisposable
         Assert.Equal(new[] { DialogIDs.EventsDialog }, closed);
         Assert.Equal(new[] { DialogIDs.MainHub }, shown);
     }
+
+    [Fact]
+    public void SavedTrackerEventProgressIsKeptWhileItsDefinitionLoadsAtStart()
+    {
+        string key = Guid.NewGuid().ToString("N");
+        BGEventSystem.EventTracker definition = new GameObject("Event7").AddComponent<BGEventSystem.EventTracker>();
+        Set(definition, "id", 7);
+        Set(definition, "tasks", new List<BGEventSystem.TaskTracker>());
+        Host.RegisterAddressable(key, definition);
+        Serializer.SaveEvents(new HashSet<BGEventSystem.EventData> { new BGEventSystem.EventData { id = 7, currentTaskIndex = 1, tasks = new List<BGEventSystem.TaskData>(), timeStarted = Assets.Scripts.DateConverter.GetNowString() } });
+        Host.BeginScene();
+        BGEventSystem.EventSystemController controller = Make<BGEventSystem.EventSystemController>("EventSystemController");
+        Set(controller, "allEventsRef", new[] { new UnityEngine.AddressableAssets.AssetReference(key) });
+        Host.EndScene();
+        Host.RunFrames(3);
+
+        Assert.Contains(Serializer.LoadEvents<HashSet<BGEventSystem.EventData>>(), e => e.id == 7 && e.currentTaskIndex == 1);
+    }
 }

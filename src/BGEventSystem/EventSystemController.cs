@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts;
 using UnityEngine;
@@ -33,6 +34,9 @@ namespace BGEventSystem
         /// </summary>
         private State loadState = State.unloaded;
 
+        // Number of event definitions still loading.
+        private int pendingLoads;
+
         // List of all events
         [SerializeField] private AssetReference[] allEventsRef;
 
@@ -63,14 +67,18 @@ namespace BGEventSystem
             print(DateConverter.GetDateFromString(DateConverter.GetDateString(DateTime.Now)));
             // Load progress on events
             activeEvents = new Dictionary<int, EventTracker>();
-            // PullAllEvents starts asynchronous loads, and the next calls read allEvents straight
-            // away. Definitions that have not finished loading are skipped, or allEvents is still
-            // null.
+            // PullAllEvents starts asynchronous loads; saved data is read once they have finished.
             PullAllEvents();
+            StartCoroutine(LoadSavedEventsWhenReady());
+        }
+
+        private IEnumerator LoadSavedEventsWhenReady()
+        {
+            yield return new WaitUntil(() => pendingLoads == 0);
+            if (allEvents == null)
+                allEvents = new Dictionary<int, EventTracker>();
             LoadActiveEventData();
             LoadAvailableEvents();
-            // Saves right away, so saved events whose definitions did not load are dropped from
-            // the file.
             Save();
         }
 
@@ -97,12 +105,14 @@ namespace BGEventSystem
                     }
                     allEvents = new Dictionary<int, EventTracker>();
                     loadState = State.loading;
+                    pendingLoads = allEventsRef.Length;
                     foreach (AssetReference eventRef in allEventsRef)
                     {
                         // Each completion adds its definition by ID; two definitions with the same
                         // ID make Add throw.
                         eventRef.LoadAssetAsync<EventTracker>().Completed += (obj) =>
                         {
+                            pendingLoads--;
                             if(obj.Status == UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationStatus.Succeeded)
                                 allEvents.Add(obj.Result.ID, obj.Result);
                             else
@@ -215,9 +225,8 @@ namespace BGEventSystem
         {
             // Exit if already started
             if (activeEvents.ContainsKey(e.ID)) return;
-            // The returned copy is not kept; the definition passed in is what gets stored and
-            // reset.
-            CreateEventTrackerInstance(e);
+            // The returned copy is what gets stored and reset.
+            e = CreateEventTrackerInstance(e);
 
             // Add to dict of active events
             activeEvents.Add(e.ID, e);
