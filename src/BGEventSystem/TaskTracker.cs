@@ -139,7 +139,7 @@ namespace BGEventSystem
                     return TaskState.Claimed;
                 if (IsComplete)
                     return TaskState.Complete;
-                if (IsExpired)
+                if (IsTimeSensitive && TimeStarted != default(DateTime) && IsExpired)
                     return TaskState.Expired;
                 if (TrackingEnabled)
                     return TaskState.Incomplete;
