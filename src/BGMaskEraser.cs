@@ -15,7 +15,9 @@ public class BGMaskEraser : MonoBehaviour
 
     private BgInteractableObject bioTemp;
 
-    void Start()
+    // The sound wait stops with the tool when it is put away, so the flag is set again each time
+    // the tool comes back.
+    void OnEnable()
     {
         playVacuumSound = true;
     }
@@ -23,11 +25,11 @@ public class BGMaskEraser : MonoBehaviour
     private void OnCollisionEnter2D(Collision2D collision)
     {
         // While locked onto an object, collisions with objects of a different action are ignored.
-        // Throws if the other object has no BgInteractableObject.
+        // Objects without a BgInteractableObject are ignored as well.
         if (bioTemp != null)
         {
             var bio = collision.gameObject.GetComponent<BgInteractableObject>();
-            if (bioTemp.action != bio.action)
+            if (bio == null || bioTemp.action != bio.action)
                 return;
         }
         
@@ -124,11 +126,9 @@ public class BGMaskEraser : MonoBehaviour
                 SoundManager.instance.PlaySound(sound);
 
             yield return new WaitForSeconds(1.0f);
-
-            // If the current tool isn't the vacuum, the flag is never reset and the sound stays
-            // muted.
-            playVacuumSound = true;
         }
+
+        playVacuumSound = true;
     }
 
     private void OnCollisionExit2D(Collision2D collision)
@@ -137,7 +137,7 @@ public class BGMaskEraser : MonoBehaviour
         {
             var bio = collision.gameObject.GetComponent<BgInteractableObject>();
             // Exit is matched by object name, whereas enter matches by action.
-            if (bioTemp.name != bio.name)
+            if (bio == null || bioTemp.name != bio.name)
                 return;
         }
 
