@@ -65,7 +65,7 @@ public class BGTimeOutDialog : MonoBehaviour
 				if (giveUpButton != null)
 				{
 					giveUpButton.onClick.AddListener(PlayInterstitialVideo);
-					// With an ad playing, the hub is shown again only after the video-watched
+					// With an ad playing, the hub dialog is shown only after the video-watched
 					// callback.
 					isDelayedReturnToHub = true;
 				}
@@ -171,7 +171,7 @@ public class BGTimeOutDialog : MonoBehaviour
 		// to the hub.
 		if(isDelayedReturnToHub)
         {
-			OnGiveUpButtonClick();
+			// The give-up click already spawned the hub; it is not spawned a second time.
 			isDelayedReturnToHub = false;
 
 			UIManager.instance.showDialog.Invoke(DialogIDs.MainHub);
