@@ -362,7 +362,7 @@ public class BG_EventController : MonoBehaviour
 
 	/// <summary>
 	/// Formats seconds for display. Example: 90061 s gives 1d 1h 1m 1s; the day branch shows "1d
-	/// 1m" because the hour count 1 is not &gt; 1. 7500 s gives 2h 5m.
+	/// 1h" because the hour count 1 is at least 1. 7500 s gives 2h 5m.
 	/// </summary>
 	private void CalculateRemainingTime(long remainingSeconds, int eventId)
 	{
@@ -374,7 +374,7 @@ public class BG_EventController : MonoBehaviour
 		int num6 = (int)remainingSeconds - (num5 * 60 + num4 * 60 * 60 + num3 * 24 * 60 * 60);
 		if (num3 >= 1)
 		{
-			if (num2 - num3 * 24 > 1)
+			if (num2 - num3 * 24 >= 1)
 			{
 				string time = num3 + "d " + num4 + "h";
 				OnRemainingTimeChange?.Invoke(time, eventId);
@@ -385,7 +385,7 @@ public class BG_EventController : MonoBehaviour
 				OnRemainingTimeChange?.Invoke(time2, eventId);
 			}
 		}
-		else if (num4 > 1)
+		else if (num4 >= 1)
 		{
 			string time3 = num4 + "h " + num5 + "m";
 			OnRemainingTimeChange?.Invoke(time3, eventId);
@@ -723,14 +723,14 @@ public class BG_EventController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Saved entries are matched to allEvents by index. allEvents must not be reordered, and the
-	/// saved list must have at least as many entries as allEvents.
+	/// Saved entries are matched to allEvents by index. allEvents must not be reordered; events
+	/// beyond the end of the saved list keep their configured defaults.
 	/// </summary>
 	private void LoadFromJson(string json)
 	{
 		Debug.Log("Load events data from json");
 		EventDataHolderWrapper eventDataHolderWrapper = JsonUtility.FromJson<EventDataHolderWrapper>(json);
-		for (int i = 0; i < allEvents.Count; i++)
+		for (int i = 0; i < allEvents.Count && i < eventDataHolderWrapper.events.Count; i++)
 		{
 			allEvents[i].introDone = eventDataHolderWrapper.events[i].ingameEvent.introDone;
 			allEvents[i].outroDone = eventDataHolderWrapper.events[i].ingameEvent.outroDone;

@@ -356,6 +356,32 @@ public class AchievementEventTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void AnEventAddedByAnUpdateLeavesTheSavedEventLoadedAndStillSaved()
+    {
+        BeginMainScene();
+        BG_EventController events = Make<BG_EventController>("BG_EventController");
+        events.allEvents = new List<BG_IngameEvent> { ScriptableObject.CreateInstance<BG_IngameEvent>() };
+        EndMainScene();
+        events.LoadEvents();
+        events.allEvents[0].isActive = true;
+        // As the energy system stores the session's end.
+        PlayerPrefs.SetString("LastPlayedDateTime", DateTime.Now.ToBinary().ToString());
+        Host.Quit();
+        Host.Reset();
+        Host.SetDataFolder(dataFolder);
+
+        BeginMainScene();
+        events = Make<BG_EventController>("BG_EventController");
+        events.allEvents = new List<BG_IngameEvent> { ScriptableObject.CreateInstance<BG_IngameEvent>(), ScriptableObject.CreateInstance<BG_IngameEvent>() };
+        EndMainScene();
+        events.LoadEvents();
+        Assert.True(events.allEvents[0].isActive);
+        events.allEvents[1].isActive = true;
+        events.SaveChanges();
+        Assert.True(JsonUtility.FromJson<EventDataHolderWrapper>(PlayerPrefs.GetString("LocalEvents")).events[1].ingameEvent.isActive);
+    }
+
+    [Fact]
     public void TheStreakEventStartsAtItsLevelCountsWinsFailsOnALossAndOffersAnExtensionWhenItTimesOut()
     {
         BG_IngameEvent streak = BeginEventScene();
