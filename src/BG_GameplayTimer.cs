@@ -561,18 +561,25 @@ public class BG_GameplayTimer : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaving the app stops the countdown; returning resumes it from the remaining time with a 1
-    /// second delay.
+    /// Leaving the app stops the countdown; returning resumes it, if it was running with time left,
+    /// from the remaining time with a 1 second delay.
     /// </summary>
+    private bool resumeAfterAppPause;
+
     private void OnApplicationPause(bool pause)
     {
         if (pause)
         {
+            resumeAfterAppPause = resumeAfterAppPause || (startTimer && currentTime > 0);
             StopTimer();
         }
         else
         {
-            ResumeTime();
+            if (resumeAfterAppPause)
+            {
+                resumeAfterAppPause = false;
+                ResumeTime();
+            }
         }
     }
 

@@ -134,6 +134,20 @@ public class InLevelHelpTests : GameTest
     }
 
     [Fact]
+    public void LeavingAndReturningToTheAppAfterTimeRanOutDoesNotOpenTheTimeOutDialogAgain()
+    {
+        StartLevelTimer(1, 0);
+        Host.Run(3.1f);
+        Assert.Equal(new[] { DialogIDs.TimeOutDialog }, shown);
+
+        Host.SendApplicationPause(true);
+        Host.SendApplicationPause(false);
+        Host.Run(1.5f);
+        Assert.Equal(new[] { DialogIDs.TimeOutDialog }, shown);
+        Assert.Equal(new[] { DialogIDs.GamePlayMenu }, closed);
+    }
+
+    [Fact]
     public void AddingTimeOnTheTimeOutDialogGivesMoreSecondsAndReturnsToTheGameplayMenu()
     {
         StartLevelTimer(1, 0);
