@@ -15,6 +15,8 @@ public class BG_PCHelpSystem : MonoBehaviour
 
     public Coroutine timerCoroutine;
 
+    private bool resumeOnEnable;
+
     public float timerDuration;
 
     public float currentTime;
@@ -95,8 +97,9 @@ public class BG_PCHelpSystem : MonoBehaviour
 
         // A timer that was running when the object was disabled restarts from its remaining
         // currentTime.
-        if (timerCoroutine != null)
+        if (resumeOnEnable)
         {
+            resumeOnEnable = false;
             ResumeTimer();
         }
     }
@@ -106,6 +109,7 @@ public class BG_PCHelpSystem : MonoBehaviour
         BG_PCHelpEventListener.OnTimerStart -= StartTimer;
         BG_PCHelpEventListener.OnTimerPause -= StopTimer;
         BG_PCHelpEventListener.OnTimerResume -= ResumeTimer;
+        resumeOnEnable = timerCoroutine != null;
         StopTimer();
     }
 
@@ -188,8 +192,12 @@ public class BG_PCHelpSystem : MonoBehaviour
             {
                 if ((helpType != HelpType.SKIP || (!LevelManager.instance.singleLevel.name.Contains("Room_31_01") && !LevelManager.instance.singleLevel.name.Contains("Room_32_01") && !LevelManager.instance.singleLevel.name.Contains("Room_2_1_CQ2") && !LevelManager.instance.singleLevel.name.Contains("HO_01_01") && !LevelManager.instance.singleLevel.name.Contains("Room_33_01_New") && !LevelManager.instance.singleLevel.name.Contains("Room_3_1_CQ2"))) && (!HOLevelOrder.instance.IsMgLevel() || helpType != HelpType.HINT))
                 {
-                    // Assigning a new coroutine without stopping the old one can leave two
-                    // countdowns on the same currentTime.
+                    // Any running countdown is stopped first so only one works on currentTime.
+                    if (timerCoroutine != null)
+                    {
+                        StopCoroutine(timerCoroutine);
+                    }
+
                     timerCoroutine = StartCoroutine(HelpTimerCoroutine());
                 }
             }

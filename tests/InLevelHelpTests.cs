@@ -327,6 +327,54 @@ public class InLevelHelpTests : GameTest
     }
 
     [Fact]
+    public void AHintCooldownRunningWhenTheGameplayMenuIsSwappedOutGoesOnWhenItComesBack()
+    {
+        SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
+        level.name = "Room_05_01";
+        Host.BeginScene();
+        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
+        LevelManager levels = Make<LevelManager>("LevelManager");
+        levels.singleLevel = level;
+        // Its Start would load the level's content, which is not this route.
+        levels.enabled = false;
+        GameObject loading = new GameObject("Loading");
+        loading.SetActive(false);
+        Make<LoadingPanel>("LoadingPanel").loadingObject = loading;
+        Make<UIManager>("UIManager").enabled = false;
+        Make<HOLevelOrder>("HOLevelOrder");
+        AudioMixer mixer = Host.CreateAudioMixer("Mixer", new[] { "Standard" }, new[] { "UISounds", "Music" });
+        Make<SoundManager>("SoundManager").defaultAudioMixer = mixer;
+        Make<MixerController>("MixerController").standardSnapshot = mixer.FindSnapshot("Standard");
+        Make<BG_PCHelpEventListener>("HelpEventListener");
+        GameObject menu = new GameObject("GameplayMenu", typeof(RectTransform));
+        GameplayScreen screen = Make<GameplayScreen>("GameplayScreen", menu.transform);
+        screen.enabled = false;
+        screen.helpButton = new GameObject("HintButton", typeof(RectTransform));
+        screen.helpButton.transform.SetParent(menu.transform);
+        screen.helpButton.AddComponent<Image>();
+        screen.helpButton.AddComponent<Button>();
+        BG_PCHelpSystem cooldown = screen.helpButton.AddComponent<BG_PCHelpSystem>();
+        cooldown.helpType = HelpType.HINT;
+        cooldown.fillImage = new GameObject("Fill", typeof(RectTransform));
+        cooldown.fillImage.AddComponent<Image>();
+        cooldown.fullParticle = Make<Coffee.UIExtensions.UIParticle>("Particle");
+        Host.EndScene();
+        Host.Step();
+
+        // An easy profile's hint refills in 15 s; 5 s in, the dialog queue swaps the gameplay menu out for a second.
+        BG_PCHelpEventListener.Instance.StartTimer();
+        Host.Run(5f);
+        menu.SetActive(false);
+        Host.Run(1f);
+        menu.SetActive(true);
+        Host.Run(9.5f);
+        Assert.False(cooldown.helpReady);
+        Host.Run(1f);
+        Assert.True(cooldown.helpReady);
+        Assert.True(screen.helpButton.GetComponent<Button>().interactable);
+    }
+
+    [Fact]
     public void TheHelpDialogShowsTheVariantsForTheBalancesTheTutorialStepAndAMinigameThatIsNext()
     {
         TaskCollection tasks = ScriptableObject.CreateInstance<TaskCollection>();
