@@ -124,9 +124,8 @@ public class BG_TutorialDialog : MonoBehaviour
 
         if (cutout != null)
         {
-            // Parks the cutout on the fifth in-game target between tutorials; tutorialTargets must
-            // hold at least five entries or this throws when the dialog closes.
-            cutout.transform.position = tutorialTargets[4].targetObject.transform.position;
+            // Parks the cutout at the inactive position between tutorials.
+            cutout.transform.position = inactivePosition;
         }
 
         if (HOLevelOrder.instance.GetLevelHoType() != HO_Type.NONE)
@@ -402,7 +401,7 @@ public class BG_TutorialDialog : MonoBehaviour
         }
 
         // Zoom steps skip the extra second so their input is not held back behind the popup sound.
-        if (!BG_TutorialObject.instance.GetActiveTutorialStep().firstTarget.isZoomTutorial)
+        if (BG_TutorialObject.instance.GetActiveTutorialStep() == null || !BG_TutorialObject.instance.GetActiveTutorialStep().firstTarget.isZoomTutorial)
         {
             // 1 въпреки, че звука е 0.5s, искаме да почакаме още малко преди отвори диалог-а с текста.
             yield return new WaitForSeconds(1f);
