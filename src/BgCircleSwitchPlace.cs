@@ -65,7 +65,7 @@ public class BgCircleSwitchPlace : MiniGameInputController
     {
         base.Pressed(position, hitObject);
 
-        if (!canPlay || !canClick)
+        if (!canPlay || !canClick || hitObject.collider == null)
             return;
 
         canClick = false;

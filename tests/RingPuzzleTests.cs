@@ -108,6 +108,34 @@ public class RingPuzzleTests : MinigameTest
         Completed(mg);
     }
 
+    [Fact]
+    public void CircleSwitchPlaceATapOnEmptySpaceLeavesTheRingTurnable()
+    {
+        BeginMinigameScene();
+        BgCircleSwitchPlace mg = Make<BgCircleSwitchPlace>("CircleSwitch");
+        mg.moveTime = 0.1f;
+        mg.mainParentObject = new GameObject("Ring").transform;
+        mg.middleCircle = new GameObject("Middle");
+        mg.emptyCircleObject = new GameObject("Holder").transform;
+        mg.circles = new BgCircleSwitchPlace.Circles[3];
+        for (int i = 0; i < 3; i++)
+        {
+            Transform letter = new GameObject("L" + i).transform;
+            letter.position = OnRing(i, 3, 2);
+            mg.circles[i] = new BgCircleSwitchPlace.Circles { circleTransform = letter, circleLetter = "L" + i };
+        }
+        mg.switcher = Button("Switch", 10);
+        mg.moveLeft = Button("Left", 12);
+        mg.moveRight = Button("Right", 14);
+        EndScene(mg);
+
+        Host.ClickWorld(new Vector3(-6, 6, 0));
+        Host.Run(0.2f);
+        Host.ClickObject(mg.moveRight);
+        Host.Run(0.2f);
+        Assert.Equal(240f, mg.middleCircle.transform.eulerAngles.z, 1);
+    }
+
     private TilesGroup Ring(string name, float x, string groupColor, params string[] colors)
     {
         TilesGroup ring = new TilesGroup { groupColor = groupColor, circle = new GameObject(name), group = new List<TileColored>(),
