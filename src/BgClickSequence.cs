@@ -57,6 +57,8 @@ public class BgClickSequence : MiniGameInputController {
             return;
         if (!canClick)
             return;
+        if (hitObject.collider == null)
+            return;
         
 
         // A collider under the folder that matches no entry falls back to index 0, so it counts as
