@@ -62,9 +62,13 @@ public class BgCogGear : MiniGameInputController {
             if (col.gameObject.transform.GetComponent<Rigidbody2D>())
             {
                 outerA += 1;
-                // Any Rigidbody2D collider is added even if it lacks BgCogGear, which can place a
-                // null in neighbours; duplicates are possible if the same gear enters twice.
-                neighbours.Add(col.GetComponent<BgCogGear>());
+                // Only Rigidbody2D colliders that carry BgCogGear are added to neighbours;
+                // duplicates are possible if the same gear enters twice.
+                BgCogGear enteringGear = col.GetComponent<BgCogGear>();
+                if (enteringGear != null)
+                {
+                    neighbours.Add(enteringGear);
+                }
                 // Checking before and after telling neighbours lets a drive found in either
                 // direction settle within this one trigger event.
                 CheckIfNeighbourRotating();
