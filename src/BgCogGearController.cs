@@ -207,12 +207,11 @@ public class BgCogGearController : MiniGameInputController
             return;
         if (!canPlay)
             return;
-        // A release that hits nothing returns before isHolding is cleared, so the gear stays in
-        // hand with screws still enabled.
+        // A release that hits nothing is treated as a drop away from any screw.
         if (!releasedObject)
-            return;
-
-        activeDropSpot = GetScrewIndex(releasedObject.transform);
+            activeDropSpot = -1;
+        else
+            activeDropSpot = GetScrewIndex(releasedObject.transform);
         if (!isHolding)
             return;
 
@@ -331,7 +330,9 @@ public class BgCogGearController : MiniGameInputController
         // Must clear isMoving before placement or ChekStats would keep the gear from rotating.
         gears[activeGearIndex].isMoving = false;
         CheckIfCanPlace();
-        InputManager.instance.EnableInputs();
+        // A refused gear is sliding back; MoveBack re-enables inputs when it finishes.
+        if (!gears[activeGearIndex].isMoving)
+            InputManager.instance.EnableInputs();
         CheckWin();
 
         StartCoroutine(CheckForTime());
