@@ -357,7 +357,7 @@ public class BgCollisionDetection : MonoBehaviour
 
     /// <summary>
     /// On an inactive object coroutines cannot start, so the first event naming the other object is
-    /// saved for OnDisable instead of being run; events listed after it start coroutines as normal.
+    /// saved for OnDisable instead of being run; events listed after it are skipped.
     /// </summary>
     void InvokeEvents(List<CollisionEvent> ce, Collision2D coll, bool exitEvent = false)
     {
@@ -382,7 +382,7 @@ public class BgCollisionDetection : MonoBehaviour
                     }
                 }
             }
-            else                
+            else if (gameObject.activeInHierarchy)
                 StartCoroutine(CollisionEvents(ev, coll, exitEvent));
 
         }
@@ -408,7 +408,7 @@ public class BgCollisionDetection : MonoBehaviour
                     }
                 }
             }
-            else
+            else if (gameObject.activeInHierarchy)
                 StartCoroutine(TriggerEvents(ev, col, exitEvent));
         }
     }
