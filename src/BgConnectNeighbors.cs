@@ -181,7 +181,7 @@ public class BgConnectNeighbors : MiniGameInputController
     {
         for (int i = 0; i < indicesOfActiveObj.Count; i++)
         {
-            obj[indicesOfActiveObj[i]].objectWrong.SetActive(false);
+            obj[indicesOfActiveObj[i]].objectWrong.SetActive(true);
             obj[indicesOfActiveObj[i]].DeleteLines();
         }
         lines.Clear();
