@@ -346,7 +346,7 @@ public class BgCreateMask : MiniGameInputController
     {
         // Stamps only where the topmost matching hit is this object, so masks stay inside the
         // surface.
-        if (RaycastCollider2dNoCAM(brush.transform.position).collider.gameObject.name.Equals(this.gameObject.name))
+        if (RaycastCollider2dNoCAM(brush.transform.position).collider != null && RaycastCollider2dNoCAM(brush.transform.position).collider.gameObject.name.Equals(this.gameObject.name))
         {
             mousePos = new Vector3(RaycastCollider2dNoCAM(brush.transform.position).point.x, RaycastCollider2dNoCAM(brush.transform.position).point.y, 0);
 
@@ -359,7 +359,7 @@ public class BgCreateMask : MiniGameInputController
                 }
                 else
                 {
-                    gameObject.layer = LayerMask.NameToLayer("EraseMask_Scene");
+                    maskInstance.layer = LayerMask.NameToLayer("EraseMask_Scene");
                 }
 
                 // Scaling the stamp by brushSize keeps stamp size in step with the row step, which
