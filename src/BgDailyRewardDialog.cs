@@ -34,6 +34,8 @@ public class BgDailyRewardDialog : MonoBehaviour
     {
         spinButton.onClick.AddListener(StartSpinning);
         stopSpinningButton.onClick.AddListener(StopSpining);
+        if (spinning)
+            StartCoroutine("Spining");
     }
 
     private void OnDisable()
@@ -48,12 +50,12 @@ public class BgDailyRewardDialog : MonoBehaviour
 
         // A key is added at accelerationTime with value 1, then the key before it is removed, so
         // each curve's last key follows accelerationTime.
-        speedUpCurve.AddKey(accelerationTime, 1f);
-        speedUpCurve.RemoveKey(speedUpCurve.length - 2);
+        if (speedUpCurve.AddKey(accelerationTime, 1f) >= 0)
+            speedUpCurve.RemoveKey(speedUpCurve.length - 2);
         speedUpCurve.SmoothTangents(0, 0f);
 
-        slowDownCurve.AddKey(accelerationTime, 1f);
-        slowDownCurve.RemoveKey(slowDownCurve.length - 2);
+        if (slowDownCurve.AddKey(accelerationTime, 1f) >= 0)
+            slowDownCurve.RemoveKey(slowDownCurve.length - 2);
         slowDownCurve.SmoothTangents(0, 0f);
         slowDownCurve.SmoothTangents(slowDownCurve.length - 1, 0f);
 
@@ -107,7 +109,7 @@ public class BgDailyRewardDialog : MonoBehaviour
             {
                 timeSU = 0f;
 
-                if(slowDownCurve.Evaluate(timeSD) < accelerationTime)
+                if(slowDownCurve.Evaluate(timeSD) < 1f)
                 {
                     Debug.Log("1: " + slowDownCurve.Evaluate(timeSD).ToString());
                     Debug.Log("2: " + accelerationTime.ToString());
