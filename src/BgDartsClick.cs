@@ -11,6 +11,7 @@ public class BgDartsClick : MiniGameInputController {
     private GameObject currentCorrect;
     private bool canGuess = true;
     private Coroutine activeCorutine;
+    private bool waitDisabledInputs;
     private int round = 0;
     public BgEventSystem startEvents;
     public BgEventSystem firstClick;
@@ -62,7 +63,7 @@ public class BgDartsClick : MiniGameInputController {
     {
         base.Pressed(position, hitObject);
         // Blocks clicks during the safe wait and the green flashing, where canGuess is false.
-        if (!canGuess || !canPlay) return;
+        if (!canGuess || !canPlay || hitObject.collider == null) return;
         Debug.Log("It's been clicked");
         if (hitObject.collider.gameObject == currentCorrect)
         {
@@ -110,6 +111,11 @@ public class BgDartsClick : MiniGameInputController {
         base.OnDisable();
         disableAll();
         StopAllCoroutines();
+        if (waitDisabledInputs)
+        {
+            waitDisabledInputs = false;
+            InputManager.instance.EnableInputs();
+        }
         // Reset so the game accepts clicks again if re-enabled; round is not reset here.
         canGuess = true;
     }
@@ -180,7 +186,9 @@ public class BgDartsClick : MiniGameInputController {
     {
         canGuess = false;
         InputManager.instance.DisableInputs();
+        waitDisabledInputs = true;
         yield return new WaitForSeconds(seconds);
+        waitDisabledInputs = false;
         InputManager.instance.EnableInputs();
         StartCoroutine(ShowCorrect(speed, targetS));
     }

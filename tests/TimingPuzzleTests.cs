@@ -100,6 +100,38 @@ public class TimingPuzzleTests : MinigameTest
     }
 
     [Fact]
+    public void DartsClosedDuringTheWaitAfterAHitGivesTheInputBack()
+    {
+        Host.BeginScene();
+        BuildMinigameScene();
+        BgDartsClick game = Make<BgDartsClick>("Darts");
+        for (int i = 0; i < 10; i++)
+        {
+            game.lights[i] = Child(game.transform, "Light" + i, new Vector3(i, 0), true).gameObject;
+            game.lights[i].AddComponent<SpriteRenderer>();
+            game.lights[i].SetActive(false);
+        }
+        game.secondsWaitAfterHit = 1f;
+        EndScene();
+        // The running light starts from light 0 after the target's flashes.
+        game.EnableGameplay();
+        for (int f = 0; f < 500 && !game.lights[0].activeSelf; f++)
+        {
+            Host.Step();
+        }
+        for (int f = 0; f < 500 && !game.lights[4].activeSelf; f++)
+        {
+            Host.Step();
+        }
+        Host.ClickWorld(new Vector3(4, 0));
+        Assert.False(InputManager.instance.GetController().gameObject.activeSelf);
+
+        game.gameObject.SetActive(false);
+        Host.Run(1.5f);
+        Assert.True(InputManager.instance.GetController().gameObject.activeSelf);
+    }
+
+    [Fact]
     public void PowerBarAPressWhileTheTopBarIsLitWinsAndAnEarlyPressRestartsTheFill()
     {
         int right = 0;
