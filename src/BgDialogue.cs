@@ -69,9 +69,8 @@ public class BgDialogue : ScriptableObject
                     sequence.isDone = true;
                     return;
                 }
-                else
-                    isDone = true;
             }
+            isDone = true;
         }
     }
 
