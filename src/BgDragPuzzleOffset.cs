@@ -35,7 +35,7 @@ public class BgDragPuzzleOffset : MiniGameInputController
     #endregion
 
     #region Private Variables
-    private int clickedIndex;
+    private int clickedIndex = -1;
     private Coroutine waiter;
     private Vector3 clickOffsetDistance;
     private float angle;
@@ -79,6 +79,7 @@ public class BgDragPuzzleOffset : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
+        clickedIndex = -1;
         //Check if minigame is active
         if (!canPlay || !hitObject) return;
 
@@ -150,7 +151,7 @@ public class BgDragPuzzleOffset : MiniGameInputController
     public override void Released(Vector3 position, bool isClick, RaycastHit2D releasedObject)
     {
         base.Released(position, isClick, releasedObject);
-        if (!canPlay) return;
+        if (!canPlay || clickedIndex == -1) return;
         if (isHolding)
         {
             isHolding = false;
