@@ -171,8 +171,8 @@ public class BgDragRotation : MiniGameInputController
         float rotTime = Mathf.Abs(tapRotation / degreePerSec);
 
         Quaternion start = circle.transform.localRotation;
-        // The target undoes this object's own z rotation.
-        Quaternion end = start * Quaternion.Euler(0, 0, -transform.localRotation.eulerAngles.z);
+        // The target is the circle's starting angle.
+        Quaternion end = Quaternion.Euler(0, 0, originalAngle);
         while (elapsed < rotTime)
         {
             elapsed += Time.deltaTime;

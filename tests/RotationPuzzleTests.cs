@@ -63,7 +63,7 @@ public class RotationPuzzleTests : MinigameTest
 
         Turn(P(0, 1.2f));
         Turn(P(1.2f, 0));
-        Assert.True(SameAngle(180, mg.circle.transform.eulerAngles.z));
+        Assert.True(SameAngle(0, mg.circle.transform.eulerAngles.z));
         Assert.Equal(new[] { mg.GetComponent<InteractableObject>() }, completed);
     }
 
