@@ -84,6 +84,7 @@ public class BgDragRotationWithLock : MiniGameInputController
                 if (rot != null)
                     StopCoroutine(rot);
                 rotate = false;
+                onEndDrag.InvokeEvents();
                 return;
             }
         }
