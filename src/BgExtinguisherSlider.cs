@@ -51,7 +51,7 @@ public class BgExtinguisherSlider : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (finished)
+        if (finished || hitObject.collider == null)
             return;
         if (extinguisherButton == hitObject.collider.gameObject)
         {
@@ -117,6 +117,8 @@ public class BgExtinguisherSlider : MiniGameInputController
     {
         base.Released(position, isClick, releasedObject);
         canCount = false;
+        if (finished)
+            return;
         if (currentMeter == meter.Length - 1)
         {
             Finish();
