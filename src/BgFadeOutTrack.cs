@@ -99,6 +99,11 @@ public class BgFadeOutTrack : MonoBehaviour
 
             yield return null;
         }
+
+        if (output.IsOutputValid())
+        {
+            output.SetWeight(1.0f);
+        }
     }
 
     /// <summary>
