@@ -161,6 +161,7 @@ public class BgFuseBoxConnection : MiniGameInputController
         if (!releasedObject || !IsFuseHolder(releasedObject.collider.transform) || releasedObject.collider.transform.childCount == 0)
         {
             StartCoroutine(GoToFreeHolder(pickedFuse));
+            pickedFuse = null;
             return;
         }
         // Swap: the dragged fuse takes the target holder and the fuse it displaces flies back to
