@@ -44,6 +44,8 @@ public class BgGemSwap : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
+        if (hitObject.transform == null)
+            return;
         for (int i = 0; i < pairs.Length; i++)
         {
             if (pairs[i].slot == hitObject.transform.gameObject)
@@ -161,6 +163,12 @@ public class BgGemSwap : MiniGameInputController
                 pairsToRotate[rotate] = pairs[i];
                 rotate += 1;
             }
+        }
+
+        if (rotate < pairsToRotate.Length)
+        {
+            canSwap = true;
+            return;
         }
 
         objectsToRotate = new GameObject[pairsToRotate.Length];

@@ -66,6 +66,36 @@ public class RingPuzzleTests : MinigameTest
     }
 
     [Fact]
+    public void GemSwapATapOnAnEdgeSlotWithoutAFullRingTurnsNothingAndTheCentreStillSolves()
+    {
+        BeginMinigameScene();
+        BgGemSwap mg = Make<BgGemSwap>("GemSwap");
+        GameObject[] slots = new GameObject[7];
+        for (int i = 0; i < 7; i++)
+        {
+            // Every slot can be tapped; only the centre has six neighbours.
+            slots[i] = Button(i == 0 ? "Centre" : "Slot" + i, 0);
+            slots[i].transform.position = i == 0 ? Vector3.zero : OnRing(i, 6, 1.5f);
+            new GameObject("Gem" + i).transform.SetParent(slots[i].transform, false);
+        }
+        Set(mg, "pairs", GemOrders(slots));
+        Set(mg, "allowedToRotate", new List<Collider2D> { slots[0].GetComponent<Collider2D>() });
+        Set(mg, "randomRotateTimes", 1);
+        EndScene(mg);
+        string onEdge = slots[1].transform.GetChild(0).name;
+
+        Host.ClickObject(slots[1]);
+        Host.Run(0.6f);
+        Assert.Equal(onEdge, slots[1].transform.GetChild(0).name);
+        for (int i = 0; i < 5; i++)
+        {
+            Host.ClickObject(slots[0]);
+            Host.Run(0.6f);
+        }
+        Completed(mg);
+    }
+
+    [Fact]
     public void CircleSwitchPlaceCarriesLettersThroughTheHolderAndTheRingSpellingTheWordSolves()
     {
         BeginMinigameScene();
