@@ -36,7 +36,7 @@ public class BgHoldTap : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (!canClick)
+        if (!canClick || hitObject.transform == null)
             return;
         canClick = false;
         for (int i = 0; i < objToHold.Length; i++)

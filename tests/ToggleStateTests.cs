@@ -241,6 +241,22 @@ public class ToggleStateTests : MinigameTest
     }
 
     [Fact]
+    public void HoldTapATapOnEmptySpaceLeavesTheCounterTappable()
+    {
+        BeginMinigameScene();
+        BgHoldTap mg = Make<BgHoldTap>("HoldTap");
+        BgSpriteFader[] lamps = { Sprite("Lamp", true, 0).GetComponent<BgSpriteFader>() };
+        mg.objToHold = new[] { new BgHoldTap.Hold { obj = Button("Hold", 0), correctTapAmount = 1, lampToFade = lamps, onWrong = None(), onCorrect = None() } };
+        mg.onFinish = On(() => finished++);
+        EndScene();
+
+        Host.ClickWorld(new Vector3(5, 5));
+        Click(mg.objToHold[0].obj);
+        Host.Step();
+        Assert.Equal(1, finished);
+    }
+
+    [Fact]
     public void ConnectNeighborsAddsOnlyNeighboursDrawsLinesAndChecksTheSetAfterTheLastSelection()
     {
         BeginMinigameScene();
