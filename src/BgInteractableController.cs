@@ -202,7 +202,7 @@ public class BgInteractableController : MonoBehaviour
             AssetBar.instance.maskingButton.gameObject.SetActive(true);
         }
 
-        SetStartingToolPosition(CleaningTools.BRUSH);
+        StartCoroutine(SetStartingToolPosition(CleaningTools.BRUSH));
     }
 
     /// <summary>
@@ -257,7 +257,7 @@ public class BgInteractableController : MonoBehaviour
             AssetBar.instance.maskingButton.gameObject.SetActive(true);
         }
 
-        SetStartingToolPosition(CleaningTools.VACUUM);
+        StartCoroutine(SetStartingToolPosition(CleaningTools.VACUUM));
     }
 
     public void ActivateLeafblowerObjects()
@@ -287,7 +287,7 @@ public class BgInteractableController : MonoBehaviour
             AssetBar.instance.maskingButton.gameObject.SetActive(true);
         }
 
-        SetStartingToolPosition(CleaningTools.LEAFBLOWER);
+        StartCoroutine(SetStartingToolPosition(CleaningTools.LEAFBLOWER));
     }
 
     public void ActivateClothAndSpray()
@@ -377,7 +377,7 @@ public class BgInteractableController : MonoBehaviour
             AssetBar.instance.maskingButton.gameObject.SetActive(true);
         }
 
-        SetStartingToolPosition(CleaningTools.PAINT);
+        StartCoroutine(SetStartingToolPosition(CleaningTools.PAINT));
     }
 
     public void ActivateFix()
@@ -1012,18 +1012,22 @@ public class BgInteractableController : MonoBehaviour
 
         if (cleaningTool == CleaningTools.BRUSH)
         {
+            if (tempBrushToolPosition == null) tempBrushToolPosition = new GameObject("BrushStartPosition").transform;
             tempBrushToolPosition.position = brush.transform.position;
         }
         else if (cleaningTool == CleaningTools.PAINT)
         {
+            if (tempPaintToolPosition == null) tempPaintToolPosition = new GameObject("PaintStartPosition").transform;
             tempPaintToolPosition.position = paint.transform.position;
         }
         else if (cleaningTool == CleaningTools.VACUUM)
         {
+            if (tempVacuumToolPosition == null) tempVacuumToolPosition = new GameObject("VacuumStartPosition").transform;
             tempVacuumToolPosition.position = vacuum.transform.position;
         }
         else if (cleaningTool == CleaningTools.LEAFBLOWER)
         {
+            if (tempLeafblowerToolPosition == null) tempLeafblowerToolPosition = new GameObject("LeafblowerStartPosition").transform;
             tempLeafblowerToolPosition.position = leafblower.transform.position;
         }
     }
