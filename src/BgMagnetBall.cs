@@ -57,7 +57,7 @@ public class BgMagnetBall : MiniGameInputController
         base.Pressed(position, hitObject);
 
         // Tapping the magnet that is already pulling is ignored, so the movement does not restart.
-        if (!canClick || !canPlay)
+        if (!canClick || !canPlay || hitObject.collider == null)
             return;
         if (hitObject.collider.gameObject == activeMagnet)
             return;
