@@ -490,6 +490,7 @@ public class BgMatch3 : MiniGameInputController
             case MatchType.Swap:
                 if (canSwap == false)
                     return;
+                startDrag=true;
                 dragging = true;
                 indexOfDragged = index;
                 // The switch target is reset so that a stale target from an earlier drag is never

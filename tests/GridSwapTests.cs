@@ -157,6 +157,41 @@ public class GridSwapTests : MinigameTest
         Assert.Equal(new InteractableObject[] { picross.GetComponent<MinigameObject>() }, completed);
     }
 
+    [Fact]
+    public void Match3InSwapModeDraggingATokenOntoItsNeighbourSwapsThemAndALineOfThreeWins()
+    {
+        Host.BeginScene();
+        BuildMinigameScene();
+        BgMatch3 match = Make<BgMatch3>("Match3");
+        match.gameObject.AddComponent<MinigameObject>();
+        match.type = BgMatch3.MatchType.Swap;
+        match.swapSpeed = 5f;
+        match.gridHolder = Child(match.transform, "Grid", Vector3.zero);
+        match.spawnPositionHolder = Child(match.transform, "Spawns", Vector3.zero);
+        for (int j = 0; j < 3; j++)
+        {
+            Child(match.gridHolder, "Cell" + j, new Vector3(j, 0, 0), true);
+            Child(match.spawnPositionHolder, "Spawn" + j, new Vector3(j, 1, 0));
+        }
+        GameObject red = new GameObject("Red");
+        red.SetActive(false);
+        match.tokens = new[] { new BgMatch3.Token { token = red } };
+        match.tokensToCollect = new[] { new BgMatch3.Collectable { token = red, amount = 3, mask = new GameObject("Mask").transform } };
+        match.onDestroyParticle = Make<ParticleSystem>("Particle").gameObject;
+        match.onClick = None();
+        match.onFinish = On(() => finished++);
+        EndScene();
+        Host.Run(0.5f);
+        Transform first = match.gridHolder.GetChild(0).GetChild(0);
+
+        Drag(new Vector3(0, 0), new Vector3(1, 0));
+        Host.Run(0.1f);
+        Assert.Same(match.gridHolder.GetChild(1), first.parent);
+        Host.Run(0.5f);
+        Assert.Equal(3, match.tokensToCollect[0].currentAmount);
+        Assert.Contains(match.GetComponent<MinigameObject>(), completed);
+    }
+
     /// <summary>Jigsaw slots two units apart in a row, each holding a piece with a collider; slot i wants piece "P" + i.</summary>
     private BgPuzzle BuildPuzzle(params string[] pieces)
     {
