@@ -155,17 +155,30 @@ public class BgMathSwap : MiniGameInputController
             if (selectedSlotId != -1) { 
                 onClick.InvokeEvents();
             }
-            // A press on a slot that is not in the list leaves selectedSlotId at -1, and indexing
-            // the slot array with -1 throws.
+            else
+            {
+                canSwap = true;
+                return;
+            }
+            // A press on a slot that is not in the list leaves selectedSlotId at -1 and is
+            // ignored.
             selectedTokenId = GetTokenID(slot[selectedSlotId].Token);
-            token[selectedTokenId].onSelect.InvokeEvents();
+            if (selectedTokenId != -1) { token[selectedTokenId].onSelect.InvokeEvents(); }
             canSwap = true;
         }
         else
         {
+            int secondSlotId = GetSlotID(slotToSwap);
             onClick.InvokeEvents();
-            token[selectedTokenId].onDeselect.InvokeEvents();
-            Swap(selectedSlotId, GetSlotID(slotToSwap));
+            if (selectedTokenId != -1) { token[selectedTokenId].onDeselect.InvokeEvents(); }
+            if (secondSlotId == -1)
+            {
+                selectedSlotId = -1;
+                selectedTokenId = -1;
+                canSwap = true;
+                return;
+            }
+            Swap(selectedSlotId, secondSlotId);
         }
     }
     
@@ -187,8 +200,8 @@ public class BgMathSwap : MiniGameInputController
             bez1.target = slot[slot1ID].Token;
             bez2.target = slot[slot2ID].Token;
 
-            bez1.Play();
-            bez2.Play();
+            if (bez1.target != null) { bez1.Play(); }
+            if (bez2.target != null) { bez2.Play(); }
 
             // The wait uses the shorter of the two segment times. WaitToFinishMotionCo adds 0.1
             // seconds to that before reparenting.
@@ -216,8 +229,8 @@ public class BgMathSwap : MiniGameInputController
     {
         float elapsed = 0;
 
-        Vector3 token1Start = slot[slot1ID].Token.localPosition;
-        Vector3 token2Start = slot[slot2ID].Token.localPosition;
+        Vector3 token1Start = slot[slot1ID].Token != null ? slot[slot1ID].Token.localPosition : Vector3.zero;
+        Vector3 token2Start = slot[slot2ID].Token != null ? slot[slot2ID].Token.localPosition : Vector3.zero;
 
         Transform token1 = slot[slot1ID].Token;
         Transform token2 = slot[slot2ID].Token;
@@ -226,8 +239,8 @@ public class BgMathSwap : MiniGameInputController
         {
             elapsed += Time.deltaTime;
 
-            token1.transform.localPosition = Vector3.Lerp(token1Start, Vector3.zero, elapsed / linearMovementTime);
-            token2.transform.localPosition = Vector3.Lerp(token2Start, Vector3.zero, elapsed / linearMovementTime);
+            if (token1 != null) { token1.transform.localPosition = Vector3.Lerp(token1Start, Vector3.zero, elapsed / linearMovementTime); }
+            if (token2 != null) { token2.transform.localPosition = Vector3.Lerp(token2Start, Vector3.zero, elapsed / linearMovementTime); }
 
             yield return null;
         }
@@ -243,10 +256,8 @@ public class BgMathSwap : MiniGameInputController
         Transform target1 = slot[slot1ID].Token;
         Transform target2 = slot[slot2ID].Token;
 
-        Transform temp = target1.parent;
-
-        target1.parent = target2.parent;
-        target2.parent = temp;
+        if (target1 != null) { target1.parent = slot[slot2ID].slot; }
+        if (target2 != null) { target2.parent = slot[slot1ID].slot; }
     }
 
     /// <summary>
@@ -334,6 +345,7 @@ public class BgMathSwap : MiniGameInputController
 
     void AddLayerOrder(Transform toAdd, int val)
     {
+        if (toAdd == null) { return; }
         foreach (SpriteRenderer spr in toAdd.GetComponentsInChildren<SpriteRenderer>(true))
         {
             spr.sortingOrder += val;
