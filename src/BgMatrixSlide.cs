@@ -183,6 +183,7 @@ public class BgMatrixSlide : MiniGameInputController
         if (overFieldId == -1) return;
 
         var pId = fields[pressedFieldId].pieceId;
+        if (pId == -1) return;
 
         // A copy of the struct, so changes to it do not reach pieces[pId]. Writes that must
         // persist go through the array.
@@ -247,7 +248,7 @@ public class BgMatrixSlide : MiniGameInputController
         base.Released(position, isClick, releasedObject);
         if (pressedFieldId == -1) return;
 
-        if (!(releasedObject) || releasedObject.transform != selectedObj || !pieces[fields[pressedFieldId].pieceId].canRotate) return;
+        if (!(releasedObject) || releasedObject.transform != selectedObj || fields[pressedFieldId].pieceId == -1 || !pieces[fields[pressedFieldId].pieceId].canRotate) return;
 
         Rotate(pressedFieldId);
     }
