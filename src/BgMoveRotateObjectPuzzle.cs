@@ -91,7 +91,7 @@ public class BgMoveRotateObjectPuzzle : MiniGameInputController
         base.Pressed(position, hitObject);
         // canClick is false while the circle auto-rotates and after a win, so presses are ignored
         // then.
-        if (!canPlay || !canClick)
+        if (!canPlay || !canClick || hitObject.collider == null)
             return;
 
 
@@ -166,7 +166,7 @@ public class BgMoveRotateObjectPuzzle : MiniGameInputController
         //ova fja gore proverava da li je slot koji cekiras sused trenutno drzanog dela
         //druga fja proverava da se drzi neki deo uvek
         //ovo traje dok je deo pored tog slota koji cekiras
-        if (isHolding && hitObject.transform.IsChildOf(slotsParent) && hitObject.transform.childCount == 0 && CheckIfNeighbour(hitObject.transform) && activeSlot.slot != hitObject.transform)
+        if (isHolding && hitObject.transform != null && hitObject.transform.IsChildOf(slotsParent) && hitObject.transform.childCount == 0 && CheckIfNeighbour(hitObject.transform) && activeSlot.slot != hitObject.transform)
         {
             //proveri da li je umesto obicnog slota, kruzic
             if (activeSlot.neighbourIsCircle && slots[indexOfCircleSlot].slot == hitObject.transform)
