@@ -44,7 +44,7 @@ public class BgMoveSubmit : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (!canClick || !canPlay)
+        if (!canClick || !canPlay || hitObject.collider == null)
             return;
         // Clicks are locked right away; each path below unlocks them again, apart from a won
         // submit.

@@ -380,6 +380,27 @@ public class CodeLockTests : MinigameTest
         Assert.False(move.canPlay);
     }
 
+    [Fact]
+    public void AMoveSubmitTapOnEmptySpaceLeavesTheButtonsWorking()
+    {
+        Host.BeginScene();
+        BuildInput();
+        BgMoveSubmit move = Make<BgMoveSubmit>("Move");
+        move.canPlay = true;
+        move.leftButton = Button("Left", 0);
+        move.rightButton = Button("Right", 1);
+        move.submitButton = Button("Submit", 2);
+        move.moveObject = new GameObject("Marker").transform;
+        move.positions = new[] { new Vector3(0, 3, 0), new Vector3(1, 3, 0) };
+        move.moveTime = 0.2f;
+        Host.EndScene();
+        Host.Step();
+
+        Host.ClickWorld(new Vector3(5, -5, 0));
+        Tap(move.rightButton);
+        Assert.Equal(new Vector3(1, 3, 0), move.moveObject.localPosition);
+    }
+
     /// <summary>The shared Drag, then half a second for the move to play out.</summary>
     private static new void Drag(params Vector3[] points)
     {
