@@ -70,7 +70,7 @@ public class BgNumbersPassword : MiniGameInputController
                 }
             }
             numbers[i].startNumberId = numbers[i].currentNumber;
-            if (fillAllNumbers)
+            if (fillAllNumbers && word.Length > i)
                 numbers[i].correctNumber = (combination / (int)Mathf.Pow(10, (word.Length - 1) - i)) % 10;
             else
             {
@@ -217,9 +217,9 @@ public class BgNumbersPassword : MiniGameInputController
         else
         {
             InputManager.instance.EnableInputs();
-            onFinish.InvokeEvents();
             if (additionalCombinations.Count == 0)
             {
+                onFinish.InvokeEvents();
                 canPlay = false;
                 if (GetComponent<MinigameObject>())
                     MinigameController.instance.SetEndFinish(GetComponent<MinigameObject>());

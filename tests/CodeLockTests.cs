@@ -163,11 +163,11 @@ public class CodeLockTests : MinigameTest
 
         Tap(pad.button[1]);
         Tap(pad.button[2], 1.2f);
-        Assert.Equal(1, finished);
+        Assert.Equal(0, finished);
         Assert.True(pad.canPlay);
         Tap(pad.button[2]);
         Tap(pad.button[1], 1.2f);
-        Assert.Equal(2, finished);
+        Assert.Equal(1, finished);
         Assert.False(pad.canPlay);
     }
 
