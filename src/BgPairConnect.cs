@@ -49,6 +49,8 @@ public class BgPairConnect : MiniGameInputController
         {
             selectedObject.localScale = selectedOriginalScale;
         }
+        // Disabling stops a running pair comparison, so clicks are unlocked again here.
+        canClick = true;
 
 	}
 
