@@ -57,8 +57,8 @@ public class BgPathFinder {
 				float newCostToNeigbour=currentNode.gCost+Vector3.Distance(neighbour.Position,currentNode.Position);
 				if(newCostToNeigbour<neighbour.gCost||!openSet.Contains(neighbour)) {
 					neighbour.gCost=newCostToNeigbour;
-					// The estimate is measured from the current node, not toward the target.
-					neighbour.hCost=Vector3.Distance(neighbour.Position,currentNode.Position);
+					// The estimate is measured toward the target.
+					neighbour.hCost=Vector3.Distance(neighbour.Position,targetNode.Position);
 					neighbour.parent=currentNode;
 
 					if(!openSet.Contains(neighbour))
