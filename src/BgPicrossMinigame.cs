@@ -432,9 +432,8 @@ public class BgPicrossMinigame : MiniGameInputController
                             // start for group j of this row.
                             if (!ColConditionCorrect(i, k))
                             {
-                                // This guard compares a row index with the list's length, not with
-                                // its contents.
-                                if (i >= rowNumbersBackTrack.Count)
+                                // This guard checks that the row is one of the searched rows.
+                                if (!rowNumbersBackTrack.Contains(i))
                                 {
                                     Debug.LogError("Out of range");
                                     return;
@@ -448,8 +447,9 @@ public class BgPicrossMinigame : MiniGameInputController
                                     startIndex = j;
                                     DefineCorrectFields();
                                 }
-                                catch (System.Exception)
+                                catch (System.Exception e)
                                 {
+                                    Debug.LogException(e);
                                     if (rowNumbersBackTrack.Contains(i))
                                     {
                                         rowToCheck = rowNumbersBackTrack.IndexOf(i);
@@ -473,6 +473,22 @@ public class BgPicrossMinigame : MiniGameInputController
     {
         yield return null;
         DefineCorrectFields();
+        StoreSolvedState();
+    }
+    /// <summary>
+    /// Recounts remaining correct cells and refreshes the reset copy after a deferred solve.
+    /// </summary>
+    private void StoreSolvedState()
+    {
+        remainingCorrectCell = 0;
+        for (int i = 0; i < cell.GetLength(0); i++)
+            for (int j = 0; j < cell.GetLength(1); j++)
+                if (cell[i, j].correctState)
+                    remainingCorrectCell++;
+        remainingCorrectCellCopy = remainingCorrectCell;
+        for (int i = 0; i < cellCopy.GetLength(0); i++)
+            for (int j = 0; j < cellCopy.GetLength(1); j++)
+                cellCopy[i, j].CopyCell(cell[i, j]);
     }
     /// <summary>
     /// Helper method for conditional check
@@ -813,6 +829,7 @@ public class BgPicrossMinigame : MiniGameInputController
                 cell[i, j].renderer.GetComponent<Collider2D>().enabled = true;
             }
 
+        InputManager.instance.EnableInputs();
         canClick = true;
         canReset = true;
     }

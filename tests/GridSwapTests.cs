@@ -158,6 +158,43 @@ public class GridSwapTests : MinigameTest
     }
 
     [Fact]
+    public void PicrossAfterTheResetButtonTheCellsStillTakeClicksAndSolve()
+    {
+        // Rows {1} {2}, columns {2} {1}: the solution is (0,0), (1,0) and (1,1), cells one unit apart.
+        Host.BeginScene();
+        BuildMinigameScene();
+        BgPicrossMinigame picross = Make<BgPicrossMinigame>("Picross");
+        picross.gameObject.AddComponent<MinigameObject>();
+        picross.startPosition = Child(picross.transform, "Start", Vector3.zero);
+        picross.resetButton = Child(picross.transform, "Reset", new Vector3(5, 0), true);
+        picross.cellSize = 1f;
+        picross.defaultStart = UnitSprite("start");
+        picross.select = UnitSprite("select");
+        picross.locked = UnitSprite("locked");
+        picross.correct = UnitSprite("correct");
+        picross.wrong = UnitSprite("wrong");
+        // The reset raises every line's onSumUnder, so the lines carry their (empty) events as a scene's do.
+        BgPicrossMinigame.CellNumber Line(int n) => new BgPicrossMinigame.CellNumber { number = new[] { n }, onSumOver = None(), onSumUnder = None() };
+        picross.rowNumbers = new[] { Line(1), Line(2) };
+        picross.colNumbers = new[] { Line(2), Line(1) };
+        picross.onFinish = On(() => finished++);
+        picross.onReset = On(() => clicks++);
+        EndScene();
+        Host.Run(0.5f);
+
+        Host.ClickWorld(new Vector3(0, 0));
+        Host.ClickObject(picross.resetButton.gameObject);
+        Assert.Equal(1, clicks);
+        Assert.Null(picross.transform.Find("[0,0]").GetComponent<SpriteRenderer>().sprite);
+
+        Host.ClickWorld(new Vector3(0, 0));
+        Host.ClickWorld(new Vector3(0, -1));
+        Host.ClickWorld(new Vector3(1, -1));
+        Assert.Equal(1, finished);
+        Assert.Equal(new InteractableObject[] { picross.GetComponent<MinigameObject>() }, completed);
+    }
+
+    [Fact]
     public void Match3InSwapModeDraggingATokenOntoItsNeighbourSwapsThemAndALineOfThreeWins()
     {
         Host.BeginScene();
