@@ -37,8 +37,7 @@ public class BgPingChecker : MonoBehaviour
         while (true)
         {
             Ping pings = new Ping(pingAddress);
-            // A reply slower than this one-second wait is skipped this round, leaving isConnected
-            // unchanged.
+            // A reply slower than this one-second wait counts as disconnected this round.
             yield return new WaitForSeconds(1f);
 
             if (pings.isDone)
@@ -74,6 +73,15 @@ public class BgPingChecker : MonoBehaviour
                             pingText.color = Color.green;
                         }
                     }
+                }
+            }
+            else
+            {
+                isConnected = false;
+
+                if (pingText)
+                {
+                    pingText.color = Color.red;
                 }
             }
         }
