@@ -39,7 +39,8 @@ public class BgPopulateTimelineAssetsRecordList : MonoBehaviour
 
                 if (track.name.Contains("Animation") || track.name.Contains("Signal") || track.name.Contains("Audio"))
                 {
-                    var trackObjectBinding = GameObject.Find(playableDirector.GetGenericBinding(track).name);
+                    var binding = playableDirector.GetGenericBinding(track);
+                    var trackObjectBinding = binding != null ? GameObject.Find(binding.name) : null;
 
                     timelineAssetGO.GetComponent<BgTimelineAssetRecordList>().trackList.Add(trackObjectBinding);
                     if (track.name.Contains("Signal"))
