@@ -93,7 +93,7 @@ public class BgPuzzleLock : MiniGameInputController
 
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
-        if (!canPlay)
+        if (!canPlay || hitObject.transform == null)
         {
             return;
         }
@@ -231,9 +231,9 @@ public class BgPuzzleLock : MiniGameInputController
         {
             if (!symbol[i].isCorrect)
             {
-                if (Mathf.RoundToInt(symbol[i].symbolToRotate.transform.localRotation.eulerAngles.z) == symbol[i].correctAngle)
+                if (Mathf.RoundToInt(symbol[i].symbolToRotate.transform.localRotation.eulerAngles.z) % 360 == symbol[i].correctAngle)
                 {
-                    if (Mathf.RoundToInt(symbol[i].piece[0].piece.localRotation.eulerAngles.z) == symbol[i].piece[0].correctAngle)
+                    if (Mathf.RoundToInt(symbol[i].piece[0].piece.localRotation.eulerAngles.z) % 360 == symbol[i].piece[0].correctAngle)
                     {
                         symbol[i].isCorrect = true;
                         symbol[i].onCorrect.InvokeEvents();
