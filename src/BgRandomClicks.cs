@@ -194,10 +194,9 @@ public class BgRandomClicks : MiniGameInputController
         {
             int random = Random.Range(0, (int)IDs.Count);
             blueCircles[IDs[random]].SetActive(false);
-            // Remove(int) removes the first element equal to random, not the element at that
-            // index. The loop bound is re-read after each removal, so the number of hidden circles
-            // varies from tick to tick.
-            IDs.Remove(random);
+            // RemoveAt drops the chosen entry so the same circle is not picked again. The loop
+            // bound is re-read after each removal, so about half of the circles are hidden.
+            IDs.RemoveAt(random);
         }
 
         for (int i = 0; i < blueCircles.Count; i++)
