@@ -97,11 +97,11 @@ public class BgRewardAdsController : MonoBehaviour
             var oldDate = DateTime.FromBinary(rewardAds[i].adActivatedDateTime);
             var currentDate = DateTime.Now;
             TimeSpan difference = currentDate - oldDate;
-            int difference2 = (int)difference.TotalSeconds;
-            // Integer division truncates, so unlock needs at least 25 whole hours by this test,
-            // while the countdown uses the exact 24 hours.
-            int differenceHours = difference2 / 60 / 60;
-            if (differenceHours > 24)
+            long difference2 = (long)difference.TotalSeconds;
+            // Integer division truncates, so unlock needs at least 24 whole hours by this test,
+            // matching the countdown's exact 24 hours.
+            long differenceHours = difference2 / 60 / 60;
+            if (differenceHours >= 24)
             {
                 rewardAds[i].isActive = true;
                 for (int os = 0; os < rewardAds[i].buttons.Count; os++)
@@ -116,7 +116,7 @@ public class BgRewardAdsController : MonoBehaviour
                 // not start a countdown.
                 if (difference2 > 1)
                 {
-                    int timeLeft = 24 * 60 * 60 - difference2;
+                    int timeLeft = (int)(24 * 60 * 60 - difference2);
                     if (rewardAds[i].rewardAdType == RewardAd.RewardAdType.FREE_HINT)
                     {
                         // Only hint and time types get countdowns; FREE_COINS buttons hide but
@@ -253,8 +253,8 @@ public class BgRewardAdsController : MonoBehaviour
     }
 
     /// <summary>
-    /// Restores saved timestamps by list position, so the saved list order and length must match
-    /// rewardAds.
+    /// Restores saved timestamps by matching reward type, so the saved list order and length need
+    /// not match rewardAds.
     /// </summary>
     public void LoadAdsData()
     {
@@ -272,9 +272,16 @@ public class BgRewardAdsController : MonoBehaviour
             { 
                 for (int i = 0; i < rewardAds.Count; i++)
                 {
-                    // Throws if the saved list is shorter than rewardAds.
-                    rewardAds[i].adActivatedDateTime = temp.rewardsData[i].adActivatedDateTime;
-                    rewardAds[i].isActive = temp.rewardsData[i].isActive;
+                    // A type missing from the saved list keeps its current values.
+                    for (int d = 0; d < temp.rewardsData.Count; d++)
+                    {
+                        if (temp.rewardsData[d].rewardType == rewardAds[i].rewardAdType)
+                        {
+                            rewardAds[i].adActivatedDateTime = temp.rewardsData[d].adActivatedDateTime;
+                            rewardAds[i].isActive = temp.rewardsData[d].isActive;
+                            break;
+                        }
+                    }
                 }
             }
                    
