@@ -111,7 +111,7 @@ public class BgRotateMinigame : MiniGameInputController
 
     private string ToString(int index)
     {
-        if (index < 10)
+        if (index < 9)
             return "0" + (index + 1).ToString();
         return (index + 1).ToString();
     }
@@ -134,8 +134,8 @@ public class BgRotateMinigame : MiniGameInputController
         while (curr_angle < angle)
         {
             // The step is rounded to whole degrees. A small deltaTime times angle times speed can
-            // round to 0, and the loop then waits for frames until a step is non-zero.
-            step = Mathf.RoundToInt(Time.deltaTime * angle * rotationSpeed);
+            // round to 0, so the step is at least one degree to keep the loop moving.
+            step = Mathf.Max(1, Mathf.RoundToInt(Time.deltaTime * angle * rotationSpeed));
             curr_angle += step;
             part.RotateAround(parts[index].rotationCenter.transform.position, Vector3.back, step);
             yield return null;
@@ -165,7 +165,7 @@ public class BgRotateMinigame : MiniGameInputController
     {
         foreach (RotatePart part in parts)
         {
-            if (Mathf.Abs(Mathf.Round(part.obj.transform.localEulerAngles.z)) != part.correctAngle)
+            if (Mathf.Abs(Mathf.Round(part.obj.transform.localEulerAngles.z) % 360) != part.correctAngle % 360)
                 return false;
         }
         return true;

@@ -303,6 +303,26 @@ public class RotationPuzzleTests : MinigameTest
     }
 
     [Fact]
+    public void RotateMinigameTurnsAClickedPartAtAHighFrameRateWithTheSlowestSpeed()
+    {
+        BeginMinigameScene();
+        BgRotateMinigame mg = Make<BgRotateMinigame>("RotateMinigame");
+        mg.rotationSegments = 4;
+        mg.rotationSpeed = 1;
+        List<Interfaces.Interactable.ClickEventObject> parts = BuildReactionParts(mg, 1);
+        mg.parts = new List<BgRotateMinigame.RotatePart>
+        {
+            new BgRotateMinigame.RotatePart { obj = parts[0], correctAngle = 180, rotationCenter = parts[0].gameObject }
+        };
+        mg.EnableMinigame();
+
+        // At 240 frames a second a frame's step, 90 x 1 / 240 degrees, rounds to 0.
+        ReactionController.instance.InvokeReaction("part01");
+        Host.Run(1f, 1f / 240);
+        Assert.True(SameAngle(270, parts[0].transform.eulerAngles.z));
+    }
+
+    [Fact]
     public void PuzzleRotateTurnsAClickedPartOneSegmentAndAllPartsUprightFinishes()
     {
         BeginMinigameScene();
