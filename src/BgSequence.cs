@@ -176,9 +176,9 @@ public class BgSequence : MiniGameInputController
     {
         numberOfCorrectPieces = 0;
         clickedSequence.Clear();
-        // correctObject is not reassigned here, so it keeps pointing at the object it held before
-        // the reset.
+        // correctObject goes back to the first object in the sequence.
         correctObjectPositionInList = 0;
+        correctObject = sequenceList[0].sequenceObject;
     }
 
     #region MINIGAME
@@ -198,9 +198,9 @@ public class BgSequence : MiniGameInputController
         {
             if (includeEvents)
             {
-                foreach (BgEvent itemOnWrong in onWrong)
+                foreach (BgEvent itemOnFinish in onFinish)
                 {
-                    StartCoroutine(InvokeEvents(itemOnWrong));
+                    StartCoroutine(InvokeEvents(itemOnFinish));
                 }
             }
 
