@@ -253,15 +253,15 @@ public class BgSlidePuzzle : MiniGameInputController {
 
 	private void WinCheck(int index) {
 		// Checks the touched slot first as a quick exit before scanning the whole grid. The angles
-		// are compared exactly, so correctAngle must match the value eulerAngles reports in the 0
-		// to 360 range.
-		if(grid[index].Tile!=grid[index].correctTile||grid[index].TileAngle!=grid[index].correctAngle) {
+		// are compared as angles, so correctAngle must match the value eulerAngles reports in the 0
+		// to 360 range, within a small tolerance.
+		if(grid[index].Tile!=grid[index].correctTile||!AngleMatches(grid[index].TileAngle,grid[index].correctAngle)) {
 			canClick=true;
 			return;
 		}
 
 		for(int i=0; i<grid.Length; i++)
-			if(grid[i].correctTile!=grid[i].Tile||grid[i].correctAngle!=grid[i].TileAngle) {
+			if(grid[i].correctTile!=grid[i].Tile||!AngleMatches(grid[i].TileAngle,grid[i].correctAngle)) {
 				canClick=true;
 				return;
 			}
@@ -270,6 +270,10 @@ public class BgSlidePuzzle : MiniGameInputController {
 		onFinish.InvokeEvents();
 		if(GetComponent<MinigameObject>())
 			MinigameController.instance.SetEndFinish(GetComponent<MinigameObject>());
+	}
+
+	private static bool AngleMatches(float a, float b) {
+		return Mathf.Abs(Mathf.DeltaAngle(a,b))<0.1f;
 	}
 
 	public void ResetPuzzle() {
