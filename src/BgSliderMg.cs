@@ -215,6 +215,7 @@ public class BgSliderMg : MiniGameInputController
                 newStartValue = slider[neighborId].StartValue + difference;
             }
             slider[neighborId].slider.localPosition = Vector3.Lerp(slider[neighborId].minPosition.localPosition, slider[neighborId].maxPosition.localPosition, newStartValue);
+            if (isInt) { slider[neighborId].currentIntValue = Mathf.RoundToInt(slider[neighborId].Value * (maxValue - 1)); }
             // When any neighbour hits an end, all baselines are retaken so that the clamped
             // overshoot is not carried into later movement.
             if (slider[neighborId].Value == 1 || slider[neighborId].Value == 0)
