@@ -596,6 +596,7 @@ public class BgSwapFigures : MiniGameInputController
 
                 selectedFigureId = IndexFromCorrectPosition(this.figure[i].correctPosition);
                 Swap(i);
+                yield return new WaitUntil(() => selectedFigureId == -1);
                 yield return new WaitForSeconds(.3f);
             }
         }
