@@ -112,7 +112,7 @@ public class BgSwapMinigame : MiniGameInputController
     /// </summary>
     private string ToString(int index)
     {
-        if (index < 10)
+        if (index < 9)
             return "0" + (index + 1).ToString();
 
         return (index + 1).ToString();
