@@ -60,7 +60,7 @@ public class BgSwapTokens : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (!canClick || !canPlay) return;
+        if (!canClick || !canPlay || hitObject.transform == null) return;
 
   
 
@@ -143,6 +143,9 @@ public class BgSwapTokens : MiniGameInputController
 
         if (!canSwitch)
             return;
+        if (slots[index].slot.childCount == 0 ||
+            slots[index].slot.childCount == 1 && !slots[index].slot.GetChild(0).gameObject.activeSelf)
+            return;
         canSwitch = false;
         bool moved = true;
         for (int i = 0; i < slots[index].neighbor.Length; i++)
@@ -205,16 +208,18 @@ public class BgSwapTokens : MiniGameInputController
         float elapsed = 0;
 
         Transform objToMove;
-        Transform minidisplayObjToMove;
+        Transform minidisplayObjToMove = null;
         if (slots[slotIndex].neighbor[neighbourIndex].neighborSlot.GetChild(0).gameObject.activeSelf)
         {
             objToMove = slots[slotIndex].neighbor[neighbourIndex].neighborSlot.GetChild(0);
-            minidisplayObjToMove = slots[slotIndex].neighbor[neighbourIndex].minidisplayNeighborSlot.GetChild(0);
+            if (slots[slotIndex].minidisplaySlot != null)
+                minidisplayObjToMove = slots[slotIndex].neighbor[neighbourIndex].minidisplayNeighborSlot.GetChild(0);
         }
         else
         {
             objToMove = slots[slotIndex].neighbor[neighbourIndex].neighborSlot.GetChild(1);
-            minidisplayObjToMove = slots[slotIndex].neighbor[neighbourIndex].minidisplayNeighborSlot.GetChild(1);
+            if (slots[slotIndex].minidisplaySlot != null)
+                minidisplayObjToMove = slots[slotIndex].neighbor[neighbourIndex].minidisplayNeighborSlot.GetChild(1);
         }
         // Duration is distance over speed, e.g. a distance of 2 at speed 4 gives 0.5 seconds; a
         // speed of zero makes it infinite.
@@ -229,7 +234,8 @@ public class BgSwapTokens : MiniGameInputController
         {
             elapsed += Time.deltaTime;
             objToMove.localPosition = Vector3.Lerp(startLocPos, localPosition, elapsed / time);
-            minidisplayObjToMove.localPosition = Vector3.Lerp(minidisplayStartLocPos, minidisplayLocalPosition, elapsed / time);
+            if (minidisplayObjToMove != null)
+                minidisplayObjToMove.localPosition = Vector3.Lerp(minidisplayStartLocPos, minidisplayLocalPosition, elapsed / time);
 
             yield return new WaitForEndOfFrame();
         }
@@ -278,9 +284,14 @@ public class BgSwapTokens : MiniGameInputController
     {
         onReset.InvokeEvents();
         canSwitch = false;
-        // Stopping coroutines cancels any animation in progress; that coroutine's EnableInputs
-        // call is skipped as well.
+        // Stopping coroutines cancels any animation in progress, so its EnableInputs call is made
+        // here instead.
         StopAllCoroutines();
+        if (!canClick)
+        {
+            canClick = true;
+            InputManager.instance.EnableInputs();
+        }
         for (int i = 0; i < slots.Length; i++)
         {
             if (slots[i].startingTokens != null)

@@ -385,6 +385,38 @@ public class SlidingPuzzleTests : MinigameTest
     }
 
     [Fact]
+    public void ATapOnAnEmptySlotBesideAnotherEmptyOneMovesNothingAndTokensStillSlide()
+    {
+        Host.BeginScene();
+        BuildInput();
+        BgSwapTokens swap = Make<BgSwapTokens>("SwapTokens");
+        swap.canPlay = true;
+        swap.speed = 4;
+        string[] start = { "A", null, null };
+        swap.slots = new BgSwapTokens.Slot[3];
+        for (int i = 0; i < 3; i++)
+        {
+            string[] tokens = start[i] == null ? new string[0] : new[] { start[i] };
+            swap.slots[i] = new BgSwapTokens.Slot { slot = Cell("Slot" + i, i, 0, null, tokens), minidisplaySlot = Cell("Mini" + i, i, -3, null, tokens), onTokenCorrectEnter = None(), onTokenExit = None() };
+        }
+        BgSwapTokens.Neighbor To(int n) => new BgSwapTokens.Neighbor { neighborSlot = swap.slots[n].slot, minidisplayNeighborSlot = swap.slots[n].minidisplaySlot };
+        swap.slots[0].neighbor = new[] { To(1) };
+        swap.slots[1].neighbor = new[] { To(2), To(0) };
+        swap.slots[2].neighbor = new[] { To(1) };
+        Transform a = swap.slots[0].slot.GetChild(0);
+        swap.slots[2].correctToken = a.gameObject;
+        swap.onFinish = On(() => finished++);
+        Host.EndScene();
+        Host.Step();
+
+        Tap(swap.slots[2].slot);
+        Assert.Same(swap.slots[0].slot, a.parent);
+        Tap(swap.slots[0].slot, swap.slots[1].slot);
+        Assert.Same(swap.slots[2].slot, a.parent);
+        Assert.Equal(1, finished);
+    }
+
+    [Fact]
     public void TheT5VariantMovesTheVisibleTokenOnlyOnceCanPlayIsSet()
     {
         Host.BeginScene();
