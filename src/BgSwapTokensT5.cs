@@ -88,19 +88,23 @@ public class BgSwapTokensT5 : MiniGameInputController
     IEnumerator LateCheck(RaycastHit2D hitObject)
     {
         // The short delay runs before the clicked slot is matched against the slot list; if
-        // nothing matches, the previously selected slotIndex is reused.
+        // nothing matches, the click is ignored.
         yield return new WaitForSeconds(0.1f);
         if (canClick || canPlay)
         {
 
+            bool hitSlot = false;
             for (int i = 0; i < slots.Length; i++)
             {
                 if (slots[i].slot == hitObject.transform)
                 {
                     slotIndex = i;
+                    hitSlot = true;
                 }
 
             }
+            if (!hitSlot)
+                yield break;
             onSelect.InvokeEvents();
             OnTokenClick(slotIndex);
         }
@@ -116,6 +120,9 @@ public class BgSwapTokensT5 : MiniGameInputController
     private void OnTokenClick(int index)
     {
         if (!canSwitch)
+            return;
+        if (slots[index].slot.childCount == 0 ||
+            slots[index].slot.childCount == 1 && !slots[index].slot.GetChild(0).gameObject.activeSelf)
             return;
         // Only one slide may run at a time; canSwitch is restored when no neighbour is free or
         // after WinCheck finds the puzzle unsolved.
@@ -223,6 +230,11 @@ public class BgSwapTokensT5 : MiniGameInputController
         // Stopping coroutines mid-slide leaves the token where the last frame put it; the loop
         // below then puts every recorded token back.
         StopAllCoroutines();
+        if (!canClick && !finishMinigame)
+        {
+            canClick = true;
+            InputManager.instance.EnableInputs();
+        }
         for (int i = 0; i < slots.Length; i++)
         {
             if (slots[i].startingTokens != null)
