@@ -37,6 +37,8 @@ public class BgSwitcher : MiniGameInputController
 
     bool canPlay = true;
 
+    Dictionary<Switcher, float> busyUntil = new Dictionary<Switcher, float>();
+
     /// <summary>
     /// Shared by every switcher, not kept per piece, so one piece reaching an end flips the travel
     /// direction for all of them.
@@ -54,7 +56,7 @@ public class BgSwitcher : MiniGameInputController
 
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
-        if (!canPlay)
+        if (!canPlay || hitObject.transform == null)
             return;
         base.Pressed(position, hitObject);
         for (int i = 0; i < switchers.Count; i++)
@@ -69,6 +71,10 @@ public class BgSwitcher : MiniGameInputController
    
     void OnTap(Switcher obj)
     {
+        float until;
+        if (busyUntil.TryGetValue(obj, out until) && Time.time < until)
+            return;
+        busyUntil[obj] = Time.time + obj.animationDuration;
         CallReactionOnClick();
         StartCoroutine(MoveObj(obj));
     }
