@@ -31,14 +31,14 @@ public class BgTapPosition : MiniGameInputController
 
 
     /// <summary>
-    /// Static, so one solved instance blocks taps on every BgTapPosition for the rest of the
-    /// session.
+    /// Per instance, so a solved puzzle ignores further taps without blocking other
+    /// BgTapPosition instances.
     /// </summary>
-    static bool finished = false;
+    bool finished = false;
 
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
-        if (finished)
+        if (finished || hitObject.transform == null)
             return;
         base.Pressed(position, hitObject);
         for (int i = 0; i < tapObjects.Count; i++)
@@ -73,10 +73,10 @@ public class BgTapPosition : MiniGameInputController
 
         obj.currSegment++;
         Vector3 start = obj.obj.transform.localPosition;
-        // Example: a 3-unit span with segments 3 moves 1 unit per tap, added to the current
-        // position.
+        // Example: a 3-unit span with segments 3 moves 1 unit per tap, measured from startPos
+        // by the current segment.
         float dist = Mathf.Abs(obj.startPos.y - obj.endPos.y) / obj.segments;
-        Vector3 target = new Vector3(start.x, start.y + dist, start.z);
+        Vector3 target = new Vector3(start.x, obj.startPos.y + dist * obj.currSegment, start.z);
         float curr_time = 0;
         while (curr_time < obj.animationDuration)
         {

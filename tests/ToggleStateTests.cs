@@ -327,6 +327,24 @@ public class ToggleStateTests : MinigameTest
     }
 
     [Fact]
+    public void TapPositionASolvedPuzzleLeavesAnotherTapPositionPuzzlePlayable()
+    {
+        BeginMinigameScene();
+        BgTapPosition first = Make<BgTapPosition>("FirstTapPosition"), second = Make<BgTapPosition>("SecondTapPosition");
+        GameObject a = Button("A", 0), b = Button("B", 2);
+        first.tapObjects = new List<TapObject> { new TapObject { coll = a.GetComponent<Collider2D>(), obj = a, endPos = new Vector3(0, 1, 0), segments = 1, finalSegment = 1, animationDuration = 0.2f } };
+        second.tapObjects = new List<TapObject> { new TapObject { coll = b.GetComponent<Collider2D>(), obj = b, endPos = new Vector3(0, 1, 0), segments = 1, finalSegment = 1, animationDuration = 0.2f } };
+        EndScene();
+
+        Click(a);
+        Host.Run(0.3f);
+        Click(b);
+        Host.Run(0.3f);
+        Assert.Equal(1f, b.transform.localPosition.y, 3);
+        Assert.Equal(new[] { first.GetComponent<InteractableObject>(), second.GetComponent<InteractableObject>() }, completed);
+    }
+
+    [Fact]
     public void SwitcherBouncesBetweenTheEndsWaitsForCanPlayAndSolvesAtTheFinalSegment()
     {
         BeginMinigameScene();
