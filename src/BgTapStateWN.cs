@@ -110,7 +110,7 @@ public class BgTapStateWN : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
 	{
 		base.Pressed(position, hitObject);
-		if (canPlay)
+		if (canPlay && hitObject.transform != null)
 		{
 			OnButtonClick(GetButtonId(hitObject.transform.gameObject));
 		}
@@ -212,15 +212,20 @@ public class BgTapStateWN : MiniGameInputController
 
 	public void ResetStates()
 	{
-		// Only visible states are restored; correct is not recalculated, so the lamps can disagree
-		// until the next toggle.
+		// Visible states are restored and correct is recalculated so the lamps match the board.
+		correct = 0;
 		for (int i = 0; i < field.Length; i++)
 		{
 			if (!activateSpriteRenderer)
 				field[i].objToActivate.SetActive(field[i].startState);
 			else
 				field[i].renderer.enabled = field[i].startState;
+
+			if (activateSpriteRenderer && field[i].renderer.enabled == field[i].shouldBeActive ||
+				!activateSpriteRenderer && field[i].shouldBeActive == field[i].objToActivate.activeSelf)
+				correct++;
 		}
+		LightLamps();
 		canClick = true;
 		InputManager.instance.EnableInputs();
 	}
