@@ -74,6 +74,8 @@ public class BgTimelineAssetRecordList : MonoBehaviour
     {
 		TimelineAsset timelineAsset = (TimelineAsset)playableDirector.playableAsset;
 		bool hasMarkerTrack = false;
+		int bindingIndex = 0;
+		SignalTrack signalReceiver = null;
 
 		foreach (PlayableBinding output in timelineAsset.outputs)
 		{
@@ -81,19 +83,16 @@ public class BgTimelineAssetRecordList : MonoBehaviour
             {
 				hasMarkerTrack = true;
 			}
-		}
 
-		SignalTrack signalReceiver;
-
-		if (hasMarkerTrack)
-		{
-			// A "Markers" output takes an output-track slot, so the signal track sits one index
-			// further on.
-			signalReceiver = (SignalTrack)timelineAsset.GetOutputTrack(trackID + 1);
-		}
-		else
-		{
-			signalReceiver = (SignalTrack)timelineAsset.GetOutputTrack(trackID);
+			// trackID counts only animation and signal outputs, so the same outputs are counted here.
+			if (output.streamName.Contains("Animation Track") || output.streamName.Contains("Signal Track"))
+			{
+				if (bindingIndex == trackID)
+				{
+					signalReceiver = (SignalTrack)output.sourceObject;
+				}
+				bindingIndex++;
+			}
 		}
 
 		List<IMarker> lessons = signalReceiver.GetMarkers().ToList();

@@ -40,9 +40,10 @@ public class CutsceneTests : GameTest
     /// <summary>
     /// Day 1's first task plays a 1.2 s cutscene that hides a door (its animation track ends at alpha 0), keeps a lamp
     /// lit, and signals FinishCutscene at 1 s (with the dialogue signals, StartDialogueDialog at 0.4 s and
-    /// FinishDialogueDialog at 0.7 s before it); a cutscene dialog holds the skip button.
+    /// FinishDialogueDialog at 0.7 s before it); a cutscene dialog holds the skip button. With soundTrack an audio
+    /// track sits before the signal track.
     /// </summary>
-    private void BuildCutscene(bool dialogueSignals = false)
+    private void BuildCutscene(bool dialogueSignals = false, bool soundTrack = false)
     {
         PlayerPrefs.SetString("PintroShown", "introShown");
         TimelineAsset asset = ScriptableObject.CreateInstance<TimelineAsset>();
@@ -50,6 +51,10 @@ public class CutsceneTests : GameTest
         asset.fixedDuration = 1.2;
         asset.CreateTrack<AnimationTrack>("Animation Track");
         asset.CreateTrack<AnimationTrack>("Animation Track (1)");
+        if (soundTrack)
+        {
+            asset.CreateTrack<AudioTrack>("Audio Track");
+        }
         SignalTrack signalTrack = asset.CreateTrack<SignalTrack>("Signal Track");
         signalTrack.CreateMarker<SignalEmitter>(1.0);
         SignalAsset finish = ScriptableObject.CreateInstance<SignalAsset>();
@@ -126,6 +131,16 @@ public class CutsceneTests : GameTest
         Assert.Equal(new[] { "Lamp" }, progressSave.cutsceneAssetsEnable);
         Assert.Equal(new[] { "Door" }, PlayerPrefsX.GetStringArray("Pcutsceneassetslist"));
         Assert.True(PlayerPrefsX.GetBool("P1_" + task.taskDescription + "_0"));
+    }
+
+    [Fact]
+    public void ACutsceneWithASoundTrackBeforeItsSignalsStillFinishesTheTask()
+    {
+        BuildCutscene(soundTrack: true);
+
+        Host.Run(1.0f);
+        Assert.False(timeline.timelineIsRunning);
+        Assert.True(task.isDone);
     }
 
     [Fact]
