@@ -12,6 +12,7 @@ public class BgTimelineFix : MonoBehaviour
     {
         animatorController = animator.runtimeAnimatorController;
         animator.runtimeAnimatorController = null;
+        fix = false;
     }
 
     // Update is called once per frame
