@@ -76,12 +76,20 @@ public class BgTrackSelect : MonoBehaviour
         Debug.Log(path);
 
         // Order matters: the header is written last because it needs the final stream length.
-        using (var fileStream = CreateEmpty(path))
+        try
         {
-            ConvertAndWrite(fileStream, item);
-            // WriteHeader re-enables input and shows the saved panel, so input stays disabled if
-            // writing fails.
-            WriteHeader(fileStream, item);
+            using (var fileStream = CreateEmpty(path))
+            {
+                ConvertAndWrite(fileStream, item);
+                // WriteHeader re-enables input and shows the saved panel; if writing fails, input
+                // is re-enabled below.
+                WriteHeader(fileStream, item);
+            }
+        }
+        catch
+        {
+            InputManager.instance.EnableInputs();
+            throw;
         }
         
     }
