@@ -309,6 +309,9 @@ public class BgTransform : InteractableObject
             }
 
             rotatedTime++;
+
+            if (halfTime <= 0)
+                yield return null;
         }
     }
 
@@ -543,9 +546,8 @@ public class BgTransform : InteractableObject
 
     public void RotateObjectToAngle(float angle)
     {
-        // The angle is written straight into the quaternion's z component, not as degrees. Unity
-        // does not normalise the quaternion here.
-        transform.localRotation = new Quaternion(transform.localRotation.x, transform.localRotation.y, angle, transform.localRotation.w);
+        // The angle is in degrees around the z axis; the x and y rotation are kept.
+        transform.localRotation = Quaternion.Euler(transform.localEulerAngles.x, transform.localEulerAngles.y, angle);
     }
 
     public void MaskInteractionNone(SpriteRenderer sr)
