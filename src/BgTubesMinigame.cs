@@ -183,11 +183,11 @@ public class BgTubesMinigame : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
+        if (!hitObject) return;
         Debug.Log("Clicked object is " + hitObject.collider.name);
         Debug.Log("Clicked objects parent is " + hitObject.collider.transform.parent.name);
         if (!canClick) return;
         if (won) return;
-        if (!hitObject) return;
 
         // Clicking the selected tube again lowers the lifted piece back into its old slot.
         if (hitObject.collider.gameObject == selectedTube)
@@ -239,7 +239,7 @@ public class BgTubesMinigame : MiniGameInputController
     bool won;
 
     /// <summary>
-    /// Empty tubes are ignored. Every other tube must hold exactly four pieces whose object names
+    /// Empty tubes are ignored. Every other tube must be filled to capacity with pieces whose object names
     /// all match. Clones of the same prefab share a name, so the name stands for the colour.
     /// </summary>
     public void IsGameWon()
@@ -248,7 +248,7 @@ public class BgTubesMinigame : MiniGameInputController
         {
             if(tubes[i].tubeObjects.transform.childCount > 0)
             {
-                if(tubes[i].tubeObjects.transform.childCount == 4)
+                if(tubes[i].tubeObjects.transform.childCount == tubes[0].colorNames.Length)
                 {
                     string colorName = tubes[i].tubeObjects.transform.GetChild(0).name;
                     for(int j = 0; j < tubes[i].tubeObjects.transform.childCount; j++)
