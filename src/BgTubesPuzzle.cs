@@ -66,9 +66,9 @@ public class BgTubesPuzzle: MiniGameInputController
     {
         // Start and end slots are never cleared by restart, so this only restores their own colour
         // as the seed that paths spread from.
-        for (int i = 0; i < gridWidthAndHeight.x; i++)
+        for (int i = 0; i < gridWidthAndHeight.y; i++)
         {
-            for (int j = 0; j < gridWidthAndHeight.y; j++)
+            for (int j = 0; j < gridWidthAndHeight.x; j++)
             {
                 // Slot for row i, column j is slots[i * x + j], so x is the row stride. With x =
                 // 4, row 1 column 2 is slot 6. The same indexing is used in every grid loop below.
@@ -281,9 +281,10 @@ public class BgTubesPuzzle: MiniGameInputController
 
     public void GetColorFromNeighbour()
     {
-        for (int i = 0; i < gridWidthAndHeight.x; i++)
+        for (int pass = 0; pass < slots.Length; pass++)
+        for (int i = 0; i < gridWidthAndHeight.y; i++)
         {
-            for (int j = 0; j < gridWidthAndHeight.y; j++)
+            for (int j = 0; j < gridWidthAndHeight.x; j++)
             {
                 if (slots[i * (int)gridWidthAndHeight.x + j].isTaken)
                 {
@@ -301,7 +302,7 @@ public class BgTubesPuzzle: MiniGameInputController
                         }
                     }
                     // The last column is excluded so that j + 1 never wraps into the next row.
-                    if ((slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.right || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.right) && j != gridWidthAndHeight.y - 1)
+                    if ((slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.right || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.right) && j != gridWidthAndHeight.x - 1)
                     {
                         if ((slots[i * (int)gridWidthAndHeight.x + (j + 1)].slotSideA == Sides.left || slots[i * (int)gridWidthAndHeight.x + (j + 1)].slotSideB == Sides.left || (slots[i * (int)gridWidthAndHeight.x + (j + 1)].isStartOrEndSlot && slots[i * (int)gridWidthAndHeight.x + (j + 1)].StartOrEndPipeDirection == Sides.left)) && slots[i * (int)gridWidthAndHeight.x + (j + 1)].currentColor != "")
                         {
@@ -320,7 +321,7 @@ public class BgTubesPuzzle: MiniGameInputController
                         }
                     }
                     // Check for a down blocks tube
-                    if ((slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.down || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.down) && i != gridWidthAndHeight.x - 1)
+                    if ((slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.down || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.down) && i != gridWidthAndHeight.y - 1)
                     {
                         // Check down blocks tube exists 
                         if ((slots[(i + 1) * (int)gridWidthAndHeight.x + j].slotSideA == Sides.up || slots[(i + 1) * (int)gridWidthAndHeight.x + j].slotSideB == Sides.up || (slots[(i + 1) * (int)gridWidthAndHeight.x + j].isStartOrEndSlot && slots[(i + 1) * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.up)) && slots[(i + 1) * (int)gridWidthAndHeight.x + j].currentColor != "")
@@ -428,9 +429,9 @@ public class BgTubesPuzzle: MiniGameInputController
     public void StarEndPipesGetNeighbourColor()
     {
         int index;
-        for (int i = 0; i < gridWidthAndHeight.x; i++)
+        for (int i = 0; i < gridWidthAndHeight.y; i++)
         {
-            for (int j = 0; j < gridWidthAndHeight.y; j++)
+            for (int j = 0; j < gridWidthAndHeight.x; j++)
             {
                 if (slots[i * (int)gridWidthAndHeight.x + j].isStartOrEndSlot)
                 {
@@ -463,9 +464,9 @@ public class BgTubesPuzzle: MiniGameInputController
     /// <param name="colorName"></param>
     public void TurnOnSpecificColor(string colorName)
     {
-        for (int i = 0; i < gridWidthAndHeight.x; i++)
+        for (int i = 0; i < gridWidthAndHeight.y; i++)
         {
-            for (int j = 0; j < gridWidthAndHeight.y; j++)
+            for (int j = 0; j < gridWidthAndHeight.x; j++)
             {
                 if (slots[i * (int)gridWidthAndHeight.x + j].currentColor == colorName && !slots[i * (int)gridWidthAndHeight.x + j].isStartOrEndSlot)
                 {
@@ -501,7 +502,7 @@ public class BgTubesPuzzle: MiniGameInputController
             // Only the slot the walk starts from counts as the origin pipe.
             firstRun = i == ii && j == jj;
             // First subdivision is is there a tube that points at the other tube, ie a tube that points down and the neighbour up?
-            if ((slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.down || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.down || slots[i * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.down) &&
+            if (i != gridWidthAndHeight.y - 1 && (slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.down || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.down || slots[i * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.down) &&
                 (slots[(i + 1) * (int)gridWidthAndHeight.x + j].slotSideA == Sides.up || slots[(i + 1) * (int)gridWidthAndHeight.x + j].slotSideB == Sides.up || slots[(i + 1) * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.up) &&
                 // Check that each pipe has the same color, and not different pipe color
                 slots[i * (int)gridWidthAndHeight.x + j].currentColor == slots[(i + 1) * (int)gridWidthAndHeight.x + j].currentColor &&
@@ -521,7 +522,7 @@ public class BgTubesPuzzle: MiniGameInputController
                 continue;
             }
             // Check up-down touching pipes
-            if ((slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.up || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.up || slots[i * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.up) &&
+            if (i != 0 && (slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.up || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.up || slots[i * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.up) &&
                 (slots[(i - 1) * (int)gridWidthAndHeight.x + j].slotSideA == Sides.down || slots[(i - 1) * (int)gridWidthAndHeight.x + j].slotSideB == Sides.down || slots[(i - 1) * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.down) &&
                 slots[i * (int)gridWidthAndHeight.x + j].currentColor == slots[(i - 1) * (int)gridWidthAndHeight.x + j].currentColor &&
                 previous != i - 1)
@@ -540,7 +541,7 @@ public class BgTubesPuzzle: MiniGameInputController
                 continue;
             }
             // Check left-right touching pipes
-            if ((slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.left || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.left || slots[i * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.left) &&
+            if (j != 0 && (slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.left || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.left || slots[i * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.left) &&
                 (slots[i * (int)gridWidthAndHeight.x + (j - 1)].slotSideA == Sides.right || slots[i * (int)gridWidthAndHeight.x + (j - 1)].slotSideB == Sides.right || slots[i * (int)gridWidthAndHeight.x + (j - 1)].StartOrEndPipeDirection == Sides.right) &&
                 slots[i * (int)gridWidthAndHeight.x + j].currentColor == slots[i * (int)gridWidthAndHeight.x + (j - 1)].currentColor &&
                 /*checks needed due to left-right blocks getting checked in two methods otherwise*/
@@ -559,7 +560,7 @@ public class BgTubesPuzzle: MiniGameInputController
                 continue;
             }
             // Check right-left touching pipes
-            if ((slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.right || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.right || slots[i * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.right) &&
+            if (j != gridWidthAndHeight.x - 1 && (slots[i * (int)gridWidthAndHeight.x + j].slotSideA == Sides.right || slots[i * (int)gridWidthAndHeight.x + j].slotSideB == Sides.right || slots[i * (int)gridWidthAndHeight.x + j].StartOrEndPipeDirection == Sides.right) &&
                 (slots[i * (int)gridWidthAndHeight.x + (j + 1)].slotSideA == Sides.left || slots[i * (int)gridWidthAndHeight.x + (j + 1)].slotSideB == Sides.left || slots[i * (int)gridWidthAndHeight.x + (j + 1)].StartOrEndPipeDirection == Sides.left) &&
                 slots[i * (int)gridWidthAndHeight.x + j].currentColor == slots[i * (int)gridWidthAndHeight.x + (j + 1)].currentColor &&
                 /*checks needed due to right-left blocks getting checked in two methods otherwise*/
@@ -603,9 +604,9 @@ public class BgTubesPuzzle: MiniGameInputController
     public void RestartGame()
     {
         restart.InvokeEvents();
-        for (int i = 0; i < gridWidthAndHeight.x; i++)
+        for (int i = 0; i < gridWidthAndHeight.y; i++)
         {
-            for (int j = 0; j < gridWidthAndHeight.y; j++)
+            for (int j = 0; j < gridWidthAndHeight.x; j++)
             {
                 if (!slots[i * (int)gridWidthAndHeight.x + j].isStartOrEndSlot)
                 {

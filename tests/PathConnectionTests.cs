@@ -419,6 +419,60 @@ public class PathConnectionTests : MinigameTest
         Assert.Equal(new InteractableObject[] { game.GetComponent<MinigameObject>() }, completed);
     }
 
+    [Fact]
+    public void TubesPuzzleOnAWideGridAPathWhoseColourRunsAgainstTheScanStillColoursAndWinsOnItsLastPiece()
+    {
+        Host.BeginScene();
+        BuildMinigameScene();
+        BgTubesPuzzle game = Make<BgTubesPuzzle>("TubesPuzzle");
+        game.gameObject.AddComponent<MinigameObject>();
+        game.canPlay = true;
+        // 5 wide and 3 high, cell (i, j) at (j, -i); red ends at (0,4) and (2,4), both facing left, joined by a U
+        // through column 0, so the colour has to run leftwards from both ends.
+        game.gridWidthAndHeight = new Vector2(5, 3);
+        game.slots = new BgTubesPuzzle.Slots[15];
+        for (int k = 0; k < 15; k++)
+        {
+            bool end = k == 4 || k == 14;
+            game.slots[k] = new BgTubesPuzzle.Slots { slot = Child(game.transform, "Slot" + k, new Vector3(k % 5, -(k / 5)), true),
+                isStartOrEndSlot = end, color = end ? "red" : "", currentColor = "", StartOrEndPipeDirection = end ? BgTubesPuzzle.Sides.left : BgTubesPuzzle.Sides.none };
+        }
+        Transform current = Child(game.transform, "Current", new Vector3(9, 9)), available = Child(game.transform, "Available", new Vector3(9, 9));
+        for (int d = 0; d < 7; d++)
+        {
+            Child(current, "Digit" + d, Vector3.zero);
+            Child(available, "Digit" + d, Vector3.zero);
+        }
+        BgTubesPuzzle.Pieces Pile(int n, int amount, BgTubesPuzzle.Sides a, BgTubesPuzzle.Sides b)
+        {
+            GameObject sample = new GameObject("Piece" + n);
+            Child(sample.transform, "Sprite", Vector3.zero).gameObject.AddComponent<SpriteRenderer>();
+            return new BgTubesPuzzle.Pieces { piecesPileClick = Child(game.transform, "Pile" + n, new Vector3(2 * n, -5), true), pieceSample = sample,
+                availableAmount = amount, currentAmountDigitsHolder = current, availableAmountDigitsHolder = available, sideA = a, sideB = b };
+        }
+        game.pieces = new[] { Pile(0, 6, BgTubesPuzzle.Sides.left, BgTubesPuzzle.Sides.right), Pile(1, 1, BgTubesPuzzle.Sides.up, BgTubesPuzzle.Sides.down),
+            Pile(2, 1, BgTubesPuzzle.Sides.right, BgTubesPuzzle.Sides.down), Pile(3, 1, BgTubesPuzzle.Sides.up, BgTubesPuzzle.Sides.right) };
+        game.colorBlocks = new[] { new BgTubesPuzzle.ColorBlocks { colorName = "red", colorBlockSample = new GameObject("RedBlock") } };
+        game.completed = On(() => finished++);
+        EndScene();
+
+        void Place(int pile, int k) => Drag(game.pieces[pile].piecesPileClick.position, game.slots[k].slot.position, game.slots[k].slot.position);
+        // The U first, then the piece beside the lower end, and last the one beside the upper end.
+        Place(0, 1);
+        Place(0, 2);
+        Place(2, 0);
+        Place(1, 5);
+        Place(3, 10);
+        Place(0, 11);
+        Place(0, 12);
+        Place(0, 13);
+        Assert.Equal(0, finished);
+        Place(0, 3);
+        Assert.Equal(1, finished);
+        Assert.Equal("RedBlock(Clone)", game.slots[5].slot.GetChild(1).name);
+        Assert.Equal(new InteractableObject[] { game.GetComponent<MinigameObject>() }, completed);
+    }
+
     /// <summary>One row of wheels one unit apart, as the grid generator leaves them: red, plain, red.</summary>
     private BgWheelsAndRopes BuildWheels()
     {
