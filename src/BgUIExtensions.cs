@@ -47,9 +47,10 @@ public static class BgUIExtensions
             : new Bounds();
 
         // This is the scrollable range, which is content minus view. If the content is no larger
-        // than the view it is zero or negative, and dividing by it gives infinity or a flipped
-        // sign.
+        // than the view it is zero or negative, and there is nothing to scroll, so zero is returned.
         var contentSize = contentBounds.size[axis] - viewRect.size[axis];
+        if (contentSize <= 0f)
+            return 0f;
         return distance / contentSize;
     }
 
