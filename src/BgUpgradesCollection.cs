@@ -40,11 +40,12 @@ public class BgUpgradesCollection : MonoBehaviour
             {
                 if (RaycastCollider2d(Input.mousePosition).transform.gameObject.GetComponent<BgUpgradeable>())
                 {
-                    // A press over a UI element leaves clickedObject as it was, so UI taps do not
+                    // A press over a UI element clears clickedObject, so UI taps do not
                     // pick scenery.
                     if (EventSystem.current.IsPointerOverGameObject())
                     {
                         Debug.Log("UI Element is over");
+                        clickedObject = null;
                     }
                     else
                         clickedObject = RaycastCollider2d(Input.mousePosition).transform.gameObject.GetComponent<BgUpgradeable>();
