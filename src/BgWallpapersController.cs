@@ -129,11 +129,16 @@ public class BgWallpapersController : MonoBehaviour
             wp = fullscreenWallpaperGO[index].GetComponent<Image>().sprite;
         }
 
-        byte[] bytes = wp.texture.EncodeToJPG();
+        try
+        {
+            byte[] bytes = wp.texture.EncodeToJPG();
 
-        File.WriteAllBytes(destination, bytes);
-
-        InputManager.instance.EnableInputs();
+            File.WriteAllBytes(destination, bytes);
+        }
+        finally
+        {
+            InputManager.instance.EnableInputs();
+        }
         downloadToDisk.GetComponent<BgDownloadedToDisk>().ShowDialog();
     }
 
