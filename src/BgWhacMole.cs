@@ -82,6 +82,7 @@ public class BgWhacMole : MiniGameInputController
     private void ChooseActiveMole()
     {
         activeMoleSlot = whackSlot[RandomNumber()];
+        activeMoleStartPosition = activeMoleSlot.moleObject.localPosition;
         moveCoroutine = StartCoroutine(MoveUpDown());
     }
 
@@ -224,7 +225,7 @@ public class BgWhacMole : MiniGameInputController
     {
         base.Pressed(position, hitObject);
 
-        if (!canPlay)
+        if (!canPlay || hitObject.collider == null)
         {
             return;
         }
@@ -264,11 +265,11 @@ public class BgWhacMole : MiniGameInputController
 
         string score = pointsCounter.ToString();
 
-        // Pads with a single zero, so 50 becomes 050; numbersFont must not have more entries than
-        // the padded string has characters.
+        // Pads with zeros to one character per digit object, so 50 becomes 0050 with four
+        // digit objects.
         if(pointsCounter < 1000)
         {
-            score = score.Insert(0, "0"); 
+            score = score.PadLeft(numbersFont.Length, '0'); 
         }
 
         if (pointsCounter == 0)

@@ -59,6 +59,53 @@ public class TimingPuzzleTests : MinigameTest
     }
 
     [Fact]
+    public void WhacMoleShowsTheScoreOnFourDigitsAndAHitStillWins()
+    {
+        Random.InitState(7);
+        Host.BeginScene();
+        BuildMinigameScene();
+        BgWhacMole game = Make<BgWhacMole>("WhacMole");
+        game.startButton = Child(game.transform, "Start", new Vector3(0, -3), true).gameObject;
+        game.whackSlot = new BgWhacMole.WhackSlot[2];
+        for (int i = 0; i < 2; i++)
+        {
+            game.whackSlot[i] = new BgWhacMole.WhackSlot { moleObject = Child(game.transform, "Mole" + i, new Vector3(2 * i, 0), true), moleClicked = None() };
+        }
+        game.moveTime = 0.5f;
+        game.moveLength = 1f;
+        game.hitPoints = 5;
+        game.maxPoints = 10;
+        game.scoreTextBox = new GameObject("Score", typeof(RectTransform)).AddComponent<Text>();
+        game.numbersFont = new GameObject[4];
+        for (int d = 0; d < 4; d++)
+        {
+            game.numbersFont[d] = new GameObject("Digit" + d);
+            for (int n = 0; n < 10; n++)
+            {
+                Child(game.numbersFont[d].transform, "N" + n, Vector3.zero);
+            }
+        }
+        game.completed = On(() => finished++);
+        EndScene();
+
+        game.EnableGameplay();
+        Host.ClickWorld(new Vector3(0, -3));
+        for (int hit = 0; hit < 2; hit++)
+        {
+            Transform up = null;
+            for (int f = 0; f < 100 && up == null; f++)
+            {
+                Host.Step();
+                up = System.Array.Find(game.whackSlot, s => s.moleObject.localPosition.y > 0.5f).moleObject;
+            }
+            Assert.NotNull(up);
+            Host.ClickWorld(up.position);
+        }
+        Assert.Equal("0010", string.Concat(game.numbersFont.Select(d => Enumerable.Range(0, 10).First(n => d.transform.GetChild(n).gameObject.activeSelf))));
+        Assert.Equal(1, finished);
+    }
+
+    [Fact]
     public void DartsHittingTheTargetLightInEachOfTheThreeRoundsCompletesAndAMissRepeatsTheRound()
     {
         Host.BeginScene();
