@@ -833,10 +833,9 @@ public class BgWheelsAndRopesWheel : MiniGameInputController
         {
             wheelsMgController.IsFinished = true;
             wheelsMgController.onFinish.InvokeEvents();
-            wheelsMgController.FinishMinigame(true);
-            // onFinish is raised here and may be raised again in FinishMinigame(true) while the
-            // minigame is still active.
-            FinishMinigame(true);
+            wheelsMgController.FinishMinigame(false);
+            // onFinish is raised once above, so the finish calls here do not raise it again.
+            FinishMinigame(false);
         }
     }
 
