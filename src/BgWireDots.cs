@@ -108,7 +108,7 @@ public class BgWireDots : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (!canPlay || !canClick)
+        if (!canPlay || !canClick || hitObject.collider == null)
         {
             return;
         }
@@ -153,6 +153,8 @@ public class BgWireDots : MiniGameInputController
             {
                 activeList.Clear();
                 DeleteArrow();
+                hitHolder = null;
+                listGenerated = false;
             }
 
             // Anything that is not a dot, or is the start dot itself, ends this frame's work, so
@@ -289,6 +291,10 @@ public class BgWireDots : MiniGameInputController
     public override void Released(Vector3 position, bool isClick, RaycastHit2D releasedObject)
     {
         base.Released(position, isClick, releasedObject);
+        if (!canClick)
+        {
+            return;
+        }
         // A press that never formed a valid line only fades the start dot, and it stays
         // unselected.
         if (oneObjectClicked)
