@@ -17,7 +17,7 @@ public class BundleWebLoader : MonoBehaviour
     {
         // Loads every PlayableAsset from the local bundle path once at start; on failure the array
         // keeps its serialized value.
-        AssetBundle assetBundle = AssetBundle.LoadFromFile(bundleUrl);
+        AssetBundle assetBundle = AssetBundle.LoadFromFile(ResolveBundlePath(bundleUrl));
 
         if (assetBundle == null)
         {
@@ -30,5 +30,16 @@ public class BundleWebLoader : MonoBehaviour
         // Unload(false) frees the bundle but keeps the loaded assets, so allPlayableAssets stays
         // usable.
         assetBundle.Unload(false);
+    }
+
+    // Maps a project-relative StreamingAssets path to the platform's StreamingAssets folder.
+    private static string ResolveBundlePath(string path)
+    {
+        const string prefix = "Assets/StreamingAssets/";
+        if (path.StartsWith(prefix, System.StringComparison.Ordinal))
+        {
+            return System.IO.Path.Combine(Application.streamingAssetsPath, path.Substring(prefix.Length));
+        }
+        return path;
     }
 }

@@ -17,6 +17,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The read-only StreamingAssets folder beside the program.</summary>
+        public static string streamingAssetsPath => Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets");
+
         public static bool isEditor => false;
 
         public static bool isPlaying => true;
