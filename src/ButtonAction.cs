@@ -38,13 +38,15 @@ public class ButtonAction : MonoBehaviour
 	[Header("Button Properties")]
 	public ButtonType buttonType;
 
+	private bool listenerAdded;
+
 	private void Start()
 	{
 	}
 
 	/// <summary>
 	/// The listener is skipped on an event-window button while the additive shop is open; OnDisable
-	/// uses the same test so add and remove stay paired.
+	/// removes it only when it was added here, so add and remove stay paired.
 	/// </summary>
 	private void OnEnable()
 	{
@@ -53,18 +55,20 @@ public class ButtonAction : MonoBehaviour
 			if (GetComponent<Button>() != null)
 			{
 				GetComponent<Button>().onClick.AddListener(ButtonClicked);
+				listenerAdded = true;
 			}
 		}
 	}
 
 	/// <summary>
-	/// If additiveShopOpen changes between enable and disable, the test differs and a listener can
-	/// be left attached or never removed.
+	/// The listener is removed whenever OnEnable added it, regardless of later changes to
+	/// additiveShopOpen.
 	/// </summary>
 	private void OnDisable()
 	{
-		if (!(GetComponent<BG_EventWindowHelper>() != null) || !BG_EventController.Instance.additiveShopOpen)
+		if (listenerAdded)
 		{
+			listenerAdded = false;
 			if (GetComponent<Button>() != null)
 			{
 				GetComponent<Button>().onClick.RemoveListener(ButtonClicked);
