@@ -435,11 +435,11 @@ public class CameraMoveController : MonoBehaviour
 		this.lerpValue = 0f;
 		this.currentVector = this.mainCam.transform.position;
 		// The first leg targets the fully zoomed-out view at y 0, clamped for the start size.
-		this.newVector = new Vector3(Mathf.Clamp(pos.x, -this.getMaxXAtZero(this.startOrtographicSize), this.getMaxXAtZero(this.startOrtographicSize)), 0f, -10f);
+		this.newVector = new Vector3(Mathf.Clamp(pos.x, -Mathf.Max(0f, this.getMaxXAtZero(this.startOrtographicSize)), Mathf.Max(0f, this.getMaxXAtZero(this.startOrtographicSize))), 0f, -10f);
 		this.mynewFloat = this.mainCam.orthographicSize;
 		// The final point is clamped for the fully zoomed-in size, so the view never shows past
 		// the background.
-		this.zoomOutPosition = new Vector3(Mathf.Clamp(pos.x, -this.getMaxXAtZero(this.minOrtographicSize), this.getMaxXAtZero(this.minOrtographicSize)), Mathf.Clamp(pos.y, -this.getMaxYAtZero(this.minOrtographicSize), this.getMaxYAtZero(this.minOrtographicSize)), -10f);
+		this.zoomOutPosition = new Vector3(Mathf.Clamp(pos.x, -Mathf.Max(0f, this.getMaxXAtZero(this.minOrtographicSize)), Mathf.Max(0f, this.getMaxXAtZero(this.minOrtographicSize))), Mathf.Clamp(pos.y, -this.getMaxYAtZero(this.minOrtographicSize), this.getMaxYAtZero(this.minOrtographicSize)), -10f);
 		this.distance = Vector3.Distance(this.currentVector, this.zoomOutPosition);
 		// Targets more than 8.5 units away, or requests that skip zooming in, first zoom out over
 		// the full duration.
