@@ -28,6 +28,8 @@ public class CustomAnimationObject : MonoBehaviour
 
     bool checkEnabled = false;
 
+    bool isStartingAnimation = false;
+
     // Start is called before the first frame update
     void Start()
     {
@@ -62,11 +64,18 @@ public class CustomAnimationObject : MonoBehaviour
     {
         currentAnimation = anim;
         // Keeps the sprite's current rgb, so a fade only ever changes alpha.
-        fadeColor = anim.spriteRenderer.color;
+        if (anim.spriteRenderer != null)
+        {
+            fadeColor = anim.spriteRenderer.color;
+        }
         currentAnimationTime = 0;
         if(anim.fadeType != AnimationType.FadeType.None)
         {
             isFading = true;
+        }
+        else
+        {
+            isFading = false;
         }
         if(anim.translateType != AnimationType.TranslateType.None)
         {
@@ -89,7 +98,10 @@ public class CustomAnimationObject : MonoBehaviour
         checkEnabled = true;
         // Runs one frame right away so the first pose is applied before rendering instead of one
         // frame late.
+        bool wasStartingAnimation = isStartingAnimation;
+        isStartingAnimation = true;
         Update();
+        isStartingAnimation = wasStartingAnimation;
         if(currentAnimation.enableEvents && currentAnimation.listOfEventsInTime != null && currentAnimation.listOfEventsInTime.Count > 0)
         {
             for(int i=0;i< currentAnimation.listOfEventsInTime.Count;i++)
@@ -109,7 +121,7 @@ public class CustomAnimationObject : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKeyUp(KeyCode.A))
+        if (!isStartingAnimation && Input.GetKeyUp(KeyCode.A))
         {
             StartAnimation(animations[0]);
         }

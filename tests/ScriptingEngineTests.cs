@@ -267,6 +267,25 @@ public class ScriptingEngineTests : GameTest
         Assert.Equal(new Vector3(3, 2, 0), cat.transform.position);
     }
 
+    [Fact]
+    public void ReleasingTheAKeyPlaysTheFirstCustomAnimation()
+    {
+        BuildLevel();
+        CustomAnimationObject sign = Make<CustomAnimationObject>("Sign");
+        sign.animations = new List<CustomAnimationObject.AnimationType>
+        {
+            new CustomAnimationObject.AnimationType { reactionId = "Raise", translateType = CustomAnimationObject.AnimationType.TranslateType.TranslateOut, translateOffset = new Vector3(0, 2, 0) }
+        };
+        Host.Step();
+
+        Host.KeyDown(KeyCode.A);
+        Host.Step();
+        Host.KeyUp(KeyCode.A);
+        Host.Run(1.2f);
+        Assert.Equal(0f, sign.transform.position.x);
+        Assert.InRange(sign.transform.position.y, 1.5f, 2f);
+    }
+
     private static GameObject Body(string name)
     {
         GameObject body = new GameObject(name);
