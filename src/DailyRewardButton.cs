@@ -12,6 +12,8 @@ public class DailyRewardButton : MonoBehaviour
     {
 		// The collected flag is stored before the reward is granted, so it stays set even if
 		// granting fails.
+		if (DailyRewardController.instance.dailyRewardCollected)
+			return;
 		DailyRewardController.instance.dailyRewardCollected = true;
 		PlayerPrefs.SetInt("DailyRewardCollected",DailyRewardController.instance.dailyRewardCollected?1:0);
 		Economy.EconomyManager.instance.RewardItem(reward);
