@@ -47,6 +47,8 @@ public class EnergySystem : MonoBehaviour
     {
         if (currentEnergyNew >= val)
         {
+            if (currentEnergyNew >= maxEnergyNew)
+                PlayerPrefs.SetString("sysString", DateTime.Now.ToBinary().ToString());
             currentEnergyNew = Mathf.Clamp(currentEnergyNew - val, 0, currentEnergyNew);
             OnEnergyChangeAction?.Invoke();
         }
@@ -128,6 +130,7 @@ public class EnergySystem : MonoBehaviour
         {
             DateTime oldTime = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("sysString")));
             AddEnergyGeneratedOverTime(oldTime);
+            EnergyChangeCall();
         }
         else
         {
@@ -284,6 +287,8 @@ public class EnergySystem : MonoBehaviour
     {
         // Whole units earned: elapsed seconds plus time already spent on the current unit, divided
         // by the rate. Example: rate 60, 30 s left, 100 s elapsed gives floor(130/60) = 2.
+        if (RemainingTimeToCollectEnergy <= 0)
+            RemainingTimeToCollectEnergy = regenerateRateNew;
         int generatedEnergy = Mathf.FloorToInt((float)((int)(System.DateTime.Now - lastPlayed).TotalSeconds + (regenerateRateNew - RemainingTimeToCollectEnergy)) / (float)regenerateRateNew);
         // Time left on the next unit after the elapsed seconds. With the same numbers: (60 + 30 -
         // 40) % 60 = 50. A rate of zero throws here.

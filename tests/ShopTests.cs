@@ -181,9 +181,9 @@ public class ShopTests : GameTest
         Host.EndScene();
         Host.Step();
 
-        // 130 s away at one point a minute, on top of a fresh period: three points.
-        Assert.Equal(4, energy.currentEnergyNew);
-        Assert.Equal(60f, energy.SecondsTillFull());
+        // 130 s away at one point a minute: two points.
+        Assert.Equal(3, energy.currentEnergyNew);
+        Assert.Equal(120f, energy.SecondsTillFull());
 
         Host.KeyDown(KeyCode.F);
         Host.Step();
@@ -193,6 +193,22 @@ public class ShopTests : GameTest
 
         Host.KeyDown(KeyCode.E);
         Host.Step();
+        Assert.Equal(5, energy.currentEnergyNew);
+        Assert.Equal(5, PlayerPrefs.GetInt("CurrentEnergyAmmount"));
+    }
+
+    [Fact]
+    public void EnergyThatFillsTheBarWhileAwayIsSavedAtStart()
+    {
+        PlayerPrefs.SetInt("CurrentEnergyAmmount", 1);
+        PlayerPrefs.SetString("sysString", System.DateTime.Now.AddSeconds(-600).ToBinary().ToString());
+        Host.BeginScene();
+        EnergySystem energy = Make<EnergySystem>("EnergySystem");
+        energy.maxEnergyNew = 5;
+        energy.regenerateRateNew = 60;
+        Host.EndScene();
+        Host.Step();
+
         Assert.Equal(5, energy.currentEnergyNew);
         Assert.Equal(5, PlayerPrefs.GetInt("CurrentEnergyAmmount"));
     }
