@@ -33,6 +33,7 @@ public class GameplayScreen : MonoBehaviour
     public Image fillImage;
 
     private bool setProgress = true;
+    private bool miniGameOpen;
     public Image particleProgress;
 
     public static GameplayScreen instance;
@@ -102,7 +103,8 @@ public class GameplayScreen : MonoBehaviour
 	{
         EconomyManager.refreshInventory.RemoveListener(UpdateButtons);
         settingsButton.onClick.RemoveListener(SettingsButtonClick);
-        
+        // A level left with its mini game still open must not keep help disabled on the next one.
+        miniGameOpen = false;
     }
 
     void SettingsButtonClick()
@@ -176,7 +178,7 @@ public class GameplayScreen : MonoBehaviour
             else
             {
                 Debug.Log("Update buttons else");
-                helpButton.SetActive(true);
+                helpButton.SetActive(!HOLevelOrder.instance.IsMgLevel());
                 skipLevelButton.SetActive(true);
                 helpButton.GetComponent<Button>().interactable = true;
                 helpButton.transform.GetChild(0).gameObject.SetActive(true);
@@ -191,7 +193,7 @@ public class GameplayScreen : MonoBehaviour
             skipLevelButton.GetComponent<Button>().onClick.RemoveAllListeners();
             skipLevelButton.GetComponent<Button>().onClick.AddListener(HintManager.instance.SkipButtonGameplayClick);
             skipLevelButton.GetComponent<ButtonAction>().enabled = true;
-            helpButton.GetComponent<Button>().interactable = true;
+            helpButton.GetComponent<Button>().interactable = !miniGameOpen;
             helpButton.transform.GetChild(1).GetComponent<Image>().enabled = true;
         }
     }
@@ -258,6 +260,7 @@ public class GameplayScreen : MonoBehaviour
     public void MiniGameOpen()
     {
         Debug.Log("mini game open");
+        miniGameOpen = true;
         helpButton.GetComponent<Button>().interactable = false;
         // With no skips left, the button for missing skips is shown.
         if (inventoryObject.skipsBalance <= 0)
@@ -278,6 +281,7 @@ public class GameplayScreen : MonoBehaviour
     public void MiniGameClose()
     {
         Debug.Log("Mini game close");
+        miniGameOpen = false;
         helpButton.GetComponent<Button>().interactable = true;
         skipMiniGameMissingButton.SetActive(false);
     }
