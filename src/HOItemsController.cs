@@ -451,7 +451,8 @@ public class HOItemsController : MonoBehaviour
         char lastElement = stringArray[stringArray.Count - 1];
 
         stringArray.RemoveAt(stringArray.Count - 1);
-        stringArray.RemoveAt(0);
+        if (stringArray.Count > 0)
+            stringArray.RemoveAt(0);
 
         string originalCharArray = "";
 
@@ -486,7 +487,7 @@ public class HOItemsController : MonoBehaviour
                     scrambledWord = ScrambledWord(regular);
                 }
             }
-            else if (scrambledWord.Equals(regular))
+            else if (scrambledWord.Equals(regular) && originalCharArray.Distinct().Count() > 1)
             {
                 scrambledWord = ScrambledWord(regular);
             }
