@@ -118,8 +118,8 @@ public class HOObjectData : MonoBehaviour
                 finalWord = goInFrontchar.ToString() + finalWord + goInEndchar.ToString();
 
                 // Tries again whenever the shuffle gives back the original word. Inner letters
-                // that are all the same, as in "abbbc", keep matching and recurse without end.
-                if (finalWord == properWord)
+                // that are all the same, as in "abbbc", cannot change, so the word is kept.
+                if (finalWord == properWord && HasDifferentChars(properWord.Substring(1, properWord.Length - 2)))
                 {
                     GenerateScrambledWords();
                     return;
@@ -154,7 +154,7 @@ public class HOObjectData : MonoBehaviour
                 //and we check the final result
                 finalWord = goInFrontchar.ToString() + finalWord;
 
-                if (finalWord == properWord)
+                if (finalWord == properWord && HasDifferentChars(properWord.Substring(1)))
                 {
                     GenerateScrambledWords();
                     return;
@@ -177,9 +177,8 @@ public class HOObjectData : MonoBehaviour
                 charList.RemoveAt(randchar);
             }
 
-            // A word whose letters are all the same, or a one-letter word, recurses here without
-            // end.
-            if (finalWord == properWord)
+            // A word whose letters are all the same, or a one-letter word, is kept as it is.
+            if (finalWord == properWord && HasDifferentChars(properWord))
             {
                 GenerateScrambledWords();
                 return;
@@ -188,6 +187,18 @@ public class HOObjectData : MonoBehaviour
 
         itemName_Scramble = finalWord;
 
+    }
+
+    private static bool HasDifferentChars(string s)
+    {
+        foreach (char c in s)
+        {
+            if (c != s[0])
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     /// <summary>
