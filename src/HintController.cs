@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Interfaces.Tasks;
 using UnityEngine;
 
@@ -105,7 +106,7 @@ public class HintController : MonoBehaviour
         TaskCollection curr = GetFirstUncompletedTaskCollection();
         // The same collection as last time means a hint for it is already running, so nothing is
         // restarted.
-        if (curr == currentTaskCollection)
+        if (curr != null && curr == currentTaskCollection)
         {
             Debug.LogError("UZEO ISTI TASK COLLECTION");
             return;
@@ -148,9 +149,8 @@ public class HintController : MonoBehaviour
     void ShowHintForCurrentTaskCollection()
     {
         SingleTask curr = GetFirstUncompletedTask();
-        // A repeat of the current task returns early; a repeated null also stops here instead of
-        // falling back to the group.
-        if (curr == currentTask)
+        // A repeat of the current task returns early; a null falls back to the group.
+        if (curr != null && curr == currentTask)
         {
             Debug.LogError("UZEO ISTI TASK");
             return;
@@ -199,7 +199,7 @@ public class HintController : MonoBehaviour
     {
         TaskCondition curr = GetFirstUncompletedCondition();
         // The same condition as before is already being watched and needs no second hint.
-        if (curr == currentCondition)
+        if (curr != null && curr == currentCondition)
         {
             Debug.LogError("UZEO ISTI CONDITION");
             return;
@@ -319,7 +319,7 @@ public class HintController : MonoBehaviour
         {
             // When the condition completes, task and collection state are recomputed before the
             // next condition is picked, so the search sees the new flags.
-            if (currentCondition.completed)
+            if (currentCondition.completed || (!currentTask.conditionLinkIsAnd && currentTask.conditions.Any(c => c.completed)))
             {
                 lisenConditionCompleted = false;
                 Debug.Log("HINT Condition completed");
