@@ -400,6 +400,7 @@ public class HintHandController : MonoBehaviour
         }
         
         hintActive = false;
+        moveToTarget = false;
         animator.SetInteger(animatorParameter, -1);
         assetBarHand.GetComponent<Animator>().SetInteger(animatorParameter, -1);
         assetBarHand.position = inactivePosition;
