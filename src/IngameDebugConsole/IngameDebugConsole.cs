@@ -108,7 +108,7 @@ namespace IngameDebugConsole
         /// </summary>
         public T RemoveLast()
         {
-            T value = arr[Count - 1];
+            T value = arr[(startIndex + Count - 1) % arr.Length];
             Count--;
             return value;
         }
