@@ -232,8 +232,8 @@ public class InputManager : MonoBehaviour
 			// A press that is not a drag counts as a misclick in hidden-object levels unless it
 			// hit a BgInteractableObject.
 			if (HOLevelOrder.instance.GetLevelHoType() != HO_Type.NONE &&
-			    this.pressedObject.collider.GetComponent<BgInteractableObject>() == null) {
-				Debug.Log("Pressed object: " + this.pressedObject.collider.gameObject + " added to misclick count");
+			    (this.pressedObject.collider == null || this.pressedObject.collider.GetComponent<BgInteractableObject>() == null)) {
+				Debug.Log("Pressed object: " + (this.pressedObject.collider != null ? (object)this.pressedObject.collider.gameObject : "nothing") + " added to misclick count");
 				BgMisclickController.instance.AddToMisclick();
 			}
 		} else {

@@ -175,6 +175,26 @@ public class HiddenObjectTests : GameTest
         Assert.True(objects[drawn].GetComponent<BoxCollider2D>().enabled);
     }
 
+    [Fact]
+    public void ATapOnTheBackgroundCountsAMisclick()
+    {
+        LoadLevel(HO_Type.CLASSIC);
+        Host.BeginScene();
+        Make<BgLevelChoseMainHub>("BgLevelChoseMainHub").mainHubLevel = ScriptableObject.CreateInstance<SingleLevel>();
+        GameObject loading = new GameObject("Loading");
+        loading.SetActive(false);
+        Make<LoadingPanel>("LoadingPanel").loadingObject = loading;
+        Make<UIManager>("UIManager").enabled = false;
+        BgMisclickController misclicks = Make<BgMisclickController>("BgMisclickController");
+        misclicks.misclickLimit = 3;
+        Host.EndScene();
+        Host.Step();
+        UIManager.instance.currentlyOpenDialogs.Add(DialogIDs.GamePlayMenu);
+
+        Host.ClickWorld(new Vector3(0, 3, 0));
+        Assert.Equal(1, misclicks.misclickCount);
+    }
+
     private static string Letters(string word) => new string(word.ToLower().OrderBy(c => c).ToArray());
 
     [Fact]
