@@ -70,7 +70,7 @@ namespace Interfaces.Interactable {
             }
 
 
-            startPosition = transform.localPosition;
+            startPosition = transform.position;
 
             targetPosition = AssetBar.instance.GetPos(this.gameObject);
 
