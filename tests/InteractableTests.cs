@@ -452,4 +452,17 @@ public class InteractableTests : GameTest
         Drag(new Vector3(3, 1.5f, 0), new Vector3(9, 1.5f, 0));
         Assert.True(slider.transform.position == new Vector3(4, 2, 0));
     }
+
+    [Fact]
+    public void AnObjectDraggedOnAFlatLineFollowsItAlongX()
+    {
+        BuildLevelWithBar();
+        DraggableOnLineObject slider = Place<DraggableOnLineObject>("Slider");
+        slider.startPosition = new Vector3(0, 1, 0);
+        slider.endPosition = new Vector3(4, 1, 0);
+        Host.Step();
+
+        Drag(new Vector3(2, 1, 0), new Vector3(3, 2, 0));
+        Assert.True(slider.transform.position == new Vector3(3, 1, 0));
+    }
 }

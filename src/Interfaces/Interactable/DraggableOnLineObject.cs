@@ -86,8 +86,8 @@ namespace Interfaces.Interactable
 	        Vector3 calcPos = objectStartPosition + (pos - mouseStartPosition);
 
 	        // The clamped axis drives the other through y = slope*x + intercept; with a slope of 0
-	        // the y branch divides by zero.
-	        if(xIsPreferred)
+	        // the x branch is used, since the y branch would divide by zero.
+	        if(xIsPreferred || lineFormula.x == 0)
 	        {
 		        calcPos.x = Mathf.Clamp(calcPos.x,xLimits.x,xLimits.y);
 		        calcPos.y = calcPos.x * lineFormula.x + lineFormula.y;
