@@ -34,6 +34,11 @@ namespace Interfaces.Interactable
 
         public override void OnExitTriggerInteractable(InteractableCollection trigger)
         {
+            DropSpotObject dropSpotObject = trigger.GetComponent<DropSpotObject>();
+            if (dropSpotObject == null || dropSpotObject != currentDropSpotTrigger)
+            {
+                return;
+            }
             CancelInvoke("StayedInObject");
             currentDropSpotTrigger = null;
 
