@@ -29,6 +29,7 @@ namespace Interfaces.Interactable
 
             if (Time.realtimeSinceStartup - timeOfLastMove > minimumTimeBetweenMoves)
             {
+                timeOfLastMove = Time.realtimeSinceStartup;
                 StayedInObject();
             }
         }
