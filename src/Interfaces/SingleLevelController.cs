@@ -54,6 +54,10 @@ namespace Interfaces
                         condition.completed = false;
                     }
                 }
+                foreach (var nonFlowCondition in tc.nonFlowConditions)
+                {
+                    nonFlowCondition.completed = false;
+                }
             }
         }
 
