@@ -64,7 +64,7 @@ namespace Interfaces.Tasks
 
         /// <summary>
         /// stayActive only suppresses hints for the target. Otherwise the target is finished and
-        /// deactivated, and its task and condition flags are cleared. That stops its own CheckTasks
+        /// deactivated, and its task and condition flags are set to completed. That stops its own CheckTasks
         /// from reactivating it while its isFinished stays true.
         /// </summary>
         void FinishAutoTasks()
@@ -83,10 +83,10 @@ namespace Interfaces.Tasks
                         autoFinishTasks[i].autoFinishTask.isActive = false;
                         for (int j = 0; j < autoFinishTasks[i].autoFinishTask.tasks.Count; j++)
                         {
-                            autoFinishTasks[i].autoFinishTask.tasks[j].isCompleted = false;
+                            autoFinishTasks[i].autoFinishTask.tasks[j].isCompleted = true;
                             for (int k = 0; k < autoFinishTasks[i].autoFinishTask.tasks[j].conditions.Count; k++)
                             {
-                                autoFinishTasks[i].autoFinishTask.tasks[j].conditions[k].completed = false;
+                                autoFinishTasks[i].autoFinishTask.tasks[j].conditions[k].completed = true;
                             }
                         }
                     }
@@ -181,9 +181,9 @@ namespace Interfaces.Tasks
 
         public void SkipHintForce(TaskCollection tc)
         {
-            if (!skipHint)
+            if (!tc.skipHint)
             {
-                skipHint = true;
+                tc.skipHint = true;
             }
         }
 
