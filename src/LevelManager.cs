@@ -351,12 +351,15 @@ public class LevelManager : MonoBehaviour
 
         yield return locationsRequest;
 
-        // On failure the loop below still runs and this holder is still counted. The retry is
+        // On failure the loop below is skipped and this holder is still counted. The retry is
         // decided by allLoaded.
         if (locationsRequest.Status != AsyncOperationStatus.Succeeded)
         {
             Debug.Log("loading.. locations failed");
             allLoaded = false;
+            Addressables.Release(locationsRequest);
+            holdersLoaded++;
+            yield break;
         }
 
         Debug.Log("ST_SortWaitToCreate -> LoadResourceLocationsAsync");
