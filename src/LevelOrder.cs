@@ -140,8 +140,8 @@ public class LevelOrder : MonoBehaviour
                 }
             }
 
-            // lockedLevelIndex is an index into the source array, not into finalLevels, and stays
-            // at its field default when nothing is locked.
+            // lockedLevelIndex is first an index into the source array; it is looked up again in
+            // finalLevels when no level is active.
             for (int i = 0; i < demoLevels.Length; i++)
             {
                 if (demoLevels[i].levelState == SingleLevel.LevelState.Locked)
@@ -205,6 +205,7 @@ public class LevelOrder : MonoBehaviour
         if (!foundActive)
         {
             Debug.Log("No active level found");
+            lockedLevelIndex = finalLevels.FindIndex(l => l.levelState == SingleLevel.LevelState.Locked);
             // If the first level is still locked, nothing has been played yet: level 0 is marked
             // completed and level 1 becomes active, so at least two levels must exist.
             if (finalLevels[0].levelState == SingleLevel.LevelState.Locked)
@@ -267,15 +268,15 @@ public class LevelOrder : MonoBehaviour
 
             LevelDoneDialog.levelIndex = startedLevelIndex;
             UIManager.instance.ShowDialogWithDelay(DialogIDs.LevelDone, 0.3f);
-            // The active level is marked even when another level was replayed; the order only
+            // The started level is marked, even when it is a replay; the order only
             // moves on when the active one was being played.
-            finalLevels[activeLevelIndex].LevelCompleted();
+            finalLevels[startedLevelIndex].LevelCompleted();
             if (isActiveLevelPlaying)
             {
                 Debug.Log("Level Order: " + activeLevelIndex);
                 // Indexes 16 and 88 mark the last regular level and set a per-profile flag before
                 // moving on.
-                if (activeLevelIndex == 16)
+                if (BgDayController.instance.isDemo && activeLevelIndex == 16)
                 {
                     Debug.Log("All levels regular finished");
                     allLevelsFinished = true;
@@ -339,11 +340,11 @@ public class LevelOrder : MonoBehaviour
 
             LevelDoneDialog.levelIndex = startedLevelIndex;
             UIManager.instance.ShowDialogWithDelay(DialogIDs.LevelDone, 0.3f);
-            finalLevels[activeLevelIndex].LevelSkipped();
+            finalLevels[startedLevelIndex].LevelSkipped();
             if (isActiveLevelPlaying)
             {
                 Debug.Log("Level Order: " + activeLevelIndex);
-                if (activeLevelIndex == 16)
+                if (BgDayController.instance.isDemo && activeLevelIndex == 16)
                 {
                     Debug.Log("All levels regular finished");
                     allLevelsFinished = true;

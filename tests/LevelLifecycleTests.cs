@@ -130,6 +130,29 @@ public class LevelLifecycleTests : GameTest
     }
 
     [Fact]
+    public void FinishingOrSkippingAReplayedLevelLeavesTheUnplayedActiveLevelActive()
+    {
+        BuildLevels();
+        order.ActiveLevelStarted();
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.5f);
+
+        order.SpawnLevelByIndex(1);
+        Host.Run(0.5f);
+        ReactionController.instance.InvokeReaction("Finish level");
+        Host.Run(0.5f);
+        Assert.Equal("Active", State("Room02", "Room_02_01"));
+
+        order.SpawnLevelByIndex(1);
+        Host.Run(0.5f);
+        inventory.skipsBalance = 1;
+        HintManager.instance.SkipButtonClicked();
+        Host.Run(0.5f);
+        Assert.Equal("Completed", State("Room01", "Room_01_01"));
+        Assert.Equal("Active", State("Room02", "Room_02_01"));
+    }
+
+    [Fact]
     public void LeavingForTheHubLoadsItAndTheLevelStaysActive()
     {
         BuildLevels();
