@@ -136,7 +136,7 @@ public class MinigameObject : InteractableObject
         {
             if (GameplayScreen.instance != null)
             {
-                GameplayScreen.instance.MiniGameOpen();
+                GameplayScreen.instance.MiniGameClose();
             }
         }
     }

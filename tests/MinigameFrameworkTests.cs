@@ -109,6 +109,23 @@ public class MinigameFrameworkTests : MinigameTest
     }
 
     [Fact]
+    public void LeavingAnOpenMinigameUnfinishedGivesTheHelpButtonBack()
+    {
+        BuildScene();
+        GameObject zoneGo = new GameObject("ZoneMg");
+        MinigameObject zone = Minigame(zoneGo, false);
+        zone.isInScene = false;
+        EndScene();
+        zone.EnableMiniGame();
+        Assert.False(HelpInteractable);
+
+        // Closing its zoom zone hides the minigame while it is still active.
+        zoneGo.SetActive(false);
+        Assert.True(HelpInteractable);
+        Assert.False(screen.skipMiniGameMissingButton.activeSelf);
+    }
+
+    [Fact]
     public void EveryEnabledControllerGetsEachPressAndADisabledOneOrBlockedInputGetsNone()
     {
         BuildScene();
