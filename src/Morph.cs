@@ -42,6 +42,10 @@ public class Morph : MonoBehaviour
     private void OnDisable()
     {
         StopAllCoroutines();
+        if (morphType == MorphType.objects && GetComponent<Collider2D>() != null)
+        {
+            GetComponent<Collider2D>().enabled = true;
+        }
         foreach (SpriteRenderer sr in GetComponentsInChildren<SpriteRenderer>())
         {
             sr.color = new Color(1f, 1f, 1f, 1f);
@@ -93,7 +97,7 @@ public class Morph : MonoBehaviour
         if (item != null)
         {
             SpriteRenderer img = item.GetComponent<SpriteRenderer>();
-            StartCoroutine(FadeColorOut(img, morphFadeDuration));
+            yield return StartCoroutine(FadeColorOut(img, morphFadeDuration));
             // Only the original sprite is clickable. The collider is turned off while morphImage
             // is showing.
             if (img.sprite == image)
@@ -130,7 +134,7 @@ public class Morph : MonoBehaviour
         if (item != null)
         {
             SpriteRenderer img = item.GetComponent<SpriteRenderer>();
-            StartCoroutine(FadeColorOut(img, morphFadeDuration));
+            yield return StartCoroutine(FadeColorOut(img, morphFadeDuration));
             if (img != null && img.sprite == image)
             {
                 SetInteractable(false);
@@ -298,10 +302,10 @@ public class Morph : MonoBehaviour
                 img.color = Color.Lerp(start_col, col, current_time / time);
                 for (int i = 0; i < img.transform.childCount; i++)
                 {
-                    var childRenderer = img.transform.GetChild(i).GetComponentsInChildren<SpriteRenderer>()[0];
-                    Color start_color = new Color(childRenderer.color.r, childRenderer.color.g, childRenderer.color.b, 0);
+                    var childRenderer = img.transform.GetChild(i).GetComponentInChildren<SpriteRenderer>();
                     if (childRenderer != null)
                     {
+                        Color start_color = new Color(childRenderer.color.r, childRenderer.color.g, childRenderer.color.b, 0);
                         childRenderer.color = Color.Lerp(start_color, col, current_time / time);
                     }
                 }
@@ -331,10 +335,10 @@ public class Morph : MonoBehaviour
                 img.color = Color.Lerp(start_col, col, current_time / time);
                 for (int i = 0; i < img.transform.childCount; i++)
                 {
-                    var childRenderer = img.transform.GetChild(i).GetComponentsInChildren<SpriteRenderer>()[0];
-                    Color newcolor = new Color(childRenderer.color.r, childRenderer.color.g, childRenderer.color.b, 1);
+                    var childRenderer = img.transform.GetChild(i).GetComponentInChildren<SpriteRenderer>();
                     if (childRenderer != null)
                     {
+                        Color newcolor = new Color(childRenderer.color.r, childRenderer.color.g, childRenderer.color.b, 1);
                         childRenderer.color = Color.Lerp(newcolor, col, current_time / time);
                     }
                 }
