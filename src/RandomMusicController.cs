@@ -56,11 +56,11 @@ public class RandomMusicController : MonoBehaviour
         else
             lastClipIndex = -1;
         
-        // Chooses a clip different from the one saved last time. If there is only one clip and it
-        // was the last one played, this loop never ends.
+        // Chooses a clip different from the one saved last time. If there is only one clip, it
+        // is played again.
         nextClipIndex = Random.Range(0, musicClips.Count);
 
-        if (nextClipIndex == lastClipIndex)
+        if (nextClipIndex == lastClipIndex && musicClips.Count > 1)
         {
             while (nextClipIndex == lastClipIndex)
                 nextClipIndex = Random.Range(0, musicClips.Count);
