@@ -462,9 +462,8 @@ public class ReactionObject : MonoBehaviour
 				}
 				else if (reactionEvents [i].reactionType == ReactionType.PlaySound)
 				{
-					// The sound length is fetched but not added, so PlaySound counts only its
-					// delay.
-					SoundManager.instance.GetSoundLength (reactionEvents [i].soundItem);
+					// The sound length is added to its delay.
+					tempDelay += SoundManager.instance.GetSoundLength (reactionEvents [i].soundItem);
 				}
 				
 				
