@@ -411,10 +411,17 @@ namespace SELDELOR.AddressableSystem
                 }
 
                 Debug.Log(handle.Status);
+                bool downloadSucceeded = handle.Status == AsyncOperationStatus.Succeeded;
                 Addressables.Release(handle);
 
-                // Progress is recorded after the handle is released, even if the status was
-                // Failed.
+                if (!downloadSucceeded)
+                {
+                    OnDownloadFinished?.Invoke(false);
+                    yield break;
+                }
+
+                // Progress is recorded after the handle is released, only when the status was
+                // Succeeded.
                 if (!specialChunk)
                 {
                     lastChunkDownloaded = chunk;
