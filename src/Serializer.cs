@@ -6,8 +6,8 @@ using UnityEngine;
 public class Serializer
 {
     /// <summary>
-    /// The path is relative, so the file lands in the process's working directory, not in
-    /// persistent data.
+    /// The file name is resolved against Application.persistentDataPath when the file is read
+    /// or written.
     /// </summary>
     private static string filename = "EventData.txt";
 
@@ -17,11 +17,15 @@ public class Serializer
     /// </summary>
     public static T LoadEvents<T>() where T : class
     {
-        if (File.Exists(filename))
+        string path = Path.Combine(Application.persistentDataPath, filename);
+        // A file saved before the move to persistentDataPath is still read from the working directory.
+        if (!File.Exists(path))
+            path = filename;
+        if (File.Exists(path))
         {
             try
             {
-                using (Stream stream = File.OpenRead(filename))
+                using (Stream stream = File.OpenRead(path))
                 {
                     DataContractSerializer serializer = new DataContractSerializer(typeof(T));
                     return serializer.ReadObject(stream) as T;
@@ -37,7 +41,7 @@ public class Serializer
     public static void SaveEvents<T>(T data) where T : class
     {
         // File.Create overwrites any earlier file; write errors are not caught.
-        using (Stream stream = File.Create(filename))
+        using (Stream stream = File.Create(Path.Combine(Application.persistentDataPath, filename)))
         {
             DataContractSerializer serializer = new DataContractSerializer(typeof(T));
             serializer.WriteObject(stream, data);
