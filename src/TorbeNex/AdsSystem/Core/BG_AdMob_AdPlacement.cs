@@ -208,7 +208,7 @@ namespace TorbeNex.AdsSystem.Core
                         numOfLevelsShown++;
                     }
 
-                    if (numOfLevelsShown == 0)
+                    if (peek && numOfLevelsShown + 1 >= limitCondition.levelNumberLimit)
                     {
                         return true;
                     }
