@@ -60,7 +60,8 @@ namespace TorbeNex.AdsSystem.Core
 
         public void InterstitialShown(InterstitialLocation loc)
         {
-            var locationSettings = locations.Find(x => x.location == loc);
+            var target = isLimitForAllActive ? InterstitialLocation.All : loc;
+            var locationSettings = locations.Find(x => x.location == target);
 
             if (locationSettings == null)
             {
