@@ -243,7 +243,10 @@ public class TrackInventoryBalance : MonoBehaviour
                 if (balance <= 0)
                 {
                     if (!useForHelpMenu)
+                    {
+                        SetText(balance.ToString());
                         return;
+                    }
 
                     SetText("");
                     if (transform.parent.GetComponent<Image>() && UIManager.instance.buttonPlus != null)
@@ -267,6 +270,10 @@ public class TrackInventoryBalance : MonoBehaviour
                     }
 
                 }
+            }
+            else
+            {
+                SetText(balance.ToString());
             }
         }
     }
