@@ -193,7 +193,7 @@ public class UIManager : MonoBehaviour
     
     /// <summary>
     /// Loads the demo level flag from persistentDataPath. If the file is missing, it writes one
-    /// with hasLevelsToPlay true but leaves the in-memory field unchanged for this call.
+    /// with hasLevelsToPlay true and sets the in-memory field to match.
     /// </summary>
     public void CheckLevels()
     {
@@ -208,6 +208,7 @@ public class UIManager : MonoBehaviour
         {
             DemoData createDemoData = new DemoData();
             createDemoData.hasLevelsToPlay = true;
+            hasLevelsToPlay = createDemoData.hasLevelsToPlay;
 
             File.WriteAllText(Application.persistentDataPath + Path.DirectorySeparatorChar.ToString() + "demo_data",
                 JsonUtility.ToJson(createDemoData));
