@@ -159,9 +159,8 @@ namespace ZenroVex.Events
 
             for (int i = 0; i < parameters.Length; ++i)
             {
-                // IsSubclassOf is strict: it is false when both types are the same, so the
-                // component must derive from the first parameter's type.
-                if (i == 0) { if (!ti.IsSubclassOf(parameters[i].ParameterType)) return false; }
+                // The component must be of the first parameter's type or derive from it.
+                if (i == 0) { if (!parameters[i].ParameterType.IsAssignableFrom(ti)) return false; }
                 else
                 {
                     if (arguments[i - 1].type != (int)MultiArgument.MultiTypeOf(parameters[i].ParameterType)) return false;
