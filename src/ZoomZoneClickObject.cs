@@ -240,7 +240,7 @@ public class ZoomZoneClickObject : Interfaces.Interactable.ClickableObject
         Vector3 centerPosition = CameraMoveController.instance.GetMainCamPos();
         // The centre x is limited to the range reachable at the starting orthographic size, and y
         // is always 0.
-        centerPosition.x = Mathf.Clamp(centerPosition.x, -CameraMoveController.instance.getMaxXAtZero(CameraMoveController.instance.GetStartOrtographicSize()), CameraMoveController.instance.getMaxXAtZero(CameraMoveController.instance.GetStartOrtographicSize()));
+        centerPosition.x = Mathf.Clamp(centerPosition.x, -Mathf.Max(0f, CameraMoveController.instance.getMaxXAtZero(CameraMoveController.instance.GetStartOrtographicSize())), Mathf.Max(0f, CameraMoveController.instance.getMaxXAtZero(CameraMoveController.instance.GetStartOrtographicSize())));
         centerPosition.y = 0;
         centerPosition.z = transform.GetChild(0).transform.position.z;
         isOpened = true;
