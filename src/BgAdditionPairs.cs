@@ -158,7 +158,7 @@ public class BgAdditionPairs : MiniGameInputController
     {
         base.Pressed(position, hitObject);
 
-        if (!canPlay || !canClick)
+        if (!canPlay || !canClick || hitObject.collider == null)
             return;
 
         // Locked until ButtonCheck unlocks, so a second hit can't land mid-handling.
