@@ -48,11 +48,10 @@ public class BgBoxRotation : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (!canPlay || !canClick)
+        if (!canPlay || !canClick || hitObject.collider == null)
             return;
         canClick = false;
 
-        // The press is assumed to hit a collider; hitObject.collider is read without a null check.
         if (hitObject.collider.transform == leftArrow)
         {
            MoveLeft();
