@@ -93,9 +93,10 @@ public class BgBoxRotation : MiniGameInputController
             return;
 
 
-        Debug.Log("Released object je" + releasedObject.collider.transform.name);
+        if (releasedObject)
+            Debug.Log("Released object je" + releasedObject.collider.transform.name);
 
-        if (releasedObject.collider.transform == dropSpot)
+        if (releasedObject && releasedObject.collider.transform == dropSpot)
         {
             CheckIfCorrectObject();
             
