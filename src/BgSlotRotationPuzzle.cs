@@ -116,7 +116,7 @@ public class BgSlotRotationPuzzle : MiniGameInputController
             return;
         // A drop anywhere but the drop spot returns the piece to its slot centre and clears the
         // selection.
-        if (releasedObject.collider.transform == dropSpotObject)
+        if (releasedObject && releasedObject.collider.transform == dropSpotObject)
         {
             CheckIfCorrectRotation();
         }
