@@ -69,7 +69,7 @@ public class BgSlotRotationPuzzle : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (!canPlay || !canClick)
+        if (!canPlay || !canClick || hitObject.collider == null)
             return;
 
         // Clicks stay locked after a rotate button, and BlockClickFor in RotateSlots unlocks them
