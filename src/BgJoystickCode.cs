@@ -39,7 +39,7 @@ public class BgJoystickCode : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (!canClick)
+        if (!canClick || hitObject.collider == null)
             return;
 
         if (isWon)
