@@ -76,7 +76,7 @@ public class BgPowerBar : MiniGameInputController
     {
         base.Pressed(position, hitObject);
 
-        if (!canClick)
+        if (!canClick || hitObject.collider == null)
             return;
 
         if (!canPlay)
