@@ -93,14 +93,12 @@ public class BgTokenTableMover : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (!canPlay || !canClick)
+        if (!canPlay || !canClick || hitObject.collider == null)
         {
             return;
         }
         canClick = false;
         InputManager.instance.DisableInputs();
-        // Assumes the press hit a collider; a press on empty space would leave hitObject.collider
-        // null here.
         if (hitObject.collider.transform == endPoint)
         {
             onClick.InvokeEvents();
