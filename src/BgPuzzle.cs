@@ -134,7 +134,7 @@ public class BgPuzzle : MiniGameInputController {
 		// through CheckIfWon.
 		InputManager.instance.DisableInputs();
 
-		if(!IsInSlot(hitObject.collider.transform)) {
+		if(hitObject.collider==null||!IsInSlot(hitObject.collider.transform)) {
 			Deselect();
 			InputManager.instance.EnableInputs();
 			return;
