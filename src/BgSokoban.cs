@@ -205,7 +205,7 @@ public class BgSokoban : MiniGameInputController
 		InputManager.instance.DisableInputs();
 		canClick = false;
 
-		if (resetButton != null && hitObject.collider.transform == resetButton)
+		if (resetButton != null && hitObject.collider != null && hitObject.collider.transform == resetButton)
 		{
 			onClick.InvokeEvents();
 			ResetScene();
