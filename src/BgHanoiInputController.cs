@@ -15,6 +15,8 @@ public class BgHanoiInputController : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
+        if (!hitObject)
+            return;
 
         if (hitObject.transform.gameObject == leftArrow)
         {
