@@ -245,7 +245,7 @@ public class BgSudoku : MiniGameInputController
 	public override void Pressed(Vector3 position, RaycastHit2D hitObject)
 	{
 		base.Pressed(position, hitObject);
-		if (canPlay)
+		if (canPlay && hitObject)
 		{
 			BeginDrag(hitObject.collider.gameObject);
 		}
