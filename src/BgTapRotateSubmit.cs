@@ -56,7 +56,7 @@ public class BgTapRotateSubmit : MiniGameInputController
     {
         base.Pressed(position, hitObject);
 
-        if (canClick == false || canPlay == false)
+        if (canClick == false || canPlay == false || !hitObject)
         {
             return;
         }
