@@ -89,7 +89,7 @@ public class BgTilesSwapMinigame : MiniGameInputController
     {
         base.Pressed(position, hitObject);
 
-        if (!canPlay) return;
+        if (!canPlay || !hitObject) return;
 
         if (hitObject.collider.transform.gameObject == centreCircle.gameObject)
         {
