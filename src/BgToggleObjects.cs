@@ -34,6 +34,8 @@ public class BgToggleObjects : MiniGameInputController
         {
             // Runs on every press while playable, even if nothing toggleable is hit.
             onClick.InvokeEvents();
+            if (!hitObject)
+                return;
 
             // The reset button is checked first and ends the press handling.
             if (resetButton.resetButton != null && hitObject.transform.gameObject == resetButton.resetButton)
