@@ -103,7 +103,7 @@ public class BgVisitOnceTriangleColor : MiniGameInputController
             return;
         }
 
-        if(!canClick) 
+        if(!canClick || !hitObject) 
         { 
             return; 
         }
