@@ -41,7 +41,7 @@ public class BgFlipperClick : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (!canclick)
+        if (!canclick || !hitObject)
         {
             return;
         }
