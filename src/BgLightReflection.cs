@@ -46,6 +46,8 @@ public class BgLightReflection : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
+        if (!hitObject)
+            return;
         for (int a= 0; a < objectsToRotate.Count; a++)
         {
             if(hitObject.transform.gameObject == objectsToRotate[a].rotatableObject)
