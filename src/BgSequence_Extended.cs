@@ -58,7 +58,7 @@ public class BgSequence_Extended : MiniGameInputController
         // somewhere else.
         if (!useTasks)
         {
-            if (canPlay)
+            if (canPlay && hitObject)
             {
                 SequenceCheck(hitObject.transform.gameObject);
             }
