@@ -26,7 +26,7 @@ public class BgSimpleRotate : MiniGameInputController
 		if (!useTasks)
 		{
 			base.Pressed(position, hitObject);
-			if (hitObject.transform.gameObject == this.gameObject)
+			if (hitObject && hitObject.transform.gameObject == this.gameObject)
 			{
 				for (int i = 0; i < eventsToInvoke.Count; i++)
 				{
