@@ -74,7 +74,7 @@ public class BgStopwatch : MiniGameInputController
     {
         base.Pressed(position, hitObject);
 
-        if (!canPlay || !canClick)
+        if (!canPlay || !canClick || !hitObject)
             return;
 
         var index = GetStartButtonIndex(hitObject.collider.transform);
