@@ -17,6 +17,8 @@ public class BgTokenBehaviour : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
+        if (!hitObject)
+            return;
         bool child = false;
         // Every token has its own controller and gets every press: only the pressed token reacts,
         // and only when it is listed in the game.
