@@ -73,7 +73,7 @@ public class BgTokenSwap : MiniGameInputController
     {
         base.Pressed(position, hitObject);
 
-        if (!canPlay)
+        if (!canPlay || !hitObject)
             return;
 
         foreach (TokenSlot to in tokens)
