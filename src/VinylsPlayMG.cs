@@ -20,7 +20,8 @@ public class VinylsPlayMG : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        SelectVinyl(hitObject.transform.gameObject);
+        if (hitObject)
+            SelectVinyl(hitObject.transform.gameObject);
     }
 
     public override void Released(Vector3 position, bool isClick, RaycastHit2D releasedObject)
