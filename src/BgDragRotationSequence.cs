@@ -59,7 +59,7 @@ public class BgDragRotationSequence : MiniGameInputController
     public override void Pressed(Vector3 position, RaycastHit2D hitObject)
     {
         base.Pressed(position, hitObject);
-        if (!canPlay || !canClick) return;
+        if (!canPlay || !canClick || hitObject.collider == null) return;
 
         for (int i = 0; i < rotationObjects.Length; i++)
         {
