@@ -95,16 +95,16 @@ public class BG_EventController : MonoBehaviour
 	{
 		// Expects "LastPlayedDateTime" to hold a DateTime.ToBinary value as a string; when the key
 		// is absent GetString returns an empty string and Convert.ToInt64 throws.
-		DateTime a = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("LastPlayedDateTime")));
+		DateTime lastPlayedTime = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("LastPlayedDateTime")));
 		// The cast to int caps the gap at about 68 years of seconds; a clock moved backwards gives
 		// a negative value, which adds time back.
-		long b = (int)(DateTime.Now - a).TotalSeconds;
-		timePassedSinceLastTime = b;
-		for (int num = 0; num < allEvents.Count; num++)
+		long secondsAway = (int)(DateTime.Now - lastPlayedTime).TotalSeconds;
+		timePassedSinceLastTime = secondsAway;
+		for (int i = 0; i < allEvents.Count; i++)
 		{
-			if (allEvents[num].isActive)
+			if (allEvents[i].isActive)
 			{
-				allEvents[num].remainingDuration -= b;
+				allEvents[i].remainingDuration -= secondsAway;
 			}
 		}
 		startEventTimer = true;
@@ -366,34 +366,34 @@ public class BG_EventController : MonoBehaviour
 	/// </summary>
 	private void CalculateRemainingTime(long remainingSeconds, int eventId)
 	{
-		int num = (int)remainingSeconds / 60;
-		int num2 = num / 60;
-		int num3 = num2 / 24;
-		int num4 = num2 - num3 * 24;
-		int num5 = num - (num4 * 60 + num3 * 24 * 60);
-		int num6 = (int)remainingSeconds - (num5 * 60 + num4 * 60 * 60 + num3 * 24 * 60 * 60);
-		if (num3 >= 1)
+		int totalMinutes = (int)remainingSeconds / 60;
+		int totalHours = totalMinutes / 60;
+		int days = totalHours / 24;
+		int hours = totalHours - days * 24;
+		int minutes = totalMinutes - (hours * 60 + days * 24 * 60);
+		int seconds = (int)remainingSeconds - (minutes * 60 + hours * 60 * 60 + days * 24 * 60 * 60);
+		if (days >= 1)
 		{
-			if (num2 - num3 * 24 >= 1)
+			if (totalHours - days * 24 >= 1)
 			{
-				string time = num3 + "d " + num4 + "h";
+				string time = days + "d " + hours + "h";
 				OnRemainingTimeChange?.Invoke(time, eventId);
 			}
 			else
 			{
-				string time2 = num3 + "d " + num5 + "m";
-				OnRemainingTimeChange?.Invoke(time2, eventId);
+				string time = days + "d " + minutes + "m";
+				OnRemainingTimeChange?.Invoke(time, eventId);
 			}
 		}
-		else if (num4 >= 1)
+		else if (hours >= 1)
 		{
-			string time3 = num4 + "h " + num5 + "m";
-			OnRemainingTimeChange?.Invoke(time3, eventId);
+			string time = hours + "h " + minutes + "m";
+			OnRemainingTimeChange?.Invoke(time, eventId);
 		}
 		else
 		{
-			string time4 = num5 + "m " + num6 + "s";
-			OnRemainingTimeChange?.Invoke(time4, eventId);
+			string time = minutes + "m " + seconds + "s";
+			OnRemainingTimeChange?.Invoke(time, eventId);
 		}
 	}
 
