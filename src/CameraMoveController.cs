@@ -275,8 +275,8 @@ public class CameraMoveController : MonoBehaviour
 			// Weight grows when zoomed in: a change of 0.1 at size 5 pulls the camera 2% toward
 			// the focus point.
 			float weight = 1f / this.mainCam.orthographicSize * ortographicChange;
-			float num = this.mainCam.orthographicSize - ortographicChange;
-			this.SetCameraOrtographicSize(num);
+			float newSize = this.mainCam.orthographicSize - ortographicChange;
+			this.SetCameraOrtographicSize(newSize);
 			// The camera only drifts toward the focus while the size is strictly between the
 			// limits, so hitting a limit stops the drift.
 			if (this.mainCam.orthographicSize > this.minOrtographicSize && this.mainCam.orthographicSize < this.startOrtographicSize)
@@ -293,14 +293,14 @@ public class CameraMoveController : MonoBehaviour
 
 	public void StopZoom()
 	{
-		float num = 0f;
-		foreach (float num2 in this.deltaZoom)
+		float zoomVelocity = 0f;
+		foreach (float delta in this.deltaZoom)
 		{
-			num += num2;
+			zoomVelocity += delta;
 		}
 		// The sum of the last three zoom changes times 8.18 becomes the initial zoom velocity.
-		num *= this.velocityZoom;
-		base.StartCoroutine("ZoomVelocity", num);
+		zoomVelocity *= this.velocityZoom;
+		base.StartCoroutine("ZoomVelocity", zoomVelocity);
 	}
 
 	private IEnumerator ZoomVelocity(float zoomToSize)
@@ -344,14 +344,14 @@ public class CameraMoveController : MonoBehaviour
 
 	public Vector3 ClampBaseOnViewport(Vector3 position)
 	{
-		float num = this.mainCam.orthographicSize;
+		float halfHeight = this.mainCam.orthographicSize;
 		// Half width of the view is the orthographic half height times the aspect ratio.
-		float num2 = num * (float)Screen.width / (float)Screen.height;
+		float halfWidth = halfHeight * Screen.width / Screen.height;
 		if (this.backgroundCollider != null)
 		{
 			// Limits are recomputed on each call because they depend on the current zoom.
-			this.maxX = this.backgroundCollider.transform.lossyScale.x * this.backgroundCollider.size.x / 2f - num2;
-			this.maxY = this.backgroundCollider.transform.lossyScale.y * this.backgroundCollider.size.y / 2f - num;
+			this.maxX = this.backgroundCollider.transform.lossyScale.x * this.backgroundCollider.size.x / 2f - halfWidth;
+			this.maxY = this.backgroundCollider.transform.lossyScale.y * this.backgroundCollider.size.y / 2f - halfHeight;
 		}
 		// Once the background is narrower than the view, x is held at 0. maxY is not floored, so a
 		// negative value there would reverse the y bounds.
@@ -372,10 +372,10 @@ public class CameraMoveController : MonoBehaviour
 
 	private void SetClampBaseOnBackground()
 	{
-		float num = this.mainCam.orthographicSize;
-		float num2 = num * (float)Screen.width / (float)Screen.height;
-		this.maxX = this.backgroundCollider.transform.lossyScale.x * this.backgroundCollider.size.x / 2f - num2;
-		this.maxY = this.backgroundCollider.transform.lossyScale.y * this.backgroundCollider.size.y / 2f - num;
+		float halfHeight = this.mainCam.orthographicSize;
+		float halfWidth = halfHeight * Screen.width / Screen.height;
+		this.maxX = this.backgroundCollider.transform.lossyScale.x * this.backgroundCollider.size.x / 2f - halfWidth;
+		this.maxY = this.backgroundCollider.transform.lossyScale.y * this.backgroundCollider.size.y / 2f - halfHeight;
 		// When the background is narrower than the screen, the filler objects are placed at the
 		// screen edges and shown.
 		if (this.maxX < 0f)
@@ -402,16 +402,13 @@ public class CameraMoveController : MonoBehaviour
 	/// </summary>
 	public float getMaxXAtZero(float ortographicSize)
 	{
-		float num = ortographicSize;
-		float num2 = num * (float)Screen.width / (float)Screen.height;
-		return this.backgroundCollider.transform.lossyScale.x * this.backgroundCollider.size.x / 2f - num2;
+		float halfWidth = ortographicSize * Screen.width / Screen.height;
+		return this.backgroundCollider.transform.lossyScale.x * this.backgroundCollider.size.x / 2f - halfWidth;
 	}
 
 	private float getMaxYAtZero(float ortographicSize)
 	{
-		float num = ortographicSize;
-		float num2 = num * (float)Screen.width / (float)Screen.height;
-		return this.backgroundCollider.transform.lossyScale.y * this.backgroundCollider.size.y / 2f - num;
+		return this.backgroundCollider.transform.lossyScale.y * this.backgroundCollider.size.y / 2f - ortographicSize;
 	}
 
 	public void MoveCameraToPosition(Vector3 pos, bool zoomIn = true)
