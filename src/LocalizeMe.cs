@@ -316,38 +316,38 @@ public class LocalizeMe : MonoBehaviour
 	void FixArab()
 	{
 		Text text = GetComponent<UnityEngine.UI.Text>();
-		string text2 = text.text;
-		text.cachedTextGenerator.Populate(text2, text.GetGenerationSettings(GetComponent<RectTransform>().rect.size));
+		string originalText = text.text;
+		text.cachedTextGenerator.Populate(originalText, text.GetGenerationSettings(GetComponent<RectTransform>().rect.size));
 		// When the generator's lines are not a List, the text is left unwrapped and unflipped and
 		// the event is not raised here.
-		List<UILineInfo> list = text.cachedTextGenerator.lines as List<UILineInfo>;
-		if (list == null)
+		List<UILineInfo> lines = text.cachedTextGenerator.lines as List<UILineInfo>;
+		if (lines == null)
 		{
 			return;
 		}
-		string text3 = "";
-		for (int i = 0; i < list.Count; i++)
+		string wrappedText = "";
+		for (int i = 0; i < lines.Count; i++)
 		{
-			if (i < list.Count - 1)
+			if (i < lines.Count - 1)
 			{
-				int startCharIdx = list[i].startCharIdx;
+				int startCharIdx = lines[i].startCharIdx;
 				// Each line spans from its start up to the next line's start; the last line takes
 				// the remainder.
-				int count = list[i + 1].startCharIdx - list[i].startCharIdx;
-				text3 += text2.Substring(startCharIdx, count);
+				int count = lines[i + 1].startCharIdx - lines[i].startCharIdx;
+				wrappedText += originalText.Substring(startCharIdx, count);
 				// A break is added only where the wrap was automatic, so existing newlines are not
 				// doubled.
-				if (text3.Length > 0 && text3[text3.Length - 1] != '\n' && text3[text3.Length - 1] != '\r')
+				if (wrappedText.Length > 0 && wrappedText[wrappedText.Length - 1] != '\n' && wrappedText[wrappedText.Length - 1] != '\r')
 				{
-					text3 += LineEnding;
+					wrappedText += LineEnding;
 				}
 			}
 			else
 			{
-				text3 += text2.Substring(list[i].startCharIdx);
+				wrappedText += originalText.Substring(lines[i].startCharIdx);
 			}
 		}
-		text.text = UPersianUtils.RtlFix(text3);
+		text.text = UPersianUtils.RtlFix(wrappedText);
 
 		didFinishLocalizationEvent.Invoke();
 	}
