@@ -1,4 +1,4 @@
-// Group 16: achievements and live events.
+// Achievements and live events.
 using System;
 using System.Collections.Generic;
 using Economy;

@@ -1,4 +1,4 @@
-// Group 17: ads, rate-us and more games (the ads SDK is its stand-in in stubs/Ads: ads load at once and play for Host.AdPlaySeconds).
+// Ads, rate-us and more games (the ads SDK is its stand-in in stubs/Ads: ads load at once and play for Host.AdPlaySeconds).
 using System;
 using System.Collections.Generic;
 using Economy.Inventory;

@@ -1,4 +1,4 @@
-// Group 1: boot, scene flow and content download.
+// Boot, scene flow and content download.
 using System.Collections.Generic;
 using GameHost;
 using SELDELOR.AddressableSystem;

@@ -1,4 +1,4 @@
-// Group 11: house-cleaning tools.
+// House-cleaning tools.
 using System.Collections.Generic;
 using System.Linq;
 using Interfaces.Interactable;

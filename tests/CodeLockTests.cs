@@ -1,4 +1,4 @@
-// Group 23: code locks, dials and number puzzles.
+// Code locks, dials and number puzzles.
 using System.Collections.Generic;
 using Interfaces.Interactable;
 using TMPro;

@@ -1,4 +1,4 @@
-// Group 5: cutscenes, character dialogue and bonus story.
+// Cutscenes, character dialogue and bonus story.
 using System.Collections.Generic;
 using Economy;
 using Economy.Inventory;

@@ -1,4 +1,4 @@
-// Group 15: daily rewards and spin the wheel.
+// Daily rewards and spin the wheel.
 using System;
 using System.Collections.Generic;
 using Economy;

@@ -1,4 +1,4 @@
-// Section 0.6: dialogs through UIManager's queue (DialogInstance, dialog conditions, the cutscene lock).
+// Dialogs through UIManager's queue (DialogInstance, dialog conditions, the cutscene lock).
 using System.Collections.Generic;
 using Interfaces.Interactable;
 using UnityEngine;

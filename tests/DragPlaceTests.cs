@@ -1,4 +1,4 @@
-// Group 29: drag and place puzzles.
+// Drag and place puzzles.
 using System.Collections.Generic;
 using Interfaces.Interactable;
 using UnityEngine;

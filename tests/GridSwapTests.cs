@@ -1,4 +1,4 @@
-// Group 26: grid logic and swap puzzles.
+// Grid logic and swap puzzles.
 using System.Collections.Generic;
 using Interfaces.Interactable;
 using UnityEngine;

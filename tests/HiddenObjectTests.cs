@@ -1,4 +1,4 @@
-// Group 10: hidden-object (HO) modes.
+// Hidden-object (HO) modes.
 using System.Collections.Generic;
 using System.Linq;
 using Interfaces.Interactable;

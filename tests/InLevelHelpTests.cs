@@ -1,4 +1,4 @@
-// Group 7: in-level help (hints, skips, time, misclicks).
+// In-level help (hints, skips, time, misclicks).
 using System.Collections.Generic;
 using Economy;
 using Economy.Inventory;

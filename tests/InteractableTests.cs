@@ -1,4 +1,4 @@
-// Group 13: scene interactable kinds and the inventory (asset bar); the click route is that of section 0.6 (PcController -> InputManager -> ClickableObject).
+// Scene interactable kinds and the inventory (asset bar); the click route is PcController -> InputManager -> ClickableObject.
 using System.Collections.Generic;
 using Interfaces;
 using Interfaces.Interactable;

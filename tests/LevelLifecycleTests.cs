@@ -1,4 +1,4 @@
-// Group 6: level selection and level lifecycle (finish, restart, leave, skip).
+// Level selection and level lifecycle (finish, restart, leave, skip).
 using System.Collections.Generic;
 using Economy;
 using Economy.Inventory;

@@ -1,4 +1,4 @@
-// Group 6 (section 0.4): how a level is loaded.
+// How a level is loaded.
 using System.Collections.Generic;
 using Interfaces.Interactable;
 using UnityEngine;

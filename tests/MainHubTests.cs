@@ -1,4 +1,4 @@
-// Group 3: intro, home screen and main hub.
+// Intro, home screen and main hub.
 using System.Collections.Generic;
 using DorbeRia;
 using Economy;

@@ -1,4 +1,4 @@
-// Group 20: the minigame framework (activation, input routing, finish, skip, keypad hint steps).
+// The minigame framework (activation, input routing, finish, skip, keypad hint steps).
 using System.Collections.Generic;
 using Economy.Inventory;
 using Interfaces.Interactable;

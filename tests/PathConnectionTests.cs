@@ -1,4 +1,4 @@
-// Group 28: path, connection and pairing puzzles.
+// Path, connection and pairing puzzles.
 using System.Collections.Generic;
 using Interfaces.Interactable;
 using UnityEngine;

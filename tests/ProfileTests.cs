@@ -1,4 +1,4 @@
-// Group 2: profiles.
+// Profiles.
 using System.Linq;
 using TMPro;
 using UnityEngine;

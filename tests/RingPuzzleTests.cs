@@ -1,4 +1,4 @@
-// Group 25: ring and rotate-and-place puzzles.
+// Ring and rotate-and-place puzzles.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

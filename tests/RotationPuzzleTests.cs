@@ -1,4 +1,4 @@
-// Group 24: rotation puzzles.
+// Rotation puzzles.
 using System.Collections.Generic;
 using Interfaces.Interactable;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Group 19: save/load and reset.
+// Save/load and reset.
 using System;
 using System.Collections.Generic;
 using Economy;

@@ -1,4 +1,4 @@
-// Group 9: the scene scripting engine (tasks, reactions, event chains, counters, relays, collision events).
+// The scene scripting engine (tasks, reactions, event chains, counters, relays, collision events).
 using System.Collections.Generic;
 using Interfaces;
 using Interfaces.Interactable;

@@ -1,4 +1,4 @@
-// Group 18: settings, language, audio, quit and extras.
+// Settings, language, audio, quit and extras.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Group 14: economy, shop, IAP and energy.
+// Economy, shop, IAP and energy.
 using System.Reflection;
 using Economy;
 using Economy.Inventory;

@@ -1,4 +1,4 @@
-// Group 27: sliding and token-moving puzzles (tile, block and token slides, BgSokoban with BgPathFinder, tokens on Bezier paths).
+// Sliding and token-moving puzzles (tile, block and token slides, BgSokoban with BgPathFinder, tokens on Bezier paths).
 using System.Collections.Generic;
 using Bezier.BezierAnimation;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Group 4: story progression (days, tasks, stars and decor upgrades).
+// Story progression (days, tasks, stars and decor upgrades).
 using System.Collections.Generic;
 using System.Reflection;
 using DorbeRia;

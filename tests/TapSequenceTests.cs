@@ -1,4 +1,4 @@
-// Group 21: tap-order and sequence puzzles.
+// Tap-order and sequence puzzles.
 using System.Collections.Generic;
 using Economy.Inventory;
 using Interfaces.Interactable;

@@ -1,4 +1,4 @@
-// Group 30: timing and reflex puzzles.
+// Timing and reflex puzzles.
 using System.Linq;
 using Interfaces.Interactable;
 using UnityEngine;

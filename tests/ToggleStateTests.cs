@@ -1,4 +1,4 @@
-// Group 22: toggle, state and light puzzles.
+// Toggle, state and light puzzles.
 using System.Collections.Generic;
 using Interfaces.Interactable;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Group 8: tutorials.
+// Tutorials.
 using System.Collections.Generic;
 using Interfaces.Interactable;
 using TMPro;

@@ -1,4 +1,4 @@
-// Group 12: zoom zones and camera.
+// Zoom zones and camera.
 using Interfaces.Interactable;
 using Interfaces.Inventory;
 using UnityEngine;
