@@ -215,9 +215,9 @@ public class BgDayController : MonoBehaviour
 							{
 								continue;
 							}
-							foreach (DialogueSequence sequence2 in item.cutsceneDialogue.sequences)
+							foreach (DialogueSequence sequence in item.cutsceneDialogue.sequences)
 							{
-								sequence2.isDone = false;
+								sequence.isDone = false;
 							}
 						}
 						continue;
@@ -292,9 +292,9 @@ public class BgDayController : MonoBehaviour
 							{
 								continue;
 							}
-							foreach (DialogueSequence sequence2 in item.cutsceneDialogue.sequences)
+							foreach (DialogueSequence sequence in item.cutsceneDialogue.sequences)
 							{
-								sequence2.isDone = false;
+								sequence.isDone = false;
 							}
 						}
 						continue;
@@ -391,9 +391,9 @@ public class BgDayController : MonoBehaviour
 							{
 								continue;
 							}
-							foreach (DialogueSequence sequence2 in item.cutsceneDialogue.sequences)
+							foreach (DialogueSequence sequence in item.cutsceneDialogue.sequences)
 							{
-								_ = sequence2;
+								_ = sequence;
 							}
 						}
 						continue;
@@ -443,19 +443,19 @@ public class BgDayController : MonoBehaviour
 			}
 		}
 		Debug.Log("Go through all the days");
-		foreach (BgDay day2 in days)
+		foreach (BgDay day in days)
 		{
-			Debug.Log("Checking day: " + day2.dayID);
+			Debug.Log("Checking day: " + day.dayID);
 			// A day with no saved key is stored as false right away, so every day has a key after
 			// the first load.
-			if (PlayerPrefs.HasKey(BG_ProfileData.Instance.profileName + "currentDay_" + day2.dayID))
+			if (PlayerPrefs.HasKey(BG_ProfileData.Instance.profileName + "currentDay_" + day.dayID))
 			{
-				day2.isDone = PlayerPrefsX.GetBool(BG_ProfileData.Instance.profileName + "currentDay_" + day2.dayID);
+				day.isDone = PlayerPrefsX.GetBool(BG_ProfileData.Instance.profileName + "currentDay_" + day.dayID);
 			}
 			else
 			{
-				day2.isDone = false;
-				PlayerPrefsX.SetBool(BG_ProfileData.Instance.profileName + "currentDay_" + day2.dayID, day2.isDone);
+				day.isDone = false;
+				PlayerPrefsX.SetBool(BG_ProfileData.Instance.profileName + "currentDay_" + day.dayID, day.isDone);
 			}
 		}
 		currentDay = GetCurrentDay();
@@ -589,9 +589,9 @@ public class BgDayController : MonoBehaviour
 								{
 									continue;
 								}
-								foreach (DialogueSequence sequence2 in item.cutsceneDialogue.sequences)
+								foreach (DialogueSequence sequence in item.cutsceneDialogue.sequences)
 								{
-									sequence2.isDone = false;
+									sequence.isDone = false;
 								}
 							}
 							continue;
@@ -680,9 +680,9 @@ public class BgDayController : MonoBehaviour
 				break;
 			}
 			bool allTasksDone = true;
-			foreach (BgTasks task2 in GetCurrentDay().tasks)
+			foreach (BgTasks task in GetCurrentDay().tasks)
 			{
-				if (!task2.isDone)
+				if (!task.isDone)
 				{
 					allTasksDone = false;
 				}
