@@ -312,12 +312,12 @@ public class BgSudoku : MiniGameInputController
 			{
 				coveredChild = UnityEngine.Object.Instantiate(covered, selectedChild);
 			}
-			SpriteRenderer component = selectedChild.GetComponent<SpriteRenderer>();
-			component.sortingOrder += addLayerOrder;
+			SpriteRenderer selectedRenderer = selectedChild.GetComponent<SpriteRenderer>();
+			selectedRenderer.sortingOrder += addLayerOrder;
 			if (haveMinipanel)
 			{
-				SpriteRenderer component2 = mpSelectedChild.GetComponent<SpriteRenderer>();
-				component2.sortingOrder += addLayerOrder;
+				SpriteRenderer mpSelectedRenderer = mpSelectedChild.GetComponent<SpriteRenderer>();
+				mpSelectedRenderer.sortingOrder += addLayerOrder;
 			}
 		}
 	}
@@ -326,9 +326,9 @@ public class BgSudoku : MiniGameInputController
 	{
 		if (canSwap && selected)
 		{
-			Vector3 vector = cam.ScreenToWorldPoint(position);
-			vector.z = selectedChild.position.z;
-			selectedChild.transform.position = vector;
+			Vector3 worldPos = cam.ScreenToWorldPoint(position);
+			worldPos.z = selectedChild.position.z;
+			selectedChild.transform.position = worldPos;
 			if (haveMinipanel)
 			{
 				// Only the local offset is scaled, so the minipanel tile mirrors the drag relative
@@ -351,23 +351,23 @@ public class BgSudoku : MiniGameInputController
 		selected = false;
 		if ((bool)hitObject && slots.Contains(hitObject.collider.gameObject))
 		{
-			Transform transform = hitObject.collider.transform;
-			int index = slots.IndexOf(transform.gameObject);
-			Transform child = transform.GetChild(0);
-			SpriteRenderer component = child.GetComponent<SpriteRenderer>();
-			component.sortingOrder += addLayerOrder;
-			Vector3 localPosition = child.localPosition;
-			Transform transform2 = null;
+			Transform targetSlot = hitObject.collider.transform;
+			int targetIndex = slots.IndexOf(targetSlot.gameObject);
+			Transform targetChild = targetSlot.GetChild(0);
+			SpriteRenderer targetRenderer = targetChild.GetComponent<SpriteRenderer>();
+			targetRenderer.sortingOrder += addLayerOrder;
+			Vector3 targetLocalPos = targetChild.localPosition;
+			Transform mpTargetChild = null;
 			if (haveMinipanel)
 			{
-				transform2 = mpSlots[index].transform.GetChild(0);
-				SpriteRenderer component2 = transform2.GetComponent<SpriteRenderer>();
-				component2.sortingOrder += addLayerOrder;
+				mpTargetChild = mpSlots[targetIndex].transform.GetChild(0);
+				SpriteRenderer mpTargetRenderer = mpTargetChild.GetComponent<SpriteRenderer>();
+				mpTargetRenderer.sortingOrder += addLayerOrder;
 				if (haveMinipanel)
 				{
 					// The two minipanel tiles swap parents the same way as the main tiles below,
 					// so both panels keep the same order.
-					transform2.parent = mpSelectedChild.parent;
+					mpTargetChild.parent = mpSelectedChild.parent;
 				}
 				for (int i = 0; i < slots.Count; i++)
 				{
@@ -378,23 +378,23 @@ public class BgSudoku : MiniGameInputController
 					}
 				}
 			}
-			selectedChild.parent = transform;
-			child.parent = selectedSlot.transform;
+			selectedChild.parent = targetSlot;
+			targetChild.parent = selectedSlot.transform;
 			// Slot index to cell: with row 4, index 9 gives row 2 and column 1.
-			int num = Mathf.FloorToInt(selectedIndex / row);
-			int num2 = selectedIndex - num * row;
-			newIndex = index;
-			int num3 = Mathf.FloorToInt(index / row);
-			int num4 = index - num3 * row;
+			int selectedRow = Mathf.FloorToInt(selectedIndex / row);
+			int selectedCol = selectedIndex - selectedRow * row;
+			newIndex = targetIndex;
+			int targetRow = Mathf.FloorToInt(targetIndex / row);
+			int targetCol = targetIndex - targetRow * row;
 			// The number swap in currentNumbersOrder must match the tile swap above, or the win
 			// checks test a board the player does not see.
-			int num5 = currentNumbersOrder[num3, num4];
-			currentNumbersOrder[num3, num4] = currentNumbersOrder[num, num2];
-			currentNumbersOrder[num, num2] = num5;
+			int targetNumber = currentNumbersOrder[targetRow, targetCol];
+			currentNumbersOrder[targetRow, targetCol] = currentNumbersOrder[selectedRow, selectedCol];
+			currentNumbersOrder[selectedRow, selectedCol] = targetNumber;
 			// Only the second coroutine runs the win check and removes the placeholder, so that
 			// work happens once per swap.
 			StartCoroutine(TravelToParent(selectedChild, mpSelectedChild, startLocalPos, winCheck: false, destroyEmpty: false));
-			StartCoroutine(TravelToParent(child, transform2, localPosition));
+			StartCoroutine(TravelToParent(targetChild, mpTargetChild, targetLocalPos));
 		}
 		else
 		{
@@ -425,13 +425,13 @@ public class BgSudoku : MiniGameInputController
 			}
 			yield return new WaitForEndOfFrame();
 		}
-		SpriteRenderer component = obj.GetComponent<SpriteRenderer>();
+		SpriteRenderer objRenderer = obj.GetComponent<SpriteRenderer>();
 		// Undoes the sorting boost given when the drag began and when the swap started.
-		component.sortingOrder -= addLayerOrder;
+		objRenderer.sortingOrder -= addLayerOrder;
 		if (haveMinipanel)
 		{
-			SpriteRenderer component2 = mpChild.GetComponent<SpriteRenderer>();
-			component2.sortingOrder -= addLayerOrder;
+			SpriteRenderer mpRenderer = mpChild.GetComponent<SpriteRenderer>();
+			mpRenderer.sortingOrder -= addLayerOrder;
 		}
 		yield return new WaitForEndOfFrame();
 		if (coveredChild != null)
@@ -459,78 +459,78 @@ public class BgSudoku : MiniGameInputController
 	{
 		// Checks the lines through the dragged cell and, after a swap, through the target cell.
 		// Lines count as solved when they hold no duplicates, whatever the stored solution.
-		int num = Mathf.FloorToInt(selectedIndex / row);
-		int num2 = selectedIndex - num * row;
-		List<int> list = new List<int>();
-		List<int> list2 = new List<int>();
-		bool flag = true;
+		int cellRow = Mathf.FloorToInt(selectedIndex / row);
+		int cellCol = selectedIndex - cellRow * row;
+		List<int> rowNumbers = new List<int>();
+		List<int> colNumbers = new List<int>();
+		bool boardSolved = true;
 		for (int i = 0; i < 2; i++)
 		{
-			bool flag2 = true;
-			bool flag3 = true;
-			list.Clear();
-			list2.Clear();
+			bool colDistinct = true;
+			bool rowDistinct = true;
+			rowNumbers.Clear();
+			colNumbers.Clear();
 			for (int j = 0; j < row; j++)
 			{
-				if (list2.Contains(currentNumbersOrder[j, num2]))
+				if (colNumbers.Contains(currentNumbersOrder[j, cellCol]))
 				{
-					flag2 = false;
-					flag = false;
+					colDistinct = false;
+					boardSolved = false;
 				}
-				list2.Add(currentNumbersOrder[j, num2]);
-				if (list.Contains(currentNumbersOrder[num, j]))
+				colNumbers.Add(currentNumbersOrder[j, cellCol]);
+				if (rowNumbers.Contains(currentNumbersOrder[cellRow, j]))
 				{
-					flag3 = false;
-					flag = false;
+					rowDistinct = false;
+					boardSolved = false;
 				}
-				list.Add(currentNumbersOrder[num, j]);
-				if (!flag3 && !flag2)
+				rowNumbers.Add(currentNumbersOrder[cellRow, j]);
+				if (!rowDistinct && !colDistinct)
 				{
 					break;
 				}
 			}
 			// The row lamp uses the vertical array and the column lamp the horizontal array. Lamps
 			// are indexed by the other axis.
-			lampsVertical[num].SetState(flag3);
-			lampsHorizontal[num2].SetState(flag2);
+			lampsVertical[cellRow].SetState(rowDistinct);
+			lampsHorizontal[cellCol].SetState(colDistinct);
 			if (haveMinipanel)
 			{
-				mpLampsVertical[num].SetState(flag3);
-				mpLampsHorizontal[num2].SetState(flag2);
+				mpLampsVertical[cellRow].SetState(rowDistinct);
+				mpLampsHorizontal[cellCol].SetState(colDistinct);
 			}
 			if (newIndex < 0)
 			{
 				break;
 			}
-			num = Mathf.FloorToInt(newIndex / row);
-			num2 = newIndex - num * row;
+			cellRow = Mathf.FloorToInt(newIndex / row);
+			cellCol = newIndex - cellRow * row;
 		}
 		// The whole board is solved only when every lamp's lamp1 is lit, so lamp1 must be assigned
 		// on each lamp.
-		if (flag)
+		if (boardSolved)
 		{
 			for (int k = 0; k < lampsVertical.Length; k++)
 			{
 				if (!lampsVertical[k].lamp1.activeSelf)
 				{
-					flag = false;
+					boardSolved = false;
 					break;
 				}
 			}
 		}
-		if (flag)
+		if (boardSolved)
 		{
 			for (int l = 0; l < lampsHorizontal.Length; l++)
 			{
 				if (!lampsHorizontal[l].lamp1.activeSelf)
 				{
-					flag = false;
+					boardSolved = false;
 					break;
 				}
 			}
 		}
 		// On a win canSwap stays false, which locks the puzzle.
-		if (!flag)
+		if (!boardSolved)
 		{
 			canSwap = true;
 		}
@@ -548,36 +548,36 @@ public class BgSudoku : MiniGameInputController
 	{
 		// Lines are checked against the one stored solution, so any other valid arrangement does
 		// not count.
-		int num = Mathf.FloorToInt(selectedIndex / row);
-		int num2 = selectedIndex - num * row;
+		int cellRow = Mathf.FloorToInt(selectedIndex / row);
+		int cellCol = selectedIndex - cellRow * row;
 		for (int i = 0; i < 2; i++)
 		{
-			bool flag = true;
-			bool flag2 = true;
+			bool colCorrect = true;
+			bool rowCorrect = true;
 			for (int j = 0; j < row; j++)
 			{
-				if (currentNumbersOrder[j, num2] != correctNumbersOrder[j, num2])
+				if (currentNumbersOrder[j, cellCol] != correctNumbersOrder[j, cellCol])
 				{
-					flag = false;
+					colCorrect = false;
 				}
-				if (currentNumbersOrder[num, j] != correctNumbersOrder[num, j])
+				if (currentNumbersOrder[cellRow, j] != correctNumbersOrder[cellRow, j])
 				{
-					flag2 = false;
+					rowCorrect = false;
 				}
 			}
-			lampsVertical[num].SetState(flag2);
-			lampsHorizontal[num2].SetState(flag);
+			lampsVertical[cellRow].SetState(rowCorrect);
+			lampsHorizontal[cellCol].SetState(colCorrect);
 			if (haveMinipanel)
 			{
-				mpLampsVertical[num].SetState(flag2);
-				mpLampsHorizontal[num2].SetState(flag);
+				mpLampsVertical[cellRow].SetState(rowCorrect);
+				mpLampsHorizontal[cellCol].SetState(colCorrect);
 			}
 			if (newIndex < 0)
 			{
 				break;
 			}
-			num = Mathf.FloorToInt(newIndex / row);
-			num2 = newIndex - num * row;
+			cellRow = Mathf.FloorToInt(newIndex / row);
+			cellCol = newIndex - cellRow * row;
 		}
 		// The final check compares every cell, not only the lamps.
 		for (int k = 0; k < row; k++)
@@ -617,11 +617,11 @@ public class BgSudoku : MiniGameInputController
 			for (int j = 0; j < row; j++)
 			{
 				// Fixed numbers go in first, so the solver fills the remaining cells around them.
-				int num = LockedIndex(i, j);
-				if (num > -1)
+				int lockedIndex = LockedIndex(i, j);
+				if (lockedIndex > -1)
 				{
-					correctNumbersOrder[i, j] = fixedSlots.index[num].number;
-					currentNumbersOrder[i, j] = fixedSlots.index[num].number;
+					correctNumbersOrder[i, j] = fixedSlots.index[lockedIndex].number;
+					currentNumbersOrder[i, j] = fixedSlots.index[lockedIndex].number;
 				}
 			}
 		}
@@ -672,49 +672,49 @@ public class BgSudoku : MiniGameInputController
 		if (useRandomFixedSlots)
 		{
 			int n = 0;
-			bool flag = false;
+			bool enoughFixed = false;
 			// Scans the grid many times, fixing each empty cell with a 50% chance, until
 			// numOfFixed cells are revealed. numOfFixed must not exceed the empty cell count, or
 			// this never ends.
 			while (n < numOfFixed)
 			{
-				for (int num = 0; num < row; num++)
+				for (int i = 0; i < row; i++)
 				{
-					for (int num2 = 0; num2 < row; num2++)
+					for (int j = 0; j < row; j++)
 					{
-						if (currentNumbersOrder[num, num2] != -1 || UnityEngine.Random.Range(0, 2) != 1)
+						if (currentNumbersOrder[i, j] != -1 || UnityEngine.Random.Range(0, 2) != 1)
 						{
 							continue;
 						}
-						currentNumbersOrder[num, num2] = correctNumbersOrder[num, num2];
-						selectedSlot = slots[num * row + num2];
+						currentNumbersOrder[i, j] = correctNumbersOrder[i, j];
+						selectedSlot = slots[i * row + j];
 						UnityEngine.Object.Destroy(selectedSlot.GetComponent<Collider2D>());
 						UnityEngine.Object.Instantiate(inactive, selectedSlot.transform);
 						if (haveMinipanel)
 						{
-							UnityEngine.Object.Instantiate(mpInactive, mpSlots[num * row + num2].transform);
+							UnityEngine.Object.Instantiate(mpInactive, mpSlots[i * row + j].transform);
 						}
-						for (int num3 = 0; num3 < numbersList.Count; num3++)
+						for (int number = 0; number < numbersList.Count; number++)
 						{
-							if (num3 == currentNumbersOrder[num, num2])
+							if (number == currentNumbersOrder[i, j])
 							{
-								SetNumber(numbersList[num3]);
+								SetNumber(numbersList[number]);
 								if (!haveMinipanel)
 								{
 									break;
 								}
-								UnityEngine.Object.Instantiate(mpNumbersContainer.GetChild(num3), mpSlots[num * row + num2].transform);
+								UnityEngine.Object.Instantiate(mpNumbersContainer.GetChild(number), mpSlots[i * row + j].transform);
 								break;
 							}
 						}
 						n++;
 						if (n == numOfFixed)
 						{
-							flag = true;
+							enoughFixed = true;
 							break;
 						}
 					}
-					if (flag)
+					if (enoughFixed)
 					{
 						break;
 					}
@@ -723,12 +723,12 @@ public class BgSudoku : MiniGameInputController
 		}
 		else
 		{
-			for (int num4 = 0; num4 < fixedSlots.index.Length; num4++)
+			for (int i = 0; i < fixedSlots.index.Length; i++)
 			{
-				selectedSlot = slots[fixedSlots.index[num4].row * row + fixedSlots.index[num4].col];
-				if (!fixedSlots.index[num4].canMove)
+				selectedSlot = slots[fixedSlots.index[i].row * row + fixedSlots.index[i].col];
+				if (!fixedSlots.index[i].canMove)
 				{
-					currentNumbersOrder[fixedSlots.index[num4].row, fixedSlots.index[num4].col] = correctNumbersOrder[fixedSlots.index[num4].row, fixedSlots.index[num4].col];
+					currentNumbersOrder[fixedSlots.index[i].row, fixedSlots.index[i].col] = correctNumbersOrder[fixedSlots.index[i].row, fixedSlots.index[i].col];
 					UnityEngine.Object.Destroy(selectedSlot.GetComponent<Collider2D>());
 				}
 				if (inactive != null)
@@ -737,18 +737,18 @@ public class BgSudoku : MiniGameInputController
 				}
 				if (haveMinipanel)
 				{
-					UnityEngine.Object.Instantiate(mpInactive, mpSlots[fixedSlots.index[num4].row * row + fixedSlots.index[num4].col].transform);
+					UnityEngine.Object.Instantiate(mpInactive, mpSlots[fixedSlots.index[i].row * row + fixedSlots.index[i].col].transform);
 				}
-				for (int num5 = 0; num5 < numbersList.Count; num5++)
+				for (int number = 0; number < numbersList.Count; number++)
 				{
-					if (num5 == currentNumbersOrder[fixedSlots.index[num4].row, fixedSlots.index[num4].col])
+					if (number == currentNumbersOrder[fixedSlots.index[i].row, fixedSlots.index[i].col])
 					{
-						SetNumber(numbersList[num5]);
+						SetNumber(numbersList[number]);
 						if (!haveMinipanel)
 						{
 							break;
 						}
-						UnityEngine.Object.Instantiate(mpNumbersContainer.GetChild(num5), mpSlots[fixedSlots.index[num4].row * row + fixedSlots.index[num4].col].transform);
+						UnityEngine.Object.Instantiate(mpNumbersContainer.GetChild(number), mpSlots[fixedSlots.index[i].row * row + fixedSlots.index[i].col].transform);
 						break;
 					}
 				}
@@ -758,39 +758,39 @@ public class BgSudoku : MiniGameInputController
 		// starts with the right multiset of numbers.
 		if (showAllRandomized)
 		{
-			List<int> list = new List<int>();
-			for (int num6 = 0; num6 < row; num6++)
+			List<int> remainingNumbers = new List<int>();
+			for (int i = 0; i < row; i++)
 			{
-				for (int num7 = 0; num7 < row; num7++)
+				for (int j = 0; j < row; j++)
 				{
-					if (currentNumbersOrder[num6, num7] == -1)
+					if (currentNumbersOrder[i, j] == -1)
 					{
-						list.Add(correctNumbersOrder[num6, num7]);
+						remainingNumbers.Add(correctNumbersOrder[i, j]);
 					}
 				}
 			}
-			for (int num8 = 0; num8 < row; num8++)
+			for (int i = 0; i < row; i++)
 			{
-				for (int num9 = 0; num9 < row; num9++)
+				for (int j = 0; j < row; j++)
 				{
-					if (currentNumbersOrder[num8, num9] != -1)
+					if (currentNumbersOrder[i, j] != -1)
 					{
 						continue;
 					}
-					int index = UnityEngine.Random.Range(0, list.Count);
-					currentNumbersOrder[num8, num9] = list[index];
-					list.RemoveAt(index);
-					selectedSlot = slots[num8 * row + num9];
-					for (int num10 = 0; num10 < numbersList.Count; num10++)
+					int index = UnityEngine.Random.Range(0, remainingNumbers.Count);
+					currentNumbersOrder[i, j] = remainingNumbers[index];
+					remainingNumbers.RemoveAt(index);
+					selectedSlot = slots[i * row + j];
+					for (int number = 0; number < numbersList.Count; number++)
 					{
-						if (num10 == currentNumbersOrder[num8, num9])
+						if (number == currentNumbersOrder[i, j])
 						{
-							SetNumber(numbersList[num10]);
+							SetNumber(numbersList[number]);
 							if (!haveMinipanel)
 							{
 								break;
 							}
-							UnityEngine.Object.Instantiate(mpNumbersContainer.GetChild(num10), mpSlots[num8 * row + num9].transform);
+							UnityEngine.Object.Instantiate(mpNumbersContainer.GetChild(number), mpSlots[i * row + j].transform);
 							break;
 						}
 					}
@@ -800,13 +800,13 @@ public class BgSudoku : MiniGameInputController
 		// newIndex -1 makes each win check test one cell's lines, which lights lamps for lines
 		// already solved at start.
 		newIndex = -1;
-		for (int num11 = 0; num11 < row; num11++)
+		for (int i = 0; i < row; i++)
 		{
-			for (int num12 = 0; num12 < row; num12++)
+			for (int j = 0; j < row; j++)
 			{
-				if (currentNumbersOrder[num11, num12] >= 0)
+				if (currentNumbersOrder[i, j] >= 0)
 				{
-					selectedIndex = num11 * row + num12;
+					selectedIndex = i * row + j;
 					if (multipleSolutions)
 					{
 						WinCheckMulti();
