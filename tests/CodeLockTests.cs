@@ -349,8 +349,8 @@ public class CodeLockTests : MinigameTest
         Assert.False(dial.canPlay);
     }
 
-    [Fact]
-    public void TheMarkerMovesBetweenPositionsAndOnlyASubmitAtTheCorrectOneWins()
+    /// <summary>Left, right and submit buttons in a row, moving a marker.</summary>
+    private BgMoveSubmit BuildMoveSubmit()
     {
         Host.BeginScene();
         BuildInput();
@@ -360,6 +360,13 @@ public class CodeLockTests : MinigameTest
         move.rightButton = Button("Right", 1);
         move.submitButton = Button("Submit", 2);
         move.moveObject = new GameObject("Marker").transform;
+        return move;
+    }
+
+    [Fact]
+    public void TheMarkerMovesBetweenPositionsAndOnlyASubmitAtTheCorrectOneWins()
+    {
+        BgMoveSubmit move = BuildMoveSubmit();
         move.positions = new[] { new Vector3(0, 3, 0), new Vector3(1, 3, 0), new Vector3(2, 3, 0) };
         move.correctPositionIndex = 1;
         move.moveTime = 0.2f;
@@ -383,14 +390,7 @@ public class CodeLockTests : MinigameTest
     [Fact]
     public void AMoveSubmitTapOnEmptySpaceLeavesTheButtonsWorking()
     {
-        Host.BeginScene();
-        BuildInput();
-        BgMoveSubmit move = Make<BgMoveSubmit>("Move");
-        move.canPlay = true;
-        move.leftButton = Button("Left", 0);
-        move.rightButton = Button("Right", 1);
-        move.submitButton = Button("Submit", 2);
-        move.moveObject = new GameObject("Marker").transform;
+        BgMoveSubmit move = BuildMoveSubmit();
         move.positions = new[] { new Vector3(0, 3, 0), new Vector3(1, 3, 0) };
         move.moveTime = 0.2f;
         Host.EndScene();

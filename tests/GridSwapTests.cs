@@ -10,28 +10,7 @@ public class GridSwapTests : MinigameTest
     [Fact]
     public void Match3ChainingThreeTokensCollectsThemAndWinsButAChainOfTwoIsDiscarded()
     {
-        Host.BeginScene();
-        BuildMinigameScene();
-        BgMatch3 match = Make<BgMatch3>("Match3");
-        match.gameObject.AddComponent<MinigameObject>();
-        match.type = BgMatch3.MatchType.Connect;
-        match.swapSpeed = 5f;
-        match.gridHolder = Child(match.transform, "Grid", Vector3.zero);
-        match.spawnPositionHolder = Child(match.transform, "Spawns", Vector3.zero);
-        for (int j = 0; j < 3; j++)
-        {
-            Child(match.gridHolder, "Cell" + j, new Vector3(j, 0, 0), true);
-            Child(match.spawnPositionHolder, "Spawn" + j, new Vector3(j, 1, 0));
-        }
-        GameObject red = new GameObject("Red");
-        red.SetActive(false);
-        match.tokens = new[] { new BgMatch3.Token { token = red } };
-        match.tokensToCollect = new[] { new BgMatch3.Collectable { token = red, amount = 3, mask = new GameObject("Mask").transform } };
-        match.onDestroyParticle = Make<ParticleSystem>("Particle").gameObject;
-        match.onClick = On(() => clicks++);
-        match.onFinish = On(() => finished++);
-        EndScene();
-        Host.Run(0.5f);
+        BgMatch3 match = BuildMatch3(BgMatch3.MatchType.Connect, On(() => clicks++));
         for (int j = 0; j < 3; j++)
         {
             Assert.Equal("Red", match.gridHolder.GetChild(j).GetChild(0).name);
@@ -197,11 +176,25 @@ public class GridSwapTests : MinigameTest
     [Fact]
     public void Match3InSwapModeDraggingATokenOntoItsNeighbourSwapsThemAndALineOfThreeWins()
     {
+        BgMatch3 match = BuildMatch3(BgMatch3.MatchType.Swap, None());
+        Transform first = match.gridHolder.GetChild(0).GetChild(0);
+
+        Drag(new Vector3(0, 0), new Vector3(1, 0));
+        Host.Run(0.1f);
+        Assert.Same(match.gridHolder.GetChild(1), first.parent);
+        Host.Run(0.5f);
+        Assert.Equal(3, match.tokensToCollect[0].currentAmount);
+        Assert.Contains(match.GetComponent<MinigameObject>(), completed);
+    }
+
+    /// <summary>A row of three cells one unit apart, filled with red tokens; three collected win.</summary>
+    private BgMatch3 BuildMatch3(BgMatch3.MatchType type, BgEventSystem onClick)
+    {
         Host.BeginScene();
         BuildMinigameScene();
         BgMatch3 match = Make<BgMatch3>("Match3");
         match.gameObject.AddComponent<MinigameObject>();
-        match.type = BgMatch3.MatchType.Swap;
+        match.type = type;
         match.swapSpeed = 5f;
         match.gridHolder = Child(match.transform, "Grid", Vector3.zero);
         match.spawnPositionHolder = Child(match.transform, "Spawns", Vector3.zero);
@@ -215,18 +208,11 @@ public class GridSwapTests : MinigameTest
         match.tokens = new[] { new BgMatch3.Token { token = red } };
         match.tokensToCollect = new[] { new BgMatch3.Collectable { token = red, amount = 3, mask = new GameObject("Mask").transform } };
         match.onDestroyParticle = Make<ParticleSystem>("Particle").gameObject;
-        match.onClick = None();
+        match.onClick = onClick;
         match.onFinish = On(() => finished++);
         EndScene();
         Host.Run(0.5f);
-        Transform first = match.gridHolder.GetChild(0).GetChild(0);
-
-        Drag(new Vector3(0, 0), new Vector3(1, 0));
-        Host.Run(0.1f);
-        Assert.Same(match.gridHolder.GetChild(1), first.parent);
-        Host.Run(0.5f);
-        Assert.Equal(3, match.tokensToCollect[0].currentAmount);
-        Assert.Contains(match.GetComponent<MinigameObject>(), completed);
+        return match;
     }
 
     /// <summary>Jigsaw slots two units apart in a row, each holding a piece with a collider; slot i wants piece "P" + i.</summary>

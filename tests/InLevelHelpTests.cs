@@ -51,6 +51,21 @@ public class InLevelHelpTests : GameTest
         LevelManager.instance.onLoadFinish.Invoke();
     }
 
+    /// <summary>The profile and the level's managers, with the level set as loaded.</summary>
+    private static void BuildLevelManagers(SingleLevel level)
+    {
+        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
+        LevelManager levels = Make<LevelManager>("LevelManager");
+        levels.singleLevel = level;
+        // Its Start would load the level's content, which is not this route.
+        levels.enabled = false;
+        GameObject loading = new GameObject("Loading");
+        loading.SetActive(false);
+        Make<LoadingPanel>("LoadingPanel").loadingObject = loading;
+        Make<UIManager>("UIManager").enabled = false;
+        Make<HOLevelOrder>("HOLevelOrder");
+    }
+
     private static bool TickPlaying => SoundManager.instance.GetSoundFromID(SoundItem.time_runnung_out_notification_tick).isPlaying;
 
     [Fact]
@@ -249,16 +264,7 @@ public class InLevelHelpTests : GameTest
         List<string> reactions = new List<string>();
 
         Host.BeginScene();
-        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
-        LevelManager levels = Make<LevelManager>("LevelManager");
-        levels.singleLevel = level;
-        // Its Start would load the level's content, which is not this route.
-        levels.enabled = false;
-        GameObject loading = new GameObject("Loading");
-        loading.SetActive(false);
-        Make<LoadingPanel>("LoadingPanel").loadingObject = loading;
-        Make<UIManager>("UIManager").enabled = false;
-        Make<HOLevelOrder>("HOLevelOrder");
+        BuildLevelManagers(level);
         Make<InteractableObjectEvents>("InteractableObjectEvents");
         Make<ReactionController>("ReactionController");
         Make<EconomyManager>("EconomyManager").inventory = inventory;
@@ -332,16 +338,7 @@ public class InLevelHelpTests : GameTest
         SingleLevel level = ScriptableObject.CreateInstance<SingleLevel>();
         level.name = "Room_05_01";
         Host.BeginScene();
-        Make<BG_ProfileData>("BG_ProfileData").profileName = "P";
-        LevelManager levels = Make<LevelManager>("LevelManager");
-        levels.singleLevel = level;
-        // Its Start would load the level's content, which is not this route.
-        levels.enabled = false;
-        GameObject loading = new GameObject("Loading");
-        loading.SetActive(false);
-        Make<LoadingPanel>("LoadingPanel").loadingObject = loading;
-        Make<UIManager>("UIManager").enabled = false;
-        Make<HOLevelOrder>("HOLevelOrder");
+        BuildLevelManagers(level);
         AudioMixer mixer = Host.CreateAudioMixer("Mixer", new[] { "Standard" }, new[] { "UISounds", "Music" });
         Make<SoundManager>("SoundManager").defaultAudioMixer = mixer;
         Make<MixerController>("MixerController").standardSnapshot = mixer.FindSnapshot("Standard");

@@ -169,17 +169,24 @@ public class ShopTests : GameTest
         Assert.True(Bought());
     }
 
-    [Fact]
-    public void EnergyEarnedWhileAwayIsCreditedAtStartAndTheKeysAddAndDrainItWithinTheBar()
+    /// <summary>The energy bar (5 points, one a minute) starting with 1 point saved secondsAway ago.</summary>
+    private static EnergySystem StartEnergy(int secondsAway)
     {
         PlayerPrefs.SetInt("CurrentEnergyAmmount", 1);
-        PlayerPrefs.SetString("sysString", System.DateTime.Now.AddSeconds(-130).ToBinary().ToString());
+        PlayerPrefs.SetString("sysString", System.DateTime.Now.AddSeconds(-secondsAway).ToBinary().ToString());
         Host.BeginScene();
         EnergySystem energy = Make<EnergySystem>("EnergySystem");
         energy.maxEnergyNew = 5;
         energy.regenerateRateNew = 60;
         Host.EndScene();
         Host.Step();
+        return energy;
+    }
+
+    [Fact]
+    public void EnergyEarnedWhileAwayIsCreditedAtStartAndTheKeysAddAndDrainItWithinTheBar()
+    {
+        EnergySystem energy = StartEnergy(130);
 
         // 130 s away at one point a minute: two points.
         Assert.Equal(3, energy.currentEnergyNew);
@@ -200,14 +207,7 @@ public class ShopTests : GameTest
     [Fact]
     public void EnergyThatFillsTheBarWhileAwayIsSavedAtStart()
     {
-        PlayerPrefs.SetInt("CurrentEnergyAmmount", 1);
-        PlayerPrefs.SetString("sysString", System.DateTime.Now.AddSeconds(-600).ToBinary().ToString());
-        Host.BeginScene();
-        EnergySystem energy = Make<EnergySystem>("EnergySystem");
-        energy.maxEnergyNew = 5;
-        energy.regenerateRateNew = 60;
-        Host.EndScene();
-        Host.Step();
+        EnergySystem energy = StartEnergy(600);
 
         Assert.Equal(5, energy.currentEnergyNew);
         Assert.Equal(5, PlayerPrefs.GetInt("CurrentEnergyAmmount"));

@@ -342,22 +342,28 @@ public class SlidingPuzzleTests : MinigameTest
         Assert.Equal(4, puzzle.puzzleSlotGrid.GetLength(1));
     }
 
-    [Fact]
-    public void AClickedSlotsTokenSlidesToAFreeNeighbourAndResetPutsTheStartBack()
+    /// <summary>Slots one unit apart in a row, each holding the named token (null: empty), with a mini display three units below.</summary>
+    private BgSwapTokens BuildSwapTokens(params string[] start)
     {
         Host.BeginScene();
         BuildInput();
         BgSwapTokens swap = Make<BgSwapTokens>("SwapTokens");
         swap.canPlay = true;
         swap.speed = 4;
-        swap.resetButton = Cell("Reset", 0, 2, null);
-        string[] start = { "A", "B", null };
-        swap.slots = new BgSwapTokens.Slot[3];
-        for (int i = 0; i < 3; i++)
+        swap.slots = new BgSwapTokens.Slot[start.Length];
+        for (int i = 0; i < start.Length; i++)
         {
             string[] tokens = start[i] == null ? new string[0] : new[] { start[i] };
             swap.slots[i] = new BgSwapTokens.Slot { slot = Cell("Slot" + i, i, 0, null, tokens), minidisplaySlot = Cell("Mini" + i, i, -3, null, tokens), onTokenCorrectEnter = None(), onTokenExit = None() };
         }
+        return swap;
+    }
+
+    [Fact]
+    public void AClickedSlotsTokenSlidesToAFreeNeighbourAndResetPutsTheStartBack()
+    {
+        BgSwapTokens swap = BuildSwapTokens("A", "B", null);
+        swap.resetButton = Cell("Reset", 0, 2, null);
         BgSwapTokens.Neighbor To(int n) => new BgSwapTokens.Neighbor { neighborSlot = swap.slots[n].slot, minidisplayNeighborSlot = swap.slots[n].minidisplaySlot };
         swap.slots[0].neighbor = new[] { To(1) };
         swap.slots[1].neighbor = new[] { To(0), To(2) };
@@ -387,18 +393,7 @@ public class SlidingPuzzleTests : MinigameTest
     [Fact]
     public void ATapOnAnEmptySlotBesideAnotherEmptyOneMovesNothingAndTokensStillSlide()
     {
-        Host.BeginScene();
-        BuildInput();
-        BgSwapTokens swap = Make<BgSwapTokens>("SwapTokens");
-        swap.canPlay = true;
-        swap.speed = 4;
-        string[] start = { "A", null, null };
-        swap.slots = new BgSwapTokens.Slot[3];
-        for (int i = 0; i < 3; i++)
-        {
-            string[] tokens = start[i] == null ? new string[0] : new[] { start[i] };
-            swap.slots[i] = new BgSwapTokens.Slot { slot = Cell("Slot" + i, i, 0, null, tokens), minidisplaySlot = Cell("Mini" + i, i, -3, null, tokens), onTokenCorrectEnter = None(), onTokenExit = None() };
-        }
+        BgSwapTokens swap = BuildSwapTokens("A", null, null);
         BgSwapTokens.Neighbor To(int n) => new BgSwapTokens.Neighbor { neighborSlot = swap.slots[n].slot, minidisplayNeighborSlot = swap.slots[n].minidisplaySlot };
         swap.slots[0].neighbor = new[] { To(1) };
         swap.slots[1].neighbor = new[] { To(2), To(0) };
