@@ -98,10 +98,9 @@ public class GridSwapTests : MinigameTest
         return sprite;
     }
 
-    [Fact]
-    public void PicrossFillingTheCluesSolvesAndACellOfASolvedLineOnlyBlinks()
+    /// <summary>A picross grid of unit cells from the origin, with its five cell sprites.</summary>
+    private BgPicrossMinigame BuildPicross()
     {
-        // Rows {1} {2}, columns {2} {1}: the solution is (0,0), (1,0) and (1,1), cells one unit apart.
         Host.BeginScene();
         BuildMinigameScene();
         BgPicrossMinigame picross = Make<BgPicrossMinigame>("Picross");
@@ -113,6 +112,14 @@ public class GridSwapTests : MinigameTest
         picross.locked = UnitSprite("locked");
         picross.correct = UnitSprite("correct");
         picross.wrong = UnitSprite("wrong");
+        return picross;
+    }
+
+    [Fact]
+    public void PicrossFillingTheCluesSolvesAndACellOfASolvedLineOnlyBlinks()
+    {
+        // Rows {1} {2}, columns {2} {1}: the solution is (0,0), (1,0) and (1,1), cells one unit apart.
+        BgPicrossMinigame picross = BuildPicross();
         picross.rowNumbers = new[] { new BgPicrossMinigame.CellNumber { number = new[] { 1 } }, new BgPicrossMinigame.CellNumber { number = new[] { 2 } } };
         picross.colNumbers = new[] { new BgPicrossMinigame.CellNumber { number = new[] { 2 } }, new BgPicrossMinigame.CellNumber { number = new[] { 1 } } };
         picross.onFinish = On(() => finished++);
@@ -140,18 +147,8 @@ public class GridSwapTests : MinigameTest
     public void PicrossAfterTheResetButtonTheCellsStillTakeClicksAndSolve()
     {
         // Rows {1} {2}, columns {2} {1}: the solution is (0,0), (1,0) and (1,1), cells one unit apart.
-        Host.BeginScene();
-        BuildMinigameScene();
-        BgPicrossMinigame picross = Make<BgPicrossMinigame>("Picross");
-        picross.gameObject.AddComponent<MinigameObject>();
-        picross.startPosition = Child(picross.transform, "Start", Vector3.zero);
+        BgPicrossMinigame picross = BuildPicross();
         picross.resetButton = Child(picross.transform, "Reset", new Vector3(5, 0), true);
-        picross.cellSize = 1f;
-        picross.defaultStart = UnitSprite("start");
-        picross.select = UnitSprite("select");
-        picross.locked = UnitSprite("locked");
-        picross.correct = UnitSprite("correct");
-        picross.wrong = UnitSprite("wrong");
         // The reset raises every line's onSumUnder, so the lines carry their (empty) events as a scene's do.
         BgPicrossMinigame.CellNumber Line(int n) => new BgPicrossMinigame.CellNumber { number = new[] { n }, onSumOver = None(), onSumUnder = None() };
         picross.rowNumbers = new[] { Line(1), Line(2) };
