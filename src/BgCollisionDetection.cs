@@ -343,10 +343,11 @@ public class BgCollisionDetection : MonoBehaviour
 
             if (currentlyInteractingWith != "")
             {
-                    // Unlike the trigger version, this clears the tracked name without checking
-                    // that the leaving object is the tracked one.
+                if (currentlyInteractingWith == collision.gameObject.name)
+                {
                     currentlyInteractingWith = "";
                     InvokeEvents(collisionExitEvents, collision, true);
+                }
             }
         }
         else

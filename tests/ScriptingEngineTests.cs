@@ -320,4 +320,29 @@ public class ScriptingEngineTests : GameTest
         Host.Run(0.1f);
         Assert.Equal(new[] { "in", "out" }, log);
     }
+
+    [Fact]
+    public void WithSpecificInteractionsAnotherBodyLeavingTheColliderKeepsTheTrackedOneAndItsExit()
+    {
+        BuildLevel();
+        BgCollisionDetection basket = Make<BgCollisionDetection>("Basket");
+        basket.gameObject.AddComponent<BoxCollider2D>();
+        basket.specificInteractions = true;
+        basket.collisionExitEvents.Add(new CollisionEvent { specificObjects = new string[0], collisionEvent = Logs("out") });
+        GameObject ball = Body("Ball");
+        GameObject cat = Body("Cat");
+
+        ball.transform.position = Vector3.zero;
+        Host.Run(0.1f);
+        cat.transform.position = Vector3.zero;
+        Host.Run(0.1f);
+        cat.transform.position = new Vector3(10, 0, 0);
+        Host.Run(0.1f);
+        Assert.Equal("Ball", basket.currentlyInteractingWith);
+        Assert.Empty(log);
+
+        ball.transform.position = new Vector3(10, 0, 0);
+        Host.Run(0.1f);
+        Assert.Equal(new[] { "out" }, log);
+    }
 }
