@@ -283,10 +283,10 @@ public class BgInteractableCollection : MonoBehaviour
                     if (interactables[i].GetComponent<HOObjectData>() != null)
                     {
                         HOObjectData hoobjData = interactables[i].gameObject.GetComponent<HOObjectData>();
-                        // Regular and scrabble levels use the localized name; other HO types use
-                        // the raw regular name.
-                        if (HOLevelOrder.instance.GetLevelHoType() == HO_Type.CLASSIC ||
-                            HOLevelOrder.instance.GetLevelHoType() == HO_Type.SCRABBLE)
+                        // Regular and scrabble levels use the localized name when one is set; other
+                        // HO types use the raw regular name.
+                        if (hoobjData.itemNameRegularLoc != null && (HOLevelOrder.instance.GetLevelHoType() == HO_Type.CLASSIC ||
+                            HOLevelOrder.instance.GetLevelHoType() == HO_Type.SCRABBLE))
                         {
                             bgio.itemName = LanguageManager.instance.GetLocalizedTextById(hoobjData.itemNameRegularLoc.numberInXML);
                         }

@@ -29,7 +29,7 @@ public class HiddenObjectTests : GameTest
     /// OnInteractableClick), and the item bar with its slots and cover. The load collects the objects, then sets up
     /// the bar.
     /// </summary>
-    private void LoadLevel(HO_Type type, int slots = 2, string levelName = "HO_02_01")
+    private void LoadLevel(HO_Type type, int slots = 2, string levelName = "HO_02_01", string unnamed = null)
     {
         Host.BeginScene();
         Camera cam = Make<Camera>("Main Camera");
@@ -66,7 +66,7 @@ public class HiddenObjectTests : GameTest
             item.gameObject.AddComponent<BoxCollider2D>();
             item.gameObject.AddComponent<ClickEventObject>();
             HOObjectData data = item.gameObject.AddComponent<HOObjectData>();
-            data.itemNameRegularLoc = text;
+            data.itemNameRegularLoc = names[i] == unnamed ? null : text;
             data.itemName_Regular = names[i].Replace(" ", "");
             data.objectName = "Obj" + i;
             data.isAlwaysActive = i < 2;
@@ -125,6 +125,17 @@ public class HiddenObjectTests : GameTest
         Assert.False(objects["cup"].allowAction || objects["vase"].allowAction);
         Assert.False(objects["cup"].GetComponent<BoxCollider2D>().enabled || objects["vase"].GetComponent<BoxCollider2D>().enabled);
         Assert.Equal(new Vector2(0, 3), collection.CurrentProgress());
+    }
+
+    [Fact]
+    public void AnItemWithNoLocalizedNameLeavesTheLevelLoadingItsList()
+    {
+        LoadLevel(HO_Type.CLASSIC, 2, "HO_02_01", "cup");
+
+        Assert.True(collection.collectedInteractableObjects);
+        Assert.Equal("cup", collection.interactablsObjects.Find(o => o.interactable == objects["cup"].gameObject).itemName);
+        Assert.True(items.hoItemsLoaded);
+        Assert.Equal("Old Key", Slot(1).itemName.text);
     }
 
     [Fact]
