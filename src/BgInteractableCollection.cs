@@ -461,8 +461,7 @@ public class BgInteractableCollection : MonoBehaviour
     }
 
     /// <summary>
-    /// Checks only the first list entry: a differing action or a done object gives false. An empty
-    /// list also gives false.
+    /// True while any object with this action is not done yet; an empty list gives false.
     /// </summary>
     public bool IsActiveAction(InteractableAction ia)
     {
@@ -475,12 +474,12 @@ public class BgInteractableCollection : MonoBehaviour
                 if (!item.isDone)
                 {
                     result = true;
+                    break;
                 }
-                break;
             }
             else
             {
-                break;
+                continue;
             }
         }
 

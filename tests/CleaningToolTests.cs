@@ -286,6 +286,7 @@ public class CleaningToolTests : GameTest
         Assert.True(pick.isSelected);
         Assert.True(cup.allowAction);
         Assert.False(dust.allowAction);
+        Assert.True(collection.IsActiveAction(InteractableAction.VACUUM));
 
         // An object of another tool is no pick.
         Host.ClickObject(dust.gameObject);
@@ -300,6 +301,7 @@ public class CleaningToolTests : GameTest
         Assert.True(toolsDialog.vacuum.activeSelf);
         Assert.True(dust.allowAction);
         Assert.False(cup.allowAction);
+        Assert.False(collection.IsActiveAction(InteractableAction.PICK));
     }
 
     /// <summary>Press at one point, move the pointer a frame at a time to the others, release.</summary>
