@@ -569,7 +569,7 @@ public class BgInteractableController : MonoBehaviour
     }
 
     /// <summary>
-    /// This always re-shows the brush, even when currentAction is vacuum, paint or leaf blower. The
+    /// This re-shows the tool of currentAction: vacuum, paint or leaf blower, else the brush. The
     /// order matters: SetObjectsInteraction has just hidden every tool.
     /// </summary>
     public void CompleteMasking()
@@ -579,7 +579,9 @@ public class BgInteractableController : MonoBehaviour
         // animation alone, because lastSelectedAction already matches.
         SetObjectsInteraction(currentAction, true);
         SetObjectMaskSettings(currentAction, SpriteMaskInteraction.VisibleInsideMask);
-        SetTool(CleaningTools.BRUSH, true);
+        SetTool(currentAction == InteractableAction.VACUUM ? CleaningTools.VACUUM :
+            currentAction == InteractableAction.PAINT ? CleaningTools.PAINT :
+            currentAction == InteractableAction.LEAFBLOWER ? CleaningTools.LEAFBLOWER : CleaningTools.BRUSH, true);
 
         if (AssetBar.instance.maskingButton != null && !AssetBar.instance.forBuild)
         {

@@ -502,4 +502,17 @@ public class CleaningToolTests : GameTest
         Assert.True(tools.brush.activeSelf);
         Assert.False(bar.completeMaskingButton.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void CompletingMaskingWithTheVacuumGivesBackTheVacuum()
+    {
+        LoadLevel(level => Item("Dust", InteractableAction.VACUUM, Vector3.zero, level));
+        Host.ClickButton(toolbar.buttons[1].button.gameObject);
+        Host.ClickButton(AssetBar.instance.maskingButton.gameObject);
+        Assert.False(vacuumTool.gameObject.activeSelf);
+
+        Host.ClickButton(AssetBar.instance.completeMaskingButton.gameObject);
+        Assert.True(vacuumTool.gameObject.activeSelf);
+        Assert.False(BgInteractableController.instance.brush.activeSelf);
+    }
 }
