@@ -92,8 +92,6 @@ public class BgTapSequence : MiniGameInputController
 		if (lockRestartOn != -1 && currentTap >= lockRestartOn)
 			i = lockRestartOn;
 
-		currentTap = i - 1;
-
 		if (events != null)
 		{
 			int j = 0;
@@ -102,11 +100,14 @@ public class BgTapSequence : MiniGameInputController
 
 			for (; j < events.Length; j++)
 			{
-				// onWrong fires for every event whose tap number lies before the restart point.
+				// onWrong fires for every event, from the restart point on, whose tap was already
+				// made before the wrong one.
 				if (events[j].tapNumber < currentTap)
 					events[j].onWrong.InvokeEvents();
 			}
 		}
+
+		currentTap = i - 1;
 
 		for (; i < sequence.Length; i++)
 		{

@@ -83,6 +83,23 @@ public class TapSequenceTests : MinigameTest
     }
 
     [Fact]
+    public void TapSequence_AMistakeUndoesTheTapsMadeAndFiresTheirWrongEvents()
+    {
+        BgTapSequence tap = Build<BgTapSequence>();
+        GameObject a = new GameObject("A"), b = new GameObject("B");
+        tap.sequence = new[] { new BgTapSequence.Sequence { sequenceObj = a, onTap = Ev("tap"), onReset = Ev("reset") }, new BgTapSequence.Sequence { sequenceObj = b, onTap = Ev("tap"), onReset = Ev("reset") } };
+        tap.events = new[] { new BgTapSequence.EventOnOrder { tapNumber = 0, onCorrect = Ev("correct0"), onWrong = Ev("wrong0") } };
+        EndScene();
+
+        tap.Tap(a);
+        Host.Step();
+        tap.Tap(a);
+        Host.Step();
+        Assert.Equal(1, N("correct0"));
+        Assert.Equal(1, N("wrong0"));
+    }
+
+    [Fact]
     public void TapSequenceSimple_AMissUsesATapAndResetsTheRoundOnceAllAreUsed()
     {
         BgTapSequenceSimple tap = Build<BgTapSequenceSimple>();
