@@ -165,8 +165,8 @@ public class BgCocktail : MiniGameInputController
 			obj[i].obj.transform.localPosition = obj[i].startLocalPosition;
 		}
 
-		// After obj.Length drops the round is judged; a wrong round resets the counter, but input
-		// stays off.
+		// After obj.Length drops the round is judged; a wrong round resets the counter and brings
+		// input back.
 		if (clickAmount < obj.Length - 1)
 		{
 			canClick = true;
@@ -181,6 +181,7 @@ public class BgCocktail : MiniGameInputController
 				onWrong.InvokeEvents();
 				clickAmount = 0;
 				canClick = true;
+				InputManager.instance.EnableInputs();
 			}
             else
             {

@@ -138,9 +138,9 @@ public class DragPlaceTests : MinigameTest
     }
 
     [Fact]
-    public void CocktailIngredientsPouredInTheirOrderWinAndADropBesideTheBottleGoesBack()
+    public void CocktailIngredientsPouredInTheirOrderWinAWrongRoundStartsOverAndADropBesideTheBottleGoesBack()
     {
-        int fills = 0;
+        int fills = 0, wrong = 0;
         Host.BeginScene();
         BuildMinigameScene();
         BgCocktail game = Make<BgCocktail>("Cocktail");
@@ -158,16 +158,21 @@ public class DragPlaceTests : MinigameTest
                 onFillBottle = new BgEventSystem { events = new[] { new BgEvent { eventToInvoke = pour } } } };
         }
         game.onCorrect = On(() => finished++);
+        game.onWrong = On(() => wrong++);
         EndScene();
 
         Drag(Vector3.zero, new Vector3(2, 2), new Vector3(2, 2));
         Assert.Equal(Vector3.zero, game.obj[0].obj.transform.localPosition);
         Assert.Equal(0, fills);
 
+        Drag(new Vector3(1, 0), new Vector3(4, 0), new Vector3(4, 0));
+        Drag(Vector3.zero, new Vector3(4, 0), new Vector3(4, 0));
+        Assert.Equal((2, 1, 0), (fills, wrong, finished));
+
         Drag(Vector3.zero, new Vector3(4, 0), new Vector3(4, 0));
         Drag(new Vector3(1, 0), new Vector3(4, 0), new Vector3(4, 0));
         Assert.Equal(new Vector3(1, 0), game.obj[1].obj.transform.localPosition);
-        Assert.Equal((2, 1), (fills, finished));
+        Assert.Equal((4, 1), (fills, finished));
         Assert.Equal(new InteractableObject[] { game.GetComponent<MinigameObject>() }, completed);
     }
 
