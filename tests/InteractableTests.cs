@@ -302,6 +302,25 @@ public class InteractableTests : GameTest
         Assert.Null(AssetBar.instance.selected);
     }
 
+    [Fact]
+    public void ClickingACollectableThatIsTheSelectedItemsSpotTakesTheDropAndLeavesItInTheScene()
+    {
+        InventoryObjectCollection slot = CollectKey(Condition(ConditionEvent.Collected, "Got", "Key"),
+            Condition(ConditionEvent.DroppedOn, "Opened", "Key", "Chest"), Condition(ConditionEvent.Collected, "Taken", "Chest"));
+        Host.BeginScene();
+        GameObject chest = Put<CollectableObject>("Chest").gameObject;
+        chest.AddComponent<DropSpotObject>();
+        Host.EndScene();
+        InteractionController.instance.SetupInteractableCollections();
+        Host.Step();
+
+        Host.ClickButton(slot.gameObject);
+        Host.ClickObject(chest);
+        Host.Run(2f);
+        Assert.Equal(new[] { "Got", "Opened" }, reactions);
+        Assert.True(chest.activeSelf);
+    }
+
     /// <summary>Presses at one world point, drags to another over five frames, and releases there.</summary>
     private static void Drag(Vector3 from, Vector3 to)
     {

@@ -60,7 +60,7 @@ namespace Interfaces.Interactable {
         /// True when a drop onto this spot should win over the click; a recorded conflict is used
         /// once and then cleared.
         /// </summary>
-        private bool CheckDropClickConflict () {
+        protected bool CheckDropClickConflict () {
             DropSpotObject dropSpotObject = GetComponent<DropSpotObject> ();
             if (!dropSpotObject) {
                 return false;

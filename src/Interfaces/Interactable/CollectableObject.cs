@@ -20,8 +20,10 @@ namespace Interfaces.Interactable {
         public SoundItem overrideSound;
 
         public override void InteractableClicked () {
-            // The collected event fires even if the base method held back the click because of a
-            // drop conflict.
+            // A drop conflict holds back the click and the collection alike.
+            if (CheckDropClickConflict ()) {
+                return;
+            }
             base.InteractableClicked ();
             InteractableObjectEvents.instance.interactableCollected.Invoke (this);
         }
