@@ -101,7 +101,7 @@ public class DayStreak : MonoBehaviour
                     PlayerPrefs.SetInt("DayStreakReward", 1);
                 }
             }
-            else if (!PlayerPrefs.HasKey(BG_ProfileData.Instance.profileName + "DayStreak") && !PlayerPrefs.HasKey("DayStreakReward"))
+            else if (!PlayerPrefs.HasKey(BG_ProfileData.Instance.profileName + "DayStreak"))
             {
                 // On a first run for the profile, both values start at 1.
                 PlayerPrefs.SetInt(BG_ProfileData.Instance.profileName + "DayStreak", 1);

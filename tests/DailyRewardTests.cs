@@ -106,8 +106,8 @@ public class DailyRewardTests : GameTest, IDisposable
         }
     }
 
-    /// <summary>A launch of MainScene for profile "Ana": the day controller, achievements (one DAYS_IN_A_ROW goal) and their listener, daily rewards and the day streak.</summary>
-    private Achievement LaunchWithDayStreak()
+    /// <summary>A launch of MainScene for a profile ("Ana" unless named): the day controller, achievements (one DAYS_IN_A_ROW goal) and their listener, daily rewards and the day streak.</summary>
+    private Achievement LaunchWithDayStreak(string profile = "Ana")
     {
         Host.Reset();
         Host.SetDataFolder(dataFolder);
@@ -115,7 +115,7 @@ public class DailyRewardTests : GameTest, IDisposable
         daysInARow.goalType = GoalType.DAYS_IN_A_ROW;
         daysInARow.step = new AchievementStep { goalAmount = 7, isActive = true };
         Host.BeginScene();
-        Make<BG_ProfileData>("ProfileData").profileName = "Ana";
+        Make<BG_ProfileData>("ProfileData").profileName = profile;
         Make<BgDayController>("BgDayController");
         AchievementController achievements = Make<AchievementController>("AchievementController");
         achievements.achievements = new List<Achievement> { daysInARow };
@@ -128,7 +128,7 @@ public class DailyRewardTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void ARunThatEndsStoresTheProfilesDayAndTheNextDaysRunRaisesTheStreakItsAchievementAndKeepsTheUnlock()
+    public void ARunThatEndsStoresTheProfilesDayAndTheNextDaysRunRaisesTheStreakItsAchievementAndKeepsTheUnlockAndASecondProfileStartsItsOwn()
     {
         LaunchWithDayStreak();
         Assert.False(PlayerPrefs.HasKey("AnaDayStreak"));
@@ -149,6 +149,12 @@ public class DailyRewardTests : GameTest, IDisposable
         Assert.Equal(2, PlayerPrefs.GetInt("AnaDayStreak"));
         Assert.Equal(2, daysInARow.step.GetCurrentAmount());
         Assert.True(DayStreak.Instance.dailyRewardsUnlocked);
+
+        // A second profile's streak starts though the shared reward counter is already there.
+        LaunchWithDayStreak("Ben");
+        Host.Quit();
+        LaunchWithDayStreak("Ben");
+        Assert.Equal(1, PlayerPrefs.GetInt("BenDayStreak"));
     }
 
     [Fact]
