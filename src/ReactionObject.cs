@@ -167,13 +167,13 @@ public class ReactionObject : MonoBehaviour
 				break;
 
 			case AnimationToPerform.AnimParameterType.Integer:
-				// parameterValue must parse as a number in the current culture or this throws
-				// after the delay.
+				// parameterValue must parse as a number or this throws after the delay; a float is
+				// written with a point whatever the machine's culture.
 				animator.SetInteger(reactionEvent.parameterName, int.Parse(reactionEvent.parameterValue));
 				break;
 
 			case AnimationToPerform.AnimParameterType.Float:
-				animator.SetFloat(reactionEvent.parameterName, float.Parse(reactionEvent.parameterValue));
+				animator.SetFloat(reactionEvent.parameterName, float.Parse(reactionEvent.parameterValue, System.Globalization.CultureInfo.InvariantCulture));
 				break;
 		}
 	}

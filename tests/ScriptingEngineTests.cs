@@ -1,5 +1,6 @@
 // The scene scripting engine (tasks, reactions, event chains, counters, relays, collision events).
 using System.Collections.Generic;
+using System.Globalization;
 using Interfaces;
 using Interfaces.Interactable;
 using Interfaces.Tasks;
@@ -155,6 +156,35 @@ public class ScriptingEngineTests : GameTest
         ReactionController.instance.InvokeReaction("Open", ReactionObject.CompletionType.Undone);
         Host.Step();
         Assert.Equal(new[] { "now", "undone" }, log);
+    }
+
+    [Fact]
+    public void AnAnimationReactionSetsAFloatParameterWrittenWithAPointWhateverTheMachinesCulture()
+    {
+        BuildLevel();
+        ReactionObject lamp = Make<ReactionObject>("Lamp", holder.transform);
+        Animator animator = lamp.gameObject.AddComponent<Animator>();
+        animator.runtimeAnimatorController = Host.CreateAnimatorController("Lamp");
+        lamp.reactionEvents = new List<ReactionObject.ReactionEvent>
+        {
+            new ReactionObject.ReactionEvent { reactionId = "Dim", reactionType = ReactionObject.ReactionType.Animation, parameterType = Interfaces.InteractableEvents._Events.ActionsToPerform.AnimationToPerform.AnimParameterType.Float, parameterName = "Light", parameterValue = "0.5" }
+        };
+        ReactionController.instance.FindInInteractables();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo commaDecimals = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        commaDecimals.NumberFormat.NumberDecimalSeparator = ",";
+        commaDecimals.NumberFormat.NumberGroupSeparator = ".";
+        try
+        {
+            CultureInfo.CurrentCulture = commaDecimals;
+            ReactionController.instance.InvokeReaction("Dim");
+            Host.Step();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(0.5f, animator.GetFloat("Light"));
     }
 
     [Fact]
