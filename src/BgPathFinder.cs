@@ -63,6 +63,8 @@ public class BgPathFinder {
 
 					if(!openSet.Contains(neighbour))
 						openSet.Add(neighbour);
+					else
+						openSet.UpdateItem(neighbour);
 				}
 			}
 		}

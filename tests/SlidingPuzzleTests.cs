@@ -76,6 +76,24 @@ public class SlidingPuzzleTests : MinigameTest
     }
 
     [Fact]
+    public void APathFinderNodeReachedAgainMoreCheaplyIsExpandedInItsNewTurnSoTheShortestPathWins()
+    {
+        Vector3[] at = { new Vector3(1, 2), new Vector3(2, 0), new Vector3(5, 2), new Vector3(5, 3), new Vector3(1, 6), new Vector3(1, 4) };
+        List<BgNode> nodes = new List<BgNode>();
+        foreach (Vector3 position in at)
+        {
+            nodes.Add(new BgNode(position));
+        }
+        foreach ((int a, int b) in new[] { (0, 1), (0, 4), (1, 2), (2, 3), (2, 4), (3, 4), (3, 5) })
+        {
+            nodes[a].neighbours.Add(nodes[b]);
+            nodes[b].neighbours.Add(nodes[a]);
+        }
+
+        Assert.Equal(new[] { nodes[1], nodes[2], nodes[3], nodes[5] }, BgPathFinder.Instance.FindPath(nodes, 0, 5));
+    }
+
+    [Fact]
     public void PushesAgainstTheEdgeACrateOrAWallAndAWalkWithNoPathMoveNothing()
     {
         BuildSokoban("..W.", "..B.", "BBDB", "..WF");
