@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Interfaces;
 using Interfaces.Interactable;
+using Interfaces.InteractableEvents._Events.ActionsToPerform;
 using Interfaces.Tasks;
 using UnityEngine;
 using UnityEngine.Events;
@@ -167,7 +168,7 @@ public class ScriptingEngineTests : GameTest
         animator.runtimeAnimatorController = Host.CreateAnimatorController("Lamp");
         lamp.reactionEvents = new List<ReactionObject.ReactionEvent>
         {
-            new ReactionObject.ReactionEvent { reactionId = "Dim", reactionType = ReactionObject.ReactionType.Animation, parameterType = Interfaces.InteractableEvents._Events.ActionsToPerform.AnimationToPerform.AnimParameterType.Float, parameterName = "Light", parameterValue = "0.5" }
+            new ReactionObject.ReactionEvent { reactionId = "Dim", reactionType = ReactionObject.ReactionType.Animation, parameterType = AnimationToPerform.AnimParameterType.Float, parameterName = "Light", parameterValue = "0.5" }
         };
         ReactionController.instance.FindInInteractables();
         CultureInfo culture = CultureInfo.CurrentCulture;
